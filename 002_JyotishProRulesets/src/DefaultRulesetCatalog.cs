@@ -101,7 +101,7 @@ public sealed class DefaultRulesetCatalog : IRulesetCatalog
                 RulesetId: JyotishRulesetIds.KpAyanamsa,
                 Version: Version,
                 DisplayName: "KPアヤナームシャ",
-                Ayanamsa: AyanamsaType.KpAyanamsa,
+                Ayanamsa: AyanamsaType.Kp,
                 Node: NodeType.MeanNode,
                 PrimaryHouseSystem: HouseSystem.WholeSign,
                 ShowBhavaChalitSupplement: false,

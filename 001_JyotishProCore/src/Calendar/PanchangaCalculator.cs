@@ -78,11 +78,11 @@ public static class PanchangaCalculator
             TithiIndex: tithiIndex,
             TithiName: TithiName(tithiIndex),
             Nakshatra: nakshatra,
-            YogaIndex: yogaIndex,
-            YogaName: PanchangaYogaNames[yogaIndex - 1],
+            PanchangaYogaIndex: yogaIndex,
+            PanchangaYogaName: PanchangaYogaNames[yogaIndex - 1],
             KaranaIndex: karanaIndex,
             KaranaName: karanaName,
-            Weekday: dateUtc.UtcDateTime.DayOfWeek);
+            Vara: dateUtc.UtcDateTime.DayOfWeek);
     }
 
     private static string TithiName(int index)

@@ -37,7 +37,7 @@ public static class PositionBuilder
         IReadOnlyList<NakshatraMasterRow> nakshatraPadas)
     {
         // Any node setting other than Mean throws before the ephemeris is called.
-        if (node != NodeType.Mean)
+        if (node != NodeType.MeanNode)
             throw new NotSupportedException("トゥルー・ノードはv1未実装（決定録§11-3・検証チェックリスト§4-2）。ChartSettings.Node は現状 Mean のみ対応。");
 
         var results = new List<GrahaPosition>(9);

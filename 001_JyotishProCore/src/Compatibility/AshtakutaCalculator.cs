@@ -236,9 +236,9 @@ public static class AshtakutaCalculator
         var offsets = new List<string>();
         var marsDignity = reading.Dignities.First(d => d.Graha == Graha.Mars).Status;
         // Each condition is tested independently, so several can be listed together.
-        if (marsDignity is DignityStatus.OwnSign or DignityStatus.MulaTrikona)
+        if (marsDignity is DignityStatus.OwnSign or DignityStatus.Moolatrikona)
             offsets.Add("相殺条件1: 火星が定座（自星座）にある");
-        if (marsDignity == DignityStatus.Exaltation)
+        if (marsDignity == DignityStatus.Exalted)
             offsets.Add("相殺条件2: 火星が高揚（山羊座）にある");
         var jupiterDrishti = reading.Drishtis.First(d => d.FromGraha == Graha.Jupiter);
         bool jupiterConj = mars.Rashi == jupiter.Rashi;

@@ -80,7 +80,7 @@ public static class JyotishGlossary
     /// </summary>
     public static string JapaneseName(this NodeType node) => node switch
     {
-        NodeType.Mean => "ミーン・ノード（平均交点）",
+        NodeType.MeanNode => "ミーン・ノード（平均交点）",
         NodeType.True => "トゥルー・ノード（真交点）",
         _ => ""
     };
@@ -187,8 +187,8 @@ public static class JyotishGlossary
     /// </summary>
     public static string JapaneseName(this ChartStyle style) => style switch
     {
-        ChartStyle.North => "北インド式",
-        ChartStyle.South => "南インド式",
+        ChartStyle.NorthIndian => "北インド式",
+        ChartStyle.SouthIndian => "南インド式",
         _ => ""
     };
 }

@@ -7,9 +7,9 @@ namespace JyotishPro.Core.Domain;
 /// Every value needs a case in Ayanamsa.AyanamsaDegrees, otherwise sidereal conversion throws.
 /// </summary>
 public enum AyanamsaType { Lahiri, Raman, Kp }
-public enum NodeType { Mean, True }
+public enum NodeType { MeanNode, True }
 public enum HouseSystem { WholeSign, BhavaChalit }
-public enum ChartStyle { North, South }
+public enum ChartStyle { NorthIndian, SouthIndian }
 
 public enum VargaChart { D1, D2, D3, D7, D9, D10, D12 }
 
@@ -29,7 +29,7 @@ public enum DignityStatus
     Exalted, Moolatrikona, OwnSign, GreatFriend, Friend, Neutral, Enemy, GreatEnemy, Debilitated,
 }
 
-public enum DashaDisplayDepth { MahaAntar, MahaAntarPratyantar }
+public enum DashaDisplayDepth { Maha, MahaAntarPratyantar }
 
 public enum DashaLevel { Maha, Antar, Pratyantar }
 

@@ -111,7 +111,7 @@ public sealed class JyotishEngine : IJyotishEngine
         double degreeInRashi = AngleMath.DegreeInSign(siderealAscendant);
 
         // 設定がWholeSignならホールサイン、それ以外はイコールハウスでハウス境界を求める。
-        IReadOnlyList<double> houseBoundaries = settings.PrimaryHouseSystem == HouseSystemType.WholeSign
+        IReadOnlyList<double> houseBoundaries = settings.PrimaryHouseSystem == HouseSystem.WholeSign
             ? HouseCalculator.WholeSign(siderealAscendant)
             : HouseCalculator.Equal(siderealAscendant);
         // Each house boundary is reduced to the sign containing it. The list order follows the

@@ -113,11 +113,10 @@ public static class SadeSatiCalculator
         while (true)
         {
             var gapFrom = current - TimeSpan.FromDays(MergeGapDays);
-            var found = ScanForTrue(gapFrom, current, t => inSpan(rashiAt(t)), scanBackward: true);
+            var found = ScanForTrue(gapFrom, current - TimeSpan.FromDays(CoarseStepDays), t => inSpan(rashiAt(t)), scanBackward: true);
             if (found is null) return current;
             var newStart = BisectBoundary(found.Value, backward: true, t => inSpan(rashiAt(t)));
-            // Ends the loop when the start no longer moves earlier, including when the sample
-            // found is the current start itself.
+            // Ends the loop when the start no longer moves earlier.
             if (newStart >= current) return current;
             current = newStart;
         }
@@ -129,7 +128,7 @@ public static class SadeSatiCalculator
         while (true)
         {
             var gapTo = current + TimeSpan.FromDays(MergeGapDays);
-            var found = ScanForTrue(current, gapTo, t => inSpan(rashiAt(t)), scanBackward: false);
+            var found = ScanForTrue(current + TimeSpan.FromDays(CoarseStepDays), gapTo, t => inSpan(rashiAt(t)), scanBackward: false);
             if (found is null) return current;
             var newEnd = BisectBoundary(found.Value, backward: false, t => inSpan(rashiAt(t)));
             if (newEnd <= current) return current;

@@ -1,0 +1,14 @@
+/*
+ * Stand-in for QuestPDF (not used: its licence charges larger companies).
+ * A horizontal rule.
+ */
+using QuestPDF.Elements;
+using QuestPDF.Infrastructure;
+
+namespace QuestPDF.Fluent;
+
+public static class LineExtensions
+{
+    public static LineDescriptor LineHorizontal(this IContainer element, float thickness, Unit unit = Unit.Point) =>
+        new(Container.Attach(element, new LineElement(Element.Points(thickness, unit))));
+}

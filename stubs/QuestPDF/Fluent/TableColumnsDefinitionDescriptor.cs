@@ -1,0 +1,19 @@
+/*
+ * Stand-in for QuestPDF (not used: its licence charges larger companies).
+ * Adds the columns of a table: constant (fixed width) or relative (share of the rest by weight).
+ */
+using QuestPDF.Elements;
+using QuestPDF.Infrastructure;
+
+namespace QuestPDF.Fluent;
+
+public sealed class TableColumnsDefinitionDescriptor
+{
+    private readonly TableElement table;
+
+    internal TableColumnsDefinitionDescriptor(TableElement table) => this.table = table;
+
+    public void ConstantColumn(float width, Unit unit = Unit.Point) => table.Columns.Add((false, Element.Points(width, unit)));
+
+    public void RelativeColumn(float width = 1) => table.Columns.Add((true, width));
+}
