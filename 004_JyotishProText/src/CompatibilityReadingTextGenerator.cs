@@ -93,7 +93,7 @@ public sealed class CompatibilityReadingTextGenerator : ICompatibilityReadingTex
     private static void AppendNadiBhakootCaution(StringBuilder sb, AshtakutaResult c)
     {
         var nadi = c.Kutas.FirstOrDefault(k => k.Type == KutaType.Nadi);
-        var bhakut = c.Kutas.FirstOrDefault(k => k.Type == KutaType.Bhakut);
+        var bhakut = c.Kutas.FirstOrDefault(k => k.Type == KutaType.Bhakoot);
         // A kuta missing from the list never triggers the caution. One present with zero or fewer
         // points does.
         bool nadiZero = nadi is not null && nadi.Points <= 0;

@@ -31,8 +31,8 @@ public sealed class JyotishReadingTextGenerator : IJyotishReadingTextGenerator
     /// </summary>
     private static readonly Graha[] GrahaOrder =
     {
-        Graha.Surya, Graha.Chandra, Graha.Mangala, Graha.Budha, Graha.Guru,
-        Graha.Shukra, Graha.Shani, Graha.Rahu, Graha.Ketu,
+        Graha.Sun, Graha.Moon, Graha.Mars, Graha.Mercury, Graha.Jupiter,
+        Graha.Venus, Graha.Saturn, Graha.Rahu, Graha.Ketu,
     };
 
     /// <summary>
@@ -138,7 +138,7 @@ public sealed class JyotishReadingTextGenerator : IJyotishReadingTextGenerator
     {
         // First throws InvalidOperationException if Positions has no Chandra entry, so every
         // reading must include the Moon; AppendNakshatra depends on the same rule.
-        var natal = reading.Positions.First(p => p.Graha == Graha.Chandra).Nakshatra;
+        var natal = reading.Positions.First(p => p.Graha == Graha.Moon).Nakshatra;
         var entry = NakshatraLibrary.Find(natal.Number);
         // With no library text for this nakshatra number, the whole section, heading included, is
         // left out.
@@ -352,7 +352,7 @@ public sealed class JyotishReadingTextGenerator : IJyotishReadingTextGenerator
 
         // ナヴァームシャ（D9）要約：結婚運・魂の成熟度を論じる際の重要な補助チャート。
         // 計算済みリストがある場合のみ出力（キーが無ければスキップ）。
-        if (reading.VargaPositions.TryGetValue(VargaChart.Navamsha, out var d9Positions))
+        if (reading.VargaPositions.TryGetValue(VargaChart.D9, out var d9Positions))
         {
             sb.AppendLine("ナヴァームシャ（D9）が示すもの：D9はD1（ラーシ）の配置をさらに精緻に読み解く分割図で、結婚運や魂の成熟度を深く見る際にとくに重視されます。9グラハのD9配置は次の通りです。");
             foreach (var pos in d9Positions.OrderBy(p => Array.IndexOf(GrahaOrder, p.Graha)))
@@ -371,7 +371,7 @@ public sealed class JyotishReadingTextGenerator : IJyotishReadingTextGenerator
     {
         // Number and pada from this nakshatra also key the master lookups for the trait and pada
         // note below.
-        var moon = reading.Positions.First(p => p.Graha == Graha.Chandra).Nakshatra;
+        var moon = reading.Positions.First(p => p.Graha == Graha.Moon).Nakshatra;
 
         sb.AppendLine("【ナクシャトラ（出生の月の宿）】");
         sb.AppendLine(

@@ -18,6 +18,14 @@ namespace JyotishPro.Text;
 internal static class ReadingMaster
 {
     /// <summary>
+    /// The embedded master tables, loaded once on first use, for the static text libraries and
+    /// masters that have no provider passed in.
+    /// </summary>
+    private static readonly Lazy<IJyotishMasterProvider> EmbeddedLazy = new(() => new EmbeddedJyotishMasterProvider());
+
+    public static IJyotishMasterProvider Embedded => EmbeddedLazy.Value;
+
+    /// <summary>
     /// The enum's underlying value plus one is compared with the one-based GrahaNo, and the first
     /// matching row wins. The fallback sentence is returned both when no row matches and when the
     /// matching row's Description is null.
@@ -31,13 +39,13 @@ internal static class ReadingMaster
     public static string DignityColor(DignityStatus status) => status switch
     {
         DignityStatus.Exalted => "最も力強い状態で、その惑星が象徴するテーマを伸び伸びと発揮しやすいとされます",
-        DignityStatus.MoolaTrikona => "強い状態で、安定してその惑星の持ち味を発揮しやすいとされます",
+        DignityStatus.Moolatrikona => "強い状態で、安定してその惑星の持ち味を発揮しやすいとされます",
         DignityStatus.OwnSign => "自分の星座にあって力強い状態で、地に足のついた形でその惑星の持ち味を発揮しやすいとされます",
-        DignityStatus.GreatlyFriendlySign => "友好的な星座にあって穏やかに機能する状態とされます",
-        DignityStatus.FriendlySign => "友好的な星座にあっておおむね機能する状態とされます",
-        DignityStatus.NeutralSign => "中立的な星座にあって平常の力を発揮する状態とされます",
-        DignityStatus.EnemySign => "敵対的な星座にあってやや力を発揮しにくい状態とされます",
-        DignityStatus.GreatlyEnemySign => "強く敵対的な星座にあって力を発揮しにくい状態とされます",
+        DignityStatus.GreatFriend => "友好的な星座にあって穏やかに機能する状態とされます",
+        DignityStatus.Friend => "友好的な星座にあっておおむね機能する状態とされます",
+        DignityStatus.Neutral => "中立的な星座にあって平常の力を発揮する状態とされます",
+        DignityStatus.Enemy => "敵対的な星座にあってやや力を発揮しにくい状態とされます",
+        DignityStatus.GreatEnemy => "強く敵対的な星座にあって力を発揮しにくい状態とされます",
         DignityStatus.Debilitated => "減衰しており本来の力を発揮しにくい状態とされます（他の惑星との関係次第で相殺されることもあります）",
         _ => "状態の判定は準備中です",
     };
@@ -52,13 +60,13 @@ internal static class ReadingMaster
     /// <summary>ラーシの古典的な支配惑星。</summary>
     public static Graha ClassicalRashiLord(Rashi rashi) => rashi switch
     {
-        Rashi.Aries or Rashi.Scorpio => Graha.Mars,
-        Rashi.Taurus or Rashi.Libra => Graha.Venus,
-        Rashi.Gemini or Rashi.Virgo => Graha.Mercury,
-        Rashi.Cancer => Graha.Moon,
-        Rashi.Leo => Graha.Sun,
-        Rashi.Sagittarius or Rashi.Pisces => Graha.Jupiter,
-        Rashi.Capricorn or Rashi.Aquarius => Graha.Saturn,
+        Rashi.Mesha or Rashi.Vrishchika => Graha.Mars,
+        Rashi.Vrishabha or Rashi.Tula => Graha.Venus,
+        Rashi.Mithuna or Rashi.Kanya => Graha.Mercury,
+        Rashi.Karka => Graha.Moon,
+        Rashi.Simha => Graha.Sun,
+        Rashi.Dhanu or Rashi.Meena => Graha.Jupiter,
+        Rashi.Makara or Rashi.Kumbha => Graha.Saturn,
         _ => Graha.Sun,
     };
 
@@ -82,7 +90,7 @@ internal static class ReadingMaster
     /// editing the master descriptions does not change these parenthesised keywords. Undefined enum
     /// values fall back to the generic "その象意".
     /// </summary>
-    private static string GrahaKeywordShort(Graha graha) => graha switch
+    public static string GrahaKeywordShort(Graha graha) => graha switch
     {
         Graha.Sun => "自己・活力・権威",
         Graha.Moon => "心・感情・安心感",
@@ -156,12 +164,12 @@ internal static class ReadingMaster
     };
 
     /// <summary>
-    /// Inactive has its own sentence, separate from the fallback. Only values outside the four
+    /// None has its own sentence, separate from the fallback. Only values outside the four
     /// named phases reach the default.
     /// </summary>
     public static string SadeSatiPhaseNarrative(SadeSatiPhase phase) => phase switch
     {
-        SadeSatiPhase.Inactive => "評価基準日時点でサデサティの期間には該当していません。",
+        SadeSatiPhase.None => "評価基準日時点でサデサティの期間には該当していません。",
         SadeSatiPhase.Rising => "上昇期にあたります。土星が月ラーシの前のラーシを通過しており、変化の気配を感じ始め、少しずつ体制を整えていく時期とされます。",
         SadeSatiPhase.Peak => "ピーク期にあたります。土星が月ラーシそのものを通過しており、最も試練を実感しやすい中心の時期とされます。地に足をつけ、着実に取り組むことが力になる時期です。",
         SadeSatiPhase.Setting => "下降期にあたります。土星が月ラーシの後のラーシを通過しており、これまでの経験を整理し、学びを形にしていく時期とされます。",
@@ -292,8 +300,8 @@ internal static class ReadingMaster
             text.Append($" その中のアンタルダシャー（副運）は{JyotishGlossary.JapaneseName(antardasha.Lord)}期（{FormatDate(antardasha.StartUtc)}〜{FormatDate(antardasha.EndUtc)}）で、{JyotishGlossary.JapaneseName(mahadasha.Lord)}の大きな流れの中に{JyotishGlossary.JapaneseName(antardasha.Lord)}の色（{GrahaKeywordShort(antardasha.Lord)}）が重なる時期です。");
         }
         // Both conditions must hold, so a computed sub-sub-period is still left out unless depth
-        // is WithPratyantar, and that depth adds nothing when the period is null.
-        if (pratyantardasha is not null && depth == DashaDisplayDepth.WithPratyantar)
+        // is MahaAntarPratyantar, and that depth adds nothing when the period is null.
+        if (pratyantardasha is not null && depth == DashaDisplayDepth.MahaAntarPratyantar)
         {
             text.Append($" さらに細かいプラティアンタルダシャー（副々運）は{JyotishGlossary.JapaneseName(pratyantardasha.Lord)}期" +
                 $"（{FormatDate(pratyantardasha.StartUtc)}〜{FormatDate(pratyantardasha.EndUtc)}）です。");

@@ -1,6 +1,5 @@
 using FortuneKit.Application.Operations;
 using JyotishPro.Core.Domain;
-using JyotishPro.Core.Pdf;
 using JyotishPro.Rulesets;
 
 namespace JyotishPro.Application.Operations;
@@ -45,11 +44,11 @@ public sealed record PrepSheetAppointmentInput(
     string Status,
     string Memo,
     JyotishReading? Reading,
-    string LagnaLine,
-    string MoonLine,
-    string CurrentDashaLine,
-    string SadeSatiLine,
-    string LastReadingSummary,
-    string LastCockpitNoteSummary,
-    IReadOnlyList<JyotishChangeEvent> RecentChanges,
-    string? UnmatchedReason = null);
+    string? LagnaOneLine,
+    string? MoonOneLine,
+    string? CurrentDashaSummary,
+    string? SadeSatiLabel,
+    string? LastSessionLabel,
+    string? LastMemoLabel,
+    IReadOnlyList<JyotishChangeEvent> RecentChangeEvents,
+    string? Note = null);

@@ -12,10 +12,10 @@ namespace JyotishPro.Application.Operations;
 public static class JyotishBranding
 {
     public static PractitionerProfile DefaultProfile { get; } = new(
-        DisplayName: "インド占星術プロ鑑定",
-        ContactName: "",
+        Brand: "インド占星術プロ鑑定",
+        PractitionerName: "",
         ContactEmail: "",
-        AccentHex: "#3B2E1A",
+        AccentColorHex: "#3B2E1A",
         MastheadText: "梵",
         Disclaimer: "本鑑定はパラーシャラ系インド占星術（ジョーティッシュ）の伝統的な指標に基づく傾向の整理です。医療・法律・投資・結婚可否など専門的な判断の代替ではありません。");
 }

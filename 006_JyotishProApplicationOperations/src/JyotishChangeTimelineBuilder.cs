@@ -16,8 +16,8 @@ public static class JyotishChangeTimelineBuilder
     /// <summary>ゴーチャラのサンプリング間隔（日）。</summary>
     public const int SampleStepDays = 30;
 
-    /// <summary>ゴーチャラの星座移動を追うグラハ（木星・土星・ラーフ・ケートゥ等）。</summary>
-    public static readonly IReadOnlyList<Graha> MajorTransitGrahas = Enum.GetValues<Graha>();
+    /// <summary>ゴーチャラの星座移動を追うグラハ（木星・土星・ラーフ・ケートゥ）。</summary>
+    public static readonly IReadOnlyList<Graha> MajorTransitGrahas = [Graha.Jupiter, Graha.Saturn, Graha.Rahu, Graha.Ketu];
 
     public static IReadOnlyList<JyotishChangeEvent> Build(
         IJyotishEngine engine,

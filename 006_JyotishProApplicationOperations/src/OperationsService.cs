@@ -3,10 +3,7 @@
  * the file's path, size, page count and creation time.
  */
 using FortuneKit.Application.Operations;
-using JyotishPro.Application.Doctor;
-using JyotishPro.Application.Reports;
 using JyotishPro.Core.Domain;
-using JyotishPro.Core.Domain.Charts;
 using JyotishPro.Rulesets;
 
 namespace JyotishPro.Application.Operations;

@@ -77,7 +77,7 @@ public static class RuleSetComparisonBuilder
 
             // When FindActive finds no period covering now, the label falls back to "-".
             var active = VimshottariCalculator.FindActive(reading.VimshottariTimeline, now);
-            var currentMdLabel = active is null ? "-" : JyotishGlossary.JapaneseName(active.Value.MahaDasha.Lord) + "期";
+            var currentMdLabel = active is null ? "-" : JyotishGlossary.JapaneseName(active.Value.Maha.Lord) + "期";
 
             // baseline is null only on the first pass, so the first row's memo is always the
             // baseline marker and no comparison runs for it.

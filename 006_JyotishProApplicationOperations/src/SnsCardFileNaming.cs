@@ -13,15 +13,15 @@ public static class SnsCardFileNaming
         DateOnly date,
         SnsCardSizeKind size,
         SnsCardColorThemeKind colorTheme,
-        bool isWeek = false)
+        bool week = false)
     {
-        // Any template other than the two named ones becomes a panchanga token, and isWeek has an
+        // Any template other than the two named ones becomes a panchanga token, and week has an
         // effect only in that case.
         var kind = template switch
         {
             SnsCardTemplateKind.NineGrahas => "nine-grahas",
             SnsCardTemplateKind.MonthGochara => "month-gochara",
-            _ => isWeek ? "week-panchanga" : "today-panchanga",
+            _ => week ? "week-panchanga" : "today-panchanga",
         };
         // Every size except Portrait falls back to "square", and every theme except Navy and
         // Kinari falls back to "white".

@@ -12,7 +12,7 @@ using System.Collections.Generic;
 /// A single premium-tier reasoned narrative block.
 /// </summary>
 public sealed record PremiumReadingEntry(
-    string Category,
+    string SectionKey,
     string Key,
     string Title,
     string Body);

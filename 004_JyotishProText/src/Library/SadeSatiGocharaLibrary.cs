@@ -51,13 +51,13 @@ public static class SadeSatiGocharaLibrary
     /// </summary>
     private static string GrahaKey(Graha graha) => graha switch
     {
-        Graha.Surya => "surya",
-        Graha.Chandra => "chandra",
-        Graha.Mangala => "mangala",
-        Graha.Budha => "budha",
-        Graha.Guru => "guru",
-        Graha.Shukra => "shukra",
-        Graha.Shani => "shani",
+        Graha.Sun => "surya",
+        Graha.Moon => "chandra",
+        Graha.Mars => "mangala",
+        Graha.Mercury => "budha",
+        Graha.Jupiter => "guru",
+        Graha.Venus => "shukra",
+        Graha.Saturn => "shani",
         Graha.Rahu => "rahu",
         Graha.Ketu => "ketu",
         _ => "",
@@ -77,7 +77,7 @@ public static class SadeSatiGocharaLibrary
 
     /// <summary>
     /// Scans all eighteen entries in order; because no phase key starts with "gochara:", only the
-    /// nine gochara entries can match. For example, FindGochara(Graha.Shani) builds "gochara:shani"
+    /// nine gochara entries can match. For example, FindGochara(Graha.Saturn) builds "gochara:shani"
     /// and returns the seventh gochara entry.
     /// </summary>
     public static PremiumReadingEntry? FindGochara(Graha graha) =>

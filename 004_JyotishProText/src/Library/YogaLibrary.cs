@@ -6,7 +6,6 @@
  * entry's Key, and lookups by number turn the number into decimal text and reuse the text lookup.
  * No chart or birth data enters anywhere; each entry is built only from four literal strings.
  */
-using JyotishPro.Application.Rules;
 
 namespace JyotishPro.Text.Library;
 
