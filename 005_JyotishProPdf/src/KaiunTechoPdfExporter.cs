@@ -187,10 +187,10 @@ public sealed class KaiunTechoPdfExporter : IKaiunTechoPdfExporter
                         columns.ConstantColumn(150);
                         columns.RelativeColumn();
                     });
-                    PdfReportComponents.AddKeyValueRow(table, ctx, "年初（1月）のマハーダシャー", activeJan is { } a1 ? $"{JyotishGlossary.JapaneseName(a1.MahaDasha.Lord)}期" : "表示範囲外");
-                    PdfReportComponents.AddKeyValueRow(table, ctx, "年初（1月）のアンタルダシャー", activeJan?.Antara is { } a2 ? $"{JyotishGlossary.JapaneseName(a2.Lord)}期" : "-");
-                    PdfReportComponents.AddKeyValueRow(table, ctx, "年末（12月）のマハーダシャー", activeDec is { } a3 ? $"{JyotishGlossary.JapaneseName(a3.MahaDasha.Lord)}期" : "表示範囲外");
-                    PdfReportComponents.AddKeyValueRow(table, ctx, "年末（12月）のアンタルダシャー", activeDec?.Antara is { } a4 ? $"{JyotishGlossary.JapaneseName(a4.Lord)}期" : "-");
+                    PdfReportComponents.AddKeyValueRow(table, ctx, "年初（1月）のマハーダシャー", activeJan is { } a1 ? $"{JyotishGlossary.JapaneseName(a1.Maha.Lord)}期" : "表示範囲外");
+                    PdfReportComponents.AddKeyValueRow(table, ctx, "年初（1月）のアンタルダシャー", activeJan?.Antar is { } a2 ? $"{JyotishGlossary.JapaneseName(a2.Lord)}期" : "-");
+                    PdfReportComponents.AddKeyValueRow(table, ctx, "年末（12月）のマハーダシャー", activeDec is { } a3 ? $"{JyotishGlossary.JapaneseName(a3.Maha.Lord)}期" : "表示範囲外");
+                    PdfReportComponents.AddKeyValueRow(table, ctx, "年末（12月）のアンタルダシャー", activeDec?.Antar is { } a4 ? $"{JyotishGlossary.JapaneseName(a4.Lord)}期" : "-");
                 });
 
                 column.Item().PaddingTop(16).Text("この年に切り替わるダシャー").FontSize(11).SemiBold().FontColor(palette.Navy);
@@ -263,10 +263,10 @@ public sealed class KaiunTechoPdfExporter : IKaiunTechoPdfExporter
         if (month > 1)
         {
             var prev = VimshottariCalculator.FindActive(reading.VimshottariTimeline, MonthStartUtc(request.Year, month - 1));
-            var prevMahaLord = prev?.MahaDasha.Lord;
-            var curMahaLord = active?.MahaDasha.Lord;
-            var prevAnLord = prev?.Antara?.Lord;
-            var curAnLord = active?.Antara?.Lord;
+            var prevMahaLord = prev?.Maha.Lord;
+            var curMahaLord = active?.Maha.Lord;
+            var prevAnLord = prev?.Antar?.Lord;
+            var curAnLord = active?.Antar?.Lord;
             // Compares lords at consecutive first-of-month instants: if the antara lord on the
             // first of February differs from the one on the first of March, March is flagged. A
             // null on one side and a lord on the other also counts as a switch.
@@ -287,8 +287,8 @@ public sealed class KaiunTechoPdfExporter : IKaiunTechoPdfExporter
                         columns.ConstantColumn(140);
                         columns.RelativeColumn();
                     });
-                    PdfReportComponents.AddKeyValueRow(table, ctx, "マハーダシャー", active is { } a1 ? $"{JyotishGlossary.JapaneseName(a1.MahaDasha.Lord)}期" : "表示範囲外");
-                    PdfReportComponents.AddKeyValueRow(table, ctx, "アンタルダシャー", active?.Antara is { } a2 ? $"{JyotishGlossary.JapaneseName(a2.Lord)}期" : "-");
+                    PdfReportComponents.AddKeyValueRow(table, ctx, "マハーダシャー", active is { } a1 ? $"{JyotishGlossary.JapaneseName(a1.Maha.Lord)}期" : "表示範囲外");
+                    PdfReportComponents.AddKeyValueRow(table, ctx, "アンタルダシャー", active?.Antar is { } a2 ? $"{JyotishGlossary.JapaneseName(a2.Lord)}期" : "-");
                     PdfReportComponents.AddKeyValueRow(table, ctx, "サデサティ", sade.IsActive ? $"該当中（{JyotishGlossary.JapaneseName(sade.Phase)}）" : "非該当");
                 });
 

@@ -49,8 +49,9 @@ public sealed class LifeMapPdfExporter : ILifeMapPdfExporter
 
     /// <summary>
     /// The name and folder checks run first; the year check runs only after the folder is created
-    /// and the fonts are registered. An exception thrown while the document is composed or rendered
-    /// is caught and returned as a failure result, not thrown.
+    /// and the fonts are registered. An exception thrown while the compatibility row is computed
+    /// (e.g. a repeated year) or the document is composed or rendered is caught and returned as a
+    /// failure result, not thrown.
     /// </summary>
     public LifeMapPdfResult Export(LifeMapPdfRequest request)
     {
@@ -96,30 +97,30 @@ public sealed class LifeMapPdfExporter : ILifeMapPdfExporter
         // entry for every theme and year pair.
         var scores = ThemeScoreCalculator.Compute(_engine, _master, c, yearList);
 
-        // 比較対象が読まれている場合のみ「相性」行を 1 行追加する。
-        var compatibilityRow = default(IReadOnlyList<ThemeYearScore>);
-        var compatibilityRowLabel = default(string);
-        // Both readings must be present; a missing display name falls back to 本人 for A or 相手 for
-        // B.
-        if (request.CompatibilityReadingA != null && request.CompatibilityReadingB != null)
-        {
-            var nameA = string.IsNullOrWhiteSpace(request.CompatibilityNameA) ? "本人" : request.CompatibilityNameA;
-            var nameB = string.IsNullOrWhiteSpace(request.CompatibilityNameB) ? "相手" : request.CompatibilityNameB;
-            compatibilityRow = ThemeScoreCalculator.ComputeCompatibilityOverlap(
-                _engine,
-                _master,
-                request.CompatibilityReadingA,
-                nameA,
-                request.CompatibilityReadingB,
-                nameB,
-                yearList);
-            // Only the partner's name B goes into the row label.
-            compatibilityRowLabel = $"相性（{nameB}様）";
-        }
-
         byte[] bytes;
         try
         {
+            // 比較対象が読まれている場合のみ「相性」行を 1 行追加する。
+            var compatibilityRow = default(IReadOnlyList<ThemeYearScore>);
+            var compatibilityRowLabel = default(string);
+            // Both readings must be present; a missing display name falls back to 本人 for A or 相手 for
+            // B.
+            if (request.CompatibilityReadingA != null && request.CompatibilityReadingB != null)
+            {
+                var nameA = string.IsNullOrWhiteSpace(request.CompatibilityNameA) ? "本人" : request.CompatibilityNameA;
+                var nameB = string.IsNullOrWhiteSpace(request.CompatibilityNameB) ? "相手" : request.CompatibilityNameB;
+                compatibilityRow = ThemeScoreCalculator.ComputeCompatibilityOverlap(
+                    _engine,
+                    _master,
+                    request.CompatibilityReadingA,
+                    nameA,
+                    request.CompatibilityReadingB,
+                    nameB,
+                    yearList);
+                // Only the partner's name B goes into the row label.
+                compatibilityRowLabel = $"相性（{nameB}様）";
+            }
+
             bytes = Document.Create(container =>
             {
                 AddCoverPage(container, ctx, request, yearList, yearStep);

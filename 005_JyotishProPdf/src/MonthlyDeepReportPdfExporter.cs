@@ -85,8 +85,8 @@ public sealed class MonthlyDeepReportPdfExporter : IMonthlyDeepReportPdfExporter
             request.IsTrial,
             FontName,
             JyotishPremiumDesignThemes.Resolve(request.DesignThemeId),
-            trialBadge: "体験版　SAMPLE",
-            pageNumberPrefix: "【体験版・SAMPLE】 ");
+            sampleWatermarkText: "体験版　SAMPLE",
+            trialPrefix: "【体験版・SAMPLE】 ");
 
         var reading = request.PersonReading;
         // All twelve months are computed before any page is composed. The list is zero-based, so

@@ -50,8 +50,8 @@ public sealed class PrepSheetPdfExporter : IPrepSheetPdfExporter
             request.IsTrial,
             FontName,
             JyotishPremiumDesignThemes.Resolve(request.DesignThemeId),
-            sampleMarker: "体験版　SAMPLE",
-            nameMaskingMarker: "【体験版・SAMPLE】 ");
+            sampleWatermarkText: "体験版　SAMPLE",
+            trialPrefix: "【体験版・SAMPLE】 ");
 
         var document = Document.Create(container =>
         {
@@ -156,7 +156,7 @@ public sealed class PrepSheetPdfExporter : IPrepSheetPdfExporter
                     column.Item().PaddingTop(12).Background(palette.Washi)
                         .Border(1).BorderColor(palette.Line)
                         .Padding(10)
-                        .Text(appointment.UnmatchedReason
+                        .Text(appointment.Note
                               ?? "この方は命式が未登録（顧客DBに氏名が一致する登録がありません）のため、予約情報のみを表示しています。")
                         .FontSize(9.8f)
                         .LineHeight(1.5f)
@@ -174,10 +174,10 @@ public sealed class PrepSheetPdfExporter : IPrepSheetPdfExporter
                             columns.RelativeColumn();
                         });
                         // A null line shows a dash, but an empty string is printed as it is.
-                        AddCompactRow(table, ctx, "ラグナ", appointment.LagnaLine ?? "—");
-                        AddCompactRow(table, ctx, "月", appointment.MoonLine ?? "—");
-                        AddCompactRow(table, ctx, "現行ダシャー", appointment.CurrentDashaLine ?? "—");
-                        AddCompactRow(table, ctx, "サデサティ", appointment.SadeSatiLine ?? "—");
+                        AddCompactRow(table, ctx, "ラグナ", appointment.LagnaOneLine ?? "—");
+                        AddCompactRow(table, ctx, "月", appointment.MoonOneLine ?? "—");
+                        AddCompactRow(table, ctx, "現行ダシャー", appointment.CurrentDashaSummary ?? "—");
+                        AddCompactRow(table, ctx, "サデサティ", appointment.SadeSatiLabel ?? "—");
                     });
 
                     // 前回鑑定の要点
@@ -189,14 +189,14 @@ public sealed class PrepSheetPdfExporter : IPrepSheetPdfExporter
                             // A null summary is worded as a possible first visit. The cockpit note
                             // below is added only when present, so this box always has at least
                             // one line.
-                            inner.Item().Text(appointment.LastReadingSummary is null
+                            inner.Item().Text(appointment.LastSessionLabel is null
                                     ? "前回の鑑定履歴は見つかりませんでした（初回の可能性があります）。"
-                                    : "前回鑑定：" + appointment.LastReadingSummary)
+                                    : "前回鑑定：" + appointment.LastSessionLabel)
                                 .FontSize(9.4f)
                                 .FontColor(palette.Ink);
-                            if (appointment.LastCockpitNoteSummary is not null)
+                            if (appointment.LastMemoLabel is not null)
                             {
-                                inner.Item().PaddingTop(3).Text("直近の鑑定メモ：" + appointment.LastCockpitNoteSummary)
+                                inner.Item().PaddingTop(3).Text("直近の鑑定メモ：" + appointment.LastMemoLabel)
                                     .FontSize(9)
                                     .FontColor(palette.SubInk)
                                     .LineHeight(1.4f);
@@ -206,7 +206,7 @@ public sealed class PrepSheetPdfExporter : IPrepSheetPdfExporter
                     // 前回からの変わり目（上位3件）
                     column.Item().PaddingTop(10).Element(e => SectionTitle(e, ctx, "前回からの変わり目（上位3件）"));
                     // An empty list gives a single sentence instead of a table with no rows.
-                    if (appointment.RecentChanges.Count == 0)
+                    if (appointment.RecentChangeEvents.Count == 0)
                     {
                         column.Item().PaddingTop(4).Text("この期間に運気の大きな変わり目はありませんでした。")
                             .FontSize(9.4f)
@@ -225,7 +225,7 @@ public sealed class PrepSheetPdfExporter : IPrepSheetPdfExporter
                             // Each change adds three cells, which fill exactly one row of the
                             // three-column table, so the order date, category, title must stay.
                             // Every entry in the list is printed in the order given.
-                            foreach (var change in appointment.RecentChanges)
+                            foreach (var change in appointment.RecentChangeEvents)
                             {
                                 // The "/" in "yyyy/M/d" is the culture's date separator
                                 // placeholder, so the printed separator follows the current

@@ -319,14 +319,14 @@ public sealed class ThemeDetailPdfExporter : IThemeDetailPdfExporter
     }
 
     /// <summary>
-    /// Body, Marriage and Move themes get extra wording that limits what the reading claims. Every
+    /// Health, Relationship and Moving themes get extra wording that limits what the reading claims. Every
     /// other theme returns an empty string, which callers treat as no extra note.
     /// </summary>
     private static string ExtraDisclaimerFor(ThemeKind theme) => theme switch
     {
-        ThemeKind.Body => "体調を整えたい年・生活で気をつけたい傾向の目安です。病名・体の部位・発症時期を示すものではありません。",
-        ThemeKind.Marriage => "関係が動きやすい年の目安です。婚期・出産の時期を断定するものではありません。",
-        ThemeKind.Move => "住まい・移動の動きが出やすい時期の目安です。インド占星術では方位までは判定しません（方位が出せるのは九星気学です）。",
+        ThemeKind.Health => "体調を整えたい年・生活で気をつけたい傾向の目安です。病名・体の部位・発症時期を示すものではありません。",
+        ThemeKind.Relationship => "関係が動きやすい年の目安です。婚期・出産の時期を断定するものではありません。",
+        ThemeKind.Moving => "住まい・移動の動きが出やすい時期の目安です。インド占星術では方位までは判定しません（方位が出せるのは九星気学です）。",
         _ => "",
     };
 

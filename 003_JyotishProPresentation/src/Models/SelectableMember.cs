@@ -2,7 +2,6 @@
  * Wraps a customer list item with an observable selection flag for batch jobs.
  */
 using CommunityToolkit.Mvvm.ComponentModel;
-using JyotishPro.Presentation.Shell;
 
 namespace JyotishPro.Presentation.Models;
 

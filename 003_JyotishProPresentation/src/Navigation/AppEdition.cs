@@ -3,7 +3,6 @@
  * whole process. With Kind set to Premium, IsPremium and IsProLevel are true and the rest are
  * false.
  */
-using FortuneKit.Application.Startup;
 
 namespace JyotishPro.Presentation.Navigation;
 

@@ -1,25 +1,33 @@
 /*
- * Lists the screens the shell moves between. ShellViewModel.CurrentScreenTitle maps each value by
- * name to its header text, and Compatibility gets its title from a ruleset label instead of a
- * fixed string.
+ * Gives each screen a distinct integer-backed value, with FirstRun as the zero default and every
+ * later member numbered in declaration order.
  */
 namespace JyotishPro.Presentation.Navigation;
 
 /// <summary>
-/// ジョーティシュ鑑定アプリケーションの画面。
+/// Every screen the JyotishPro app can show. Cross-platform ViewModels
+/// fire <see cref="AppShellViewModel.NavigationRequested"/> with one of
+/// these values; each platform's shell is responsible for visually
+/// switching between hosted views.
+///
+/// <para>
+/// This intentionally mirrors the macOS Studio tabs, with two top-level
+/// flows (First-run, Activation) prepended so the same screen-switch logic
+/// covers the entire onboarding funnel.
+/// </para>
 /// </summary>
 public enum AppScreen
 {
-    /// <summary>初回起動・自動診断</summary>
-    FirstRun,
-
-    /// <summary>手動認証（オフライン認証）</summary>
-    Activation,
-
     /// <summary>
-    /// These members have no doc text and get their titles only from CurrentScreenTitle. A new
-    /// member added without a case there is titled with ProductName.
+    /// FirstRun is pinned to 0, so default(AppScreen) and any unassigned AppScreen field both mean
+    /// FirstRun.
     /// </summary>
+    FirstRun = 0,
+    /// <summary>
+    /// Members after FirstRun take consecutive values: Activation is 1, Dashboard 2, and so on.
+    /// Inserting or reordering a member shifts the number of every member after it.
+    /// </summary>
+    Activation,
     Dashboard,
     Customers,
     Intake,
@@ -37,37 +45,46 @@ public enum AppScreen
     RulesetSettings,
     Master,
     Settings,
-
-    /// <summary>AIアシスタント（使い方・用語の案内）</summary>
+    /// <summary>
+    /// Ai ends this run at 19. The documented members that follow continue the count, from
+    /// ReportStudio at 20 to ThemeMoving at 30.
+    /// </summary>
     Ai,
-
-    /// <summary>解説文庫のビューア</summary>
+    /// <summary>
+    /// Section-by-section read-only assembly of an already-rendered
+    /// report envelope.
+    /// </summary>
+    ReportStudio,
+    /// <summary>
+    /// Read-only corpus catalogue + passage viewer.
+    /// </summary>
     LibraryViewer,
-
-    /// <summary>ライブ鑑定コックピット</summary>
+    /// <summary>
+    /// Read-only Live Practice counter.
+    /// </summary>
     LiveCockpit,
-
-    /// <summary>メール鑑定パック</summary>
+    /// <summary>
+    /// Operator-reviewed Mail-ready Reading Pack.
+    /// </summary>
     MailReadingPack,
-
-    /// <summary>プレゼンモード</summary>
+    /// <summary>
+    /// Back-of-house projector / session-screen cue feed.
+    /// </summary>
     PresentationMode,
-
-    /// <summary>テーマ別ライフマップ</summary>
+    /// <summary>
+    /// Reading-only theme hub for the product upgrade family.
+    /// Each theme reuses one existing screen without
+    /// reimplementing its math.
+    /// </summary>
     ThemeLifeMap,
-
-    /// <summary>金運（テーマ別ライフマップ）</summary>
+    /// <inheritdoc cref="ThemeLifeMap" />
     ThemeWealth,
-
-    /// <summary>健康・体調（テーマ別ライフマップ）</summary>
+    /// <inheritdoc cref="ThemeLifeMap" />
     ThemeHealth,
-
-    /// <summary>恋愛・結婚（テーマ別ライフマップ）</summary>
+    /// <inheritdoc cref="ThemeLifeMap" />
     ThemeRelationship,
-
-    /// <summary>仕事・転職（テーマ別ライフマップ）</summary>
+    /// <inheritdoc cref="ThemeLifeMap" />
     ThemeCareer,
-
-    /// <summary>住まい・移動（テーマ別ライフマップ）</summary>
+    /// <inheritdoc cref="ThemeLifeMap" />
     ThemeMoving
 }

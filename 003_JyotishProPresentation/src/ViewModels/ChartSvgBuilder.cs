@@ -50,17 +50,17 @@ public static class ChartSvgBuilder
         var rasiPositions = reading.Positions;
         // The sign-chart ascendant is read directly from the chart rather than recomputed.
         var lagna = reading.Chart.AscendantRashi;
-        AppendBoard(sb, style, 20, 56, 320, rasiPositions, lagna, VargaChart.Rasi);
+        AppendBoard(sb, style, 20, 56, 320, rasiPositions, lagna, VargaChart.D1);
 
         // 右: ナヴァームシャ(D9)図 — 上昇点はラグナ黄経から求める
         double navamsaX = 380;
         // If no D9 placements were computed, the sign-chart positions are passed instead, so the
         // right board then shows D1 placements under the D9 ascendant and footer.
-        IReadOnlyList<GrahaPosition> navamsaPositions = reading.VargaPositions.TryGetValue(VargaChart.Navamsa, out var d9) ? d9 : reading.Positions;
+        IReadOnlyList<GrahaPosition> navamsaPositions = reading.VargaPositions.TryGetValue(VargaChart.D9, out var d9) ? d9 : reading.Positions;
         // VargaCalculator.Compute turns the ascendant's sidereal longitude into the D9 sign, which
         // AppendBoard uses as house 1.
-        var d9Lagna = Core.Charting.VargaCalculator.Compute(VargaChart.Navamsa, reading.Chart.AscendantSiderealLongitude);
-        AppendBoard(sb, style, navamsaX, 56, 320, navamsaPositions, d9Lagna, VargaChart.Navamsa);
+        var d9Lagna = Core.Charting.VargaCalculator.Compute(VargaChart.D9, reading.Chart.AscendantSiderealLongitude);
+        AppendBoard(sb, style, navamsaX, 56, 320, navamsaPositions, d9Lagna, VargaChart.D9);
 
         sb.Append($"<text x='{F(20)}' y='{F(h - 10)}' font-size='9' fill='{Ink}'>La ラグナ(上昇点)　Su 太陽　Mo 月　Ma 火星　Me 水星　Ju 木星　Ve 金星　Sa 土星　Ra ラーフ　Ke ケートゥ</text>");
         sb.Append("</svg>");
@@ -78,7 +78,7 @@ public static class ChartSvgBuilder
         IReadOnlyList<GrahaPosition> positions = reading.VargaPositions.TryGetValue(varga, out var vp) ? vp : reading.Positions;
 
         // ラーシ図なら上昇点はチャートから、それ以外はラグナ黄経から
-        var lagna = (varga == VargaChart.Rasi) ? reading.Chart.AscendantRashi : Core.Charting.VargaCalculator.Compute(varga, reading.Chart.AscendantSiderealLongitude);
+        var lagna = (varga == VargaChart.D1) ? reading.Chart.AscendantRashi : Core.Charting.VargaCalculator.Compute(varga, reading.Chart.AscendantSiderealLongitude);
         // A division missing from VargaCodeAndName gets an empty code and name, so the heading is
         // blank.
         var (vargaCode, vargaName) = VargaCodeAndName(varga);
@@ -98,13 +98,13 @@ public static class ChartSvgBuilder
     /// <summary>バルガの標準略号と和名。</summary>
     private static (string Code, string Name) VargaCodeAndName(VargaChart varga) => varga switch
     {
-        VargaChart.Rasi => ("D1", "ラーシ"),
-        VargaChart.Hora => ("D2", "ホーラー"),
-        VargaChart.Drekkana => ("D3", "ドレッカーナ"),
-        VargaChart.Saptamsa => ("D7", "サプタームシャ"),
-        VargaChart.Navamsa => ("D9", "ナヴァームシャ"),
-        VargaChart.Dasamsa => ("D10", "ダシャームシャ"),
-        VargaChart.Dwadasamsa => ("D12", "ドヴァダシャームシャ"),
+        VargaChart.D1 => ("D1", "ラーシ"),
+        VargaChart.D2 => ("D2", "ホーラー"),
+        VargaChart.D3 => ("D3", "ドレッカーナ"),
+        VargaChart.D7 => ("D7", "サプタームシャ"),
+        VargaChart.D9 => ("D9", "ナヴァームシャ"),
+        VargaChart.D10 => ("D10", "ダシャームシャ"),
+        VargaChart.D12 => ("D12", "ドヴァダシャームシャ"),
         _ => ("", ""),
     };
 
@@ -227,10 +227,10 @@ public static class ChartSvgBuilder
         // 星座は常に同じ外周 12 区画に固定し、ラグナが変わっても移動しない。上昇点は「La」のラベルと枠で示す。
         var cells = new Dictionary<Rashi, (int Row, int Col)>
         {
-            [Rashi.Mesa] = (0, 1), [Rashi.Vrsabha] = (0, 2), [Rashi.Mithuna] = (0, 3),
-            [Rashi.Karkataka] = (1, 3), [Rashi.Simha] = (2, 3), [Rashi.Kanya] = (3, 3),
-            [Rashi.Tula] = (3, 2), [Rashi.Vrscika] = (3, 1), [Rashi.Dhanus] = (3, 0),
-            [Rashi.Makara] = (2, 0), [Rashi.Kumbha] = (1, 0), [Rashi.Mina] = (0, 0),
+            [Rashi.Mesha] = (0, 1), [Rashi.Vrishabha] = (0, 2), [Rashi.Mithuna] = (0, 3),
+            [Rashi.Karka] = (1, 3), [Rashi.Simha] = (2, 3), [Rashi.Kanya] = (3, 3),
+            [Rashi.Tula] = (3, 2), [Rashi.Vrishchika] = (3, 1), [Rashi.Dhanu] = (3, 0),
+            [Rashi.Makara] = (2, 0), [Rashi.Kumbha] = (1, 0), [Rashi.Meena] = (0, 0),
         };
 
         sb.Append($"<rect x='{F(x0)}' y='{F(y0)}' width='{F(s)}' height='{F(s)}' fill='{Washi}' stroke='{Navy}' stroke-width='1.6'/>");

@@ -317,8 +317,8 @@ public static class DashaTimelineSvgBuilder
     /// </summary>
     private static readonly IReadOnlyDictionary<Graha, string> Palette = new Dictionary<Graha, string>
     {
-        [Graha.Surya] = "#B08534", [Graha.Chandra] = "#5B7C8D", [Graha.Mangala] = "#8A2433",
-        [Graha.Budha] = "#4C7A5A", [Graha.Guru] = "#C79A3B", [Graha.Shukra] = "#A6577A",
-        [Graha.Shani] = "#2F3E52", [Graha.Rahu] = "#6B4A8A", [Graha.Ketu] = "#7A6A4E"
+        [Graha.Sun] = "#B08534", [Graha.Moon] = "#5B7C8D", [Graha.Mars] = "#8A2433",
+        [Graha.Mercury] = "#4C7A5A", [Graha.Jupiter] = "#C79A3B", [Graha.Venus] = "#A6577A",
+        [Graha.Saturn] = "#2F3E52", [Graha.Rahu] = "#6B4A8A", [Graha.Ketu] = "#7A6A4E"
     };
 }

@@ -50,7 +50,7 @@ public sealed partial class LibraryViewerViewModel : ObservableObject
         // Categories missing from CategoryOrder get int.MaxValue and sort after the known ones,
         // and the stable OrderBy keeps them in grouping order among themselves.
         categories.AddRange(_allEntries
-            .GroupBy(e => e.Category, StringComparer.Ordinal)
+            .GroupBy(e => e.SectionKey, StringComparer.Ordinal)
             .Select(g => new LibraryCategoryItem(g.Key, DisplayName(g.Key), g.Count()))
             .OrderBy(c => CategoryIndex(c.Name)));
         Categories = categories;
@@ -120,7 +120,7 @@ public sealed partial class LibraryViewerViewModel : ObservableObject
         IEnumerable<PremiumReadingEntry> filtered = _allEntries;
         if (SelectedCategory is { } category && category.Name != AllCategoryKey)
         {
-            filtered = filtered.Where(e => e.Category == category.Name);
+            filtered = filtered.Where(e => e.SectionKey == category.Name);
         }
 
         // With the flag on but no set, this step is skipped, so the list is not emptied.

@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JyotishPro.Core.Services;
-using JyotishPro.Core.Domain;
 using JyotishPro.Presentation.Models;
 
 namespace JyotishPro.Presentation.ViewModels;

@@ -315,7 +315,7 @@ public partial class ShellViewModel : FortuneShellViewModelBase
     /// two-level display.
     /// </summary>
     private static string DashaDepthLabel(DashaDisplayDepth depth) =>
-        depth == DashaDisplayDepth.MdAdPd ? "MD/AD/PD" : "MD/AD（既定）";
+        depth == DashaDisplayDepth.MahaAntarPratyantar ? "MD/AD/PD" : "MD/AD（既定）";
 
     /// <summary>流派プロファイルから命式計算の設定を組み立てる。</summary>
     private ChartSettings BuildChartSettings(JyotishRulesetProfile profile) =>

@@ -110,15 +110,15 @@ public partial class ShellViewModel : FortuneShellViewModelBase
                 Sign(VargaChart.D1),
                 Sign(VargaChart.D2),
                 Sign(VargaChart.D3),
-                Sign(VargaChart.D4),
                 Sign(VargaChart.D7),
                 Sign(VargaChart.D9),
+                Sign(VargaChart.D10),
                 Sign(VargaChart.D12)));
 
             // The local function captures the loop's g and reading, so each call looks up this
             // row's planet in the given divisional chart.
             string Sign(VargaChart chart) =>
-                JyotishGlossary.JapaneseName(reading.Varga[chart].First(v => v.Graha == g).Sign);
+                JyotishGlossary.JapaneseName(reading.VargaPositions[chart].First(v => v.Graha == g).Rashi);
         }
 
         // Sorting descending on the boolean puts formed yogas first, and each group is then sorted
@@ -130,7 +130,7 @@ public partial class ShellViewModel : FortuneShellViewModelBase
 
         // Only these five divisional charts get their own diagram card, while the matrix above
         // covers seven.
-        foreach (var chartKind in new[] { VargaChart.D2, VargaChart.D3, VargaChart.D4, VargaChart.D9, VargaChart.D12 })
+        foreach (var chartKind in new[] { VargaChart.D2, VargaChart.D3, VargaChart.D7, VargaChart.D10, VargaChart.D12 })
         {
             VargaCharts.Add(new VargaChartCard(
                 JyotishGlossary.Label(chartKind),
@@ -491,8 +491,8 @@ public partial class ShellViewModel : FortuneShellViewModelBase
     /// </summary>
     private static DashaDisplayDepth ParseDashaDepth(string label) => label switch
     {
-        "MD/AD/PD" => DashaDisplayDepth.MdAdPd,
-        _ => DashaDisplayDepth.MdAd
+        "MD/AD/PD" => DashaDisplayDepth.MahaAntarPratyantar,
+        _ => DashaDisplayDepth.Maha
     };
 
     /// <summary>
@@ -504,16 +504,16 @@ public partial class ShellViewModel : FortuneShellViewModelBase
     {
         var profile = new JyotishRulesetProfile(
             RulesetId: "USER_DEFINED",
-            RulesVersion: "jyotish_ruleset_v1",
+            Version: "jyotish_ruleset_v1",
             DisplayName: "ユーザー定義",
             Ayanamsa: ParseAyanamsa(UserDefinedAyanamsaLabel),
-            Node: NodeType.Star,
-            PrimaryHouseSystem: HouseSystem.Equal,
+            Node: NodeType.MeanNode,
+            PrimaryHouseSystem: HouseSystem.WholeSign,
             ShowBhavaChalitSupplement: UserDefinedShowBhavaChalitSupplement,
             ChartStyle: ParseChartStyleLabel(UserDefinedChartStyleLabel),
             DashaDepth: ParseDashaDepth(UserDefinedDashaDepthLabel),
             ApplyManglikDosha: UserDefinedApplyManglikDosha,
-            Notes: "アヤナームシャ・チャート様式・ダシャー表示深度・マンガル・ドーシャ採否を自分で組み合わせた流派です。");
+            Description: "アヤナームシャ・チャート様式・ダシャー表示深度・マンガル・ドーシャ採否を自分で組み合わせた流派です。");
 
         // The order matters: the profile is stored, the catalog is reloaded, and only then is the
         // id selected, so the comparison rebuilt next reads the new profile from the catalog.

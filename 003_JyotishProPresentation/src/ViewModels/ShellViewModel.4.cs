@@ -8,17 +8,12 @@
  * strings rather than thrown, and a preview call made while one is running returns without
  * rendering.
  */
-using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using FortuneKit.Application.Operations;
 using FortuneKit.Presentation.ViewModels;
 using JyotishPro.Application.Operations;
-using JyotishPro.Application.Readings;
 using JyotishPro.Core.Domain;
-using JyotishPro.Core.Services;
 using JyotishPro.Presentation.Models;
-using JyotishPro.Rulesets;
-using JyotishPro.Text;
 using JyotishPro.Text.Library;
 
 namespace JyotishPro.Presentation.ViewModels;
@@ -225,7 +220,7 @@ public partial class ShellViewModel : FortuneShellViewModelBase
             }
 
             // Falls back to 既定 when the selected theme id matches no option.
-            var selectedDesign = DesignThemeOptions.FirstOrDefault(t => t.Id == SelectedDesignThemeId)?.DisplayName
+            var selectedDesign = PdfDesignThemeOptions.FirstOrDefault(t => t.Id == SelectedDesignThemeId)?.DisplayName
                                  ?? "既定";
             PreviewStatus = $"全{pages.Count}ページ ／ デザイン: {selectedDesign}（出力と同じ実ページ）";
         }
@@ -255,13 +250,13 @@ public partial class ShellViewModel : FortuneShellViewModelBase
 
     /// <summary>
     /// Matching ignores case for the ASCII names and also accepts Japanese names for the lifetime
-    /// report; null, empty or unknown input maps to Full. For example, "Dasha" maps to Dasha and ""
+    /// report; null, empty or unknown input maps to Full. For example, "Dasha" maps to DashaTimeline and ""
     /// maps to Full.
     /// </summary>
     private static ReportExportKind MapKind(string? kind) => (kind ?? "").ToLowerInvariant() switch
     {
         "summary" => ReportExportKind.Summary,
-        "dasha" => ReportExportKind.Dasha,
+        "dasha" => ReportExportKind.DashaTimeline,
         "compatibility" => ReportExportKind.Compatibility,
         "lifetime" or "一生" or "一生鑑定書" => ReportExportKind.Lifetime,
         _ => ReportExportKind.Full
@@ -289,7 +284,7 @@ public partial class ShellViewModel : FortuneShellViewModelBase
         }
         // Only these four dignity statuses produce a line; a graha with any other status is left
         // out of the dignity section.
-        foreach (var dignity in reading.Dignities.OrderBy(d => (int)d.Graha).Where(d => d.Status is DignityStatus.Exalted or DignityStatus.MoolaTrikona or DignityStatus.OwnSign or DignityStatus.Debilitated))
+        foreach (var dignity in reading.Dignities.OrderBy(d => (int)d.Graha).Where(d => d.Status is DignityStatus.Exalted or DignityStatus.Moolatrikona or DignityStatus.OwnSign or DignityStatus.Debilitated))
         {
             lines.Add(new ReadingLineDto("品位", JyotishGlossary.JapaneseName(dignity.Graha), JyotishGlossary.JapaneseName(dignity.Status), dignity.Notes));
         }
@@ -299,10 +294,10 @@ public partial class ShellViewModel : FortuneShellViewModelBase
         // that moment no present-period lines are added.
         if (active is { } a)
         {
-            lines.Add(new ReadingLineDto("ダシャー現況", "マハーダシャー", JyotishGlossary.JapaneseName(a.MahaDasha.Lord), $"{Dt(a.MahaDasha.StartUtc)} - {Dt(a.MahaDasha.EndUtc)}"));
-            if (a.AntarDasha is not null)
+            lines.Add(new ReadingLineDto("ダシャー現況", "マハーダシャー", JyotishGlossary.JapaneseName(a.Maha.Lord), $"{Dt(a.Maha.StartUtc)} - {Dt(a.Maha.EndUtc)}"));
+            if (a.Antar is not null)
             {
-                lines.Add(new ReadingLineDto("ダシャー現況", "アンタルダシャー", JyotishGlossary.JapaneseName(a.AntarDasha.Lord), $"{Dt(a.AntarDasha.StartUtc)} - {Dt(a.AntarDasha.EndUtc)}"));
+                lines.Add(new ReadingLineDto("ダシャー現況", "アンタルダシャー", JyotishGlossary.JapaneseName(a.Antar.Lord), $"{Dt(a.Antar.StartUtc)} - {Dt(a.Antar.EndUtc)}"));
             }
         }
         foreach (var yoga in reading.Yogas.Where(y => y.IsFormed))
@@ -334,10 +329,10 @@ public partial class ShellViewModel : FortuneShellViewModelBase
             reading.VimshottariTimeline, DateTimeOffset.UtcNow);
         if (active is { } a)
         {
-            lines.Add(new ReadingLineDto("ダシャー現況", "マハーダシャー", JyotishGlossary.JapaneseName(a.MahaDasha.Lord), $"{Dt(a.MahaDasha.StartUtc)} - {Dt(a.MahaDasha.EndUtc)}"));
-            if (a.AntarDasha is not null)
+            lines.Add(new ReadingLineDto("ダシャー現況", "マハーダシャー", JyotishGlossary.JapaneseName(a.Maha.Lord), $"{Dt(a.Maha.StartUtc)} - {Dt(a.Maha.EndUtc)}"));
+            if (a.Antar is not null)
             {
-                lines.Add(new ReadingLineDto("ダシャー現況", "アンタルダシャー", JyotishGlossary.JapaneseName(a.AntarDasha.Lord), $"{Dt(a.AntarDasha.StartUtc)} - {Dt(a.AntarDasha.EndUtc)}"));
+                lines.Add(new ReadingLineDto("ダシャー現況", "アンタルダシャー", JyotishGlossary.JapaneseName(a.Antar.Lord), $"{Dt(a.Antar.StartUtc)} - {Dt(a.Antar.EndUtc)}"));
             }
         }
 
@@ -432,11 +427,11 @@ public partial class ShellViewModel : FortuneShellViewModelBase
                 // empty strings; the chart is the one drawn by the last one-to-one computation.
                 request = new ReportExportRequest(
                     CustomerName: content.PartnerName,
-                    IntakeText: "相性鑑定",
-                    RuleSetLabel: CompatibilityRuleSetLabel,
-                    FullText: content.FullText,
-                    Lines: content.Lines,
-                    OutputFolder: folder,
+                    Theme: "相性鑑定",
+                    RuleSetName: CompatibilityRuleSetLabel,
+                    ReadingText: content.FullText,
+                    SummaryLines: content.Lines,
+                    OutputDirectory: folder,
                     Kind: exportKind,
                     Profile: CurrentProfile(),
                     ChartSvgs: new[] { "", "", "", AshtakutaSvg },
@@ -453,11 +448,11 @@ public partial class ShellViewModel : FortuneShellViewModelBase
                 // both the editor text and the preview text are null.
                 request = new ReportExportRequest(
                     CustomerName: DisplayNameOrGuest(),
-                    IntakeText: IntakeThemeText,
-                    RuleSetLabel: CurrentRuleset.DisplayName,
-                    FullText: ReadingEditorText ?? PreviewText ?? "",
-                    Lines: reportLines,
-                    OutputFolder: folder,
+                    Theme: IntakeThemeText,
+                    RuleSetName: CurrentRuleset.DisplayName,
+                    ReadingText: ReadingEditorText ?? PreviewText ?? "",
+                    SummaryLines: reportLines,
+                    OutputDirectory: folder,
                     Kind: exportKind,
                     Profile: CurrentProfile(),
                     ChartSvgs: BuildPersonalChartSvgs(reading),
@@ -487,11 +482,11 @@ public partial class ShellViewModel : FortuneShellViewModelBase
             if (c is null) return null;
             return new ReportExportRequest(
                 CustomerName: c.Value.PartnerName,
-                IntakeText: "相性鑑定",
-                RuleSetLabel: CompatibilityRuleSetLabel,
-                FullText: c.Value.FullText,
-                Lines: c.Value.Lines,
-                OutputFolder: Path.GetTempPath(),
+                Theme: "相性鑑定",
+                RuleSetName: CompatibilityRuleSetLabel,
+                ReadingText: c.Value.FullText,
+                SummaryLines: c.Value.Lines,
+                OutputDirectory: Path.GetTempPath(),
                 Kind: exportKind,
                 Profile: CurrentProfile(),
                 ChartSvgs: new[] { "", "", "", AshtakutaSvg },
@@ -506,11 +501,11 @@ public partial class ShellViewModel : FortuneShellViewModelBase
         var lines = BuildLinesFor(exportKind, reading);
         return new ReportExportRequest(
             CustomerName: DisplayNameOrGuest(),
-            IntakeText: IntakeThemeText,
-            RuleSetLabel: CurrentRuleset.DisplayName,
-            FullText: ReadingEditorText ?? PreviewText ?? "",
-            Lines: lines,
-            OutputFolder: Path.GetTempPath(),
+            Theme: IntakeThemeText,
+            RuleSetName: CurrentRuleset.DisplayName,
+            ReadingText: ReadingEditorText ?? PreviewText ?? "",
+            SummaryLines: lines,
+            OutputDirectory: Path.GetTempPath(),
             Kind: exportKind,
             Profile: CurrentProfile(),
             ChartSvgs: BuildPersonalChartSvgs(reading),
@@ -524,7 +519,7 @@ public partial class ShellViewModel : FortuneShellViewModelBase
     /// </summary>
     private IReadOnlyList<ReadingLineDto> BuildLinesFor(ReportExportKind exportKind, JyotishReading reading)
     {
-        if (exportKind == ReportExportKind.Dasha)
+        if (exportKind == ReportExportKind.DashaTimeline)
         {
             return BuildDashaReportLines(reading);
         }

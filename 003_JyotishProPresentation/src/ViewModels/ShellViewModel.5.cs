@@ -8,7 +8,6 @@
  * must be loaded before RefreshCustomerAlerts and RefreshDashboardSummary produce current counts,
  * and both AddAppointment and LoadPractice end by calling RefreshRevenue.
  */
-using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 
 using FortuneKit.Application.Customers;
@@ -21,7 +20,6 @@ using JyotishPro.Application.Operations;
 using JyotishPro.Core.Charting;
 using JyotishPro.Core.Dasha;
 using JyotishPro.Core.Domain;
-using JyotishPro.Core.Domain.Master;
 using JyotishPro.Core.Services;
 using JyotishPro.Presentation.Models;
 using JyotishPro.Presentation.Navigation;
@@ -98,11 +96,11 @@ public partial class ShellViewModel : FortuneShellViewModelBase
                 // The label joins the lord's Japanese name, 期: and the domain label, so each line
                 // names its lord and domain pair.
                 lines.Add(new ReadingLineDto(
-                    SectionTitle: "ダシャー完全ガイド",
+                    Group: "ダシャー完全ガイド",
                     Label: JyotishGlossary.JapaneseName(lord) + "期:" +
                            JyotishPro.Text.Library.DashaLordDomainLibrary.DomainLabel(domainKey),
-                    Title: entry.Title,
-                    Body: entry.Body));
+                    Value: entry.Title,
+                    Note: entry.Body));
             }
         }
 
@@ -132,10 +130,10 @@ public partial class ShellViewModel : FortuneShellViewModelBase
             }
 
             lines.Add(new ReadingLineDto(
-                SectionTitle: "ヨーガ完全ガイド",
+                Group: "ヨーガ完全ガイド",
                 Label: $"{row.No}. {row.YogaName}:深読み",
-                Title: entry.Title,
-                Body: entry.Body));
+                Value: entry.Title,
+                Note: entry.Body));
         }
 
         return lines;

@@ -12,7 +12,6 @@ using JyotishPro.Application.Operations;
 using JyotishPro.Core.Charting;
 using JyotishPro.Core.Domain;
 using JyotishPro.Core.Dasha;
-using JyotishPro.Presentation.Models;
 using JyotishPro.Presentation.Navigation;
 
 namespace JyotishPro.Presentation.ViewModels;
@@ -51,12 +50,10 @@ public partial class ShellViewModel
     /// <summary>サイドバーの選択表示を現在の画面に合わせる。</summary>
     private void SyncNavSelection()
     {
-        // Start and Splash are never selected directly: trial mode maps them to Start, otherwise
-        // to Intake.
-        var startFallback = IsTrial ? AppScreen.Start : AppScreen.Intake;
-        var target = SelectedScreen is AppScreen.Start or AppScreen.Splash
-            ? startFallback
-            : SelectedScreen;
+        // A screen with no nav item (FirstRun, Activation) falls back to Intake, which both the
+        // trial and the full nav lists hold.
+        var startFallback = AppScreen.Intake;
+        var target = SelectedScreen;
 
         // The flag is true only while SelectedNavItem is assigned; the finally block clears it
         // even if the lookup throws.
@@ -109,7 +106,7 @@ public partial class ShellViewModel
         // For example, entries scoring 3, 0 and 1 keep the 3 and the 1, in that order. Ties keep
         // catalog order because OrderByDescending is stable.
         var matched = MasterCatalog.Faq
-            .Select(e => (Count: e.Keywords.Count(k => question.Contains(k, StringComparison.Ordinal)), e.Answer))
+            .Select(e => (Count: e.Match.Count(k => question.Contains(k, StringComparison.Ordinal)), e.Answer))
             .Where(x => x.Count > 0)
             .OrderByDescending(x => x.Count)
             .Take(2)
@@ -130,7 +127,7 @@ public partial class ShellViewModel
         var chart = r.Chart;
         var ascNak = NakshatraLookup.Resolve(chart.AscendantSiderealLongitude, _master.NakshatraPadas);
         // First throws if the positions lack Chandra, so every reading must include the Moon.
-        var moon = r.Positions.First(p => p.Graha == Graha.Chandra);
+        var moon = r.Positions.First(p => p.Graha == Graha.Moon);
         sb.AppendLine($"氏名: {DisplayNameOrGuest()}　流派: {CurrentRuleset.DisplayName}（{JyotishGlossary.JapaneseName(CurrentRuleset.Ayanamsa)}）");
         // The Moon's nakshatra is labelled as the person's own; the ascendant's nakshatra on the
         // next line is marked as reference only and not to be used for nakshatra questions.
@@ -153,7 +150,7 @@ public partial class ShellViewModel
         var active = VimshottariCalculator.FindActive(r.VimshottariTimeline, DateTimeOffset.UtcNow);
         sb.AppendLine(active is { } a
             ? $"現行マハーダシャー: {JyotishGlossary.JapaneseName(a.Maha.Lord)}({JyotishGlossary.ShortCode(a.Maha.Lord)})（{Dt(a.Maha.StartUtc)}-{Dt(a.Maha.EndUtc)}）　" +
-              $"現行アンタルダシャー: {(a.Antara is null ? "-" : $"{JyotishGlossary.JapaneseName(a.Antara.Lord)}({JyotishGlossary.ShortCode(a.Antara.Lord)})（{Dt(a.Antara.StartUtc)}-{Dt(a.Antara.EndUtc)}）")}"
+              $"現行アンタルダシャー: {(a.Antar is null ? "-" : $"{JyotishGlossary.JapaneseName(a.Antar.Lord)}({JyotishGlossary.ShortCode(a.Antar.Lord)})（{Dt(a.Antar.StartUtc)}-{Dt(a.Antar.EndUtc)}）")}"
             : "現行ダシャー: タイムライン範囲外");
         var formed = r.Yogas.Where(y => y.IsFormed).ToList();
         // Formed yogas are numbered from 1 in list order.

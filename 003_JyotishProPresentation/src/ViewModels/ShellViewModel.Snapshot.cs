@@ -1,4 +1,3 @@
-using System.Text.Json;
 using FortuneKit.Presentation.ViewModels;
 
 namespace JyotishPro.Presentation.ViewModels;

@@ -5,7 +5,9 @@
  * the base shell and keeps the astrology, customer and practice services in fields. It then builds
  * the child view models for the report, library, cockpit, mail, presentation and theme screens,
  * and links the life-map screen to the theme-detail screens through an event. Last, it runs a
- * fixed startup sequence that loads data and chooses the first screen.
+ * fixed startup sequence that loads data and chooses the first screen. Its change hooks send a
+ * locked app to Activation and a refused screen to Dashboard, copy a chosen customer's birth data
+ * into the intake, keep the city valid for the prefecture and refresh the views on a ruleset change.
  */
 using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.ComponentModel;
@@ -313,7 +315,7 @@ public partial class ShellViewModel : FortuneShellViewModelBase
         // The five theme-detail view models differ only in ThemeKind and share the engine, master
         // data, PDF exporter, save picker and app state.
         ThemeLifeMap = new ThemeLifeMapViewModel(engine, master, lifeMapPdfExporter, saveLocationPicker, appState);
-        ThemeWealth = new ThemeDetailViewModel(engine, master, ThemeKind.Finance, themeDetailPdfExporter, saveLocationPicker, appState);
+        ThemeWealth = new ThemeDetailViewModel(engine, master, ThemeKind.Wealth, themeDetailPdfExporter, saveLocationPicker, appState);
         ThemeHealth = new ThemeDetailViewModel(engine, master, ThemeKind.Health, themeDetailPdfExporter, saveLocationPicker, appState);
         ThemeRelationship = new ThemeDetailViewModel(engine, master, ThemeKind.Relationship, themeDetailPdfExporter, saveLocationPicker, appState);
         ThemeCareer = new ThemeDetailViewModel(engine, master, ThemeKind.Career, themeDetailPdfExporter, saveLocationPicker, appState);
@@ -377,5 +379,104 @@ public partial class ShellViewModel : FortuneShellViewModelBase
         // collection and setting above has been loaded.
         RouteToStartScreen();
         SyncNavSelection();
+    }
+
+    partial void OnSelectedScreenChanged(AppScreen value)
+    {
+        // The reassignment re-enters this handler with Activation, and the early return leaves the
+        // title update and nav sync to that nested call.
+        if (IsLocked && value != AppScreen.Activation)
+        {
+            SelectedScreen = AppScreen.Activation;
+            return;
+        }
+
+        if (!AppScreenPolicy.IsAllowed(value))
+        {
+            // A rejected screen falls back to Dashboard through the same re-entrant assignment.
+            SelectedScreen = AppScreen.Dashboard;
+            return;
+        }
+
+        if (value == AppScreen.Dashboard)
+        {
+            RefreshDashboardSummary();
+        }
+
+        OnPropertyChanged(nameof(CurrentScreenTitle));
+        // The nav selection is synced after the title update; OnSelectedNavItemChanged ignores
+        // changes while _isSyncingNav is set, so screen and nav item do not keep setting each
+        // other.
+        SyncNavSelection();
+    }
+
+    partial void OnSelectedCustomerChanged(CustomerListItem? value)
+    {
+        // The delete command's enabled state is refreshed on every selection change, including
+        // when the selection is cleared to null.
+        OnPropertyChanged(nameof(CanDeleteSelectedCustomer));
+        DeleteSelectedCustomerCommand.NotifyCanExecuteChanged();
+
+        if (value is not null)
+        {
+            IntakeDisplayName = value.DisplayName;
+            IntakeGenderText = value.GenderLabel;
+            IntakeYearText = value.BirthDate.Year.ToString();
+            IntakeMonthText = value.BirthDate.Month.ToString();
+            IntakeDayText = value.BirthDate.Day.ToString();
+            // A customer without a birth time is shown as 12:00, so hour is "12" and minute is
+            // "0".
+            var t = value.BirthTime ?? new TimeOnly(12, 0);
+            IntakeHourText = t.Hour.ToString();
+            IntakeMinuteText = t.Minute.ToString();
+            // If the place label cannot be resolved, prefecture and city keep their previous
+            // values and only the status message warns.
+            var place = ResolvePlaceFromLabel(value.BirthPlaceLabel);
+            if (place is not null)
+            {
+                IntakePrefecture = place.Prefecture;
+                IntakeCity = place.Name;
+            }
+            else
+            {
+                StatusMessage =
+                    $"顧客「{value.DisplayName}」の出生地が読み取れません。出生地を選び直してから計算してください。";
+            }
+        }
+
+        // History is refreshed even when the selection becomes null.
+        RefreshReadingHistory();
+    }
+
+    partial void OnSelectedNavItemChanged(NavItem? value)
+    {
+        if (_isSyncingNav || value is null)
+        {
+            return;
+        }
+
+        SelectedScreen = value.Screen;
+    }
+
+    partial void OnIntakePrefectureChanged(string value)
+    {
+        OnPropertyChanged(nameof(CityOptions));
+        var cities = BirthPlaceGazetteer.CitiesIn(value);
+        // A city outside the new prefecture is replaced by that prefecture's first city, or by ""
+        // when the prefecture has none.
+        if (!cities.Contains(IntakeCity))
+        {
+            IntakeCity = cities.FirstOrDefault() ?? "";
+        }
+    }
+
+    partial void OnIntakeThemeTextChanged(string value) => RegenerateReadingText();
+
+    partial void OnSelectedRulesetIdChanged(string value)
+    {
+        RefreshRulesetComparison();
+        OnPropertyChanged(nameof(CurrentRuleset));
+        OnPropertyChanged(nameof(CurrentRulesetLabel));
+        RefreshChartPresentation();
     }
 }

@@ -8,12 +8,10 @@
  * emptied. ExportPdf builds its request from the same reading and range.
  */
 using System.Collections.ObjectModel;
-using System.Text.Json;
 using JyotishPro.Application.Operations;
 using JyotishPro.Core.Domain;
 using JyotishPro.Core.Services;
 using JyotishPro.Presentation.Navigation;
-using JyotishPro.Rulesets;
 
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
@@ -37,7 +35,7 @@ public sealed partial class ThemeDetailViewModel : ObservableObject
     /// <summary>結婚テーマで<b>運勢の免責に加えて</b>表示する免責。</summary>
     public const string RelationshipDisclaimerText = "関係が動きやすい年の目安です。婚期・出産の時期を断定するものではありません。";
 
-    /// <summary>海外・移住テーマ（<see cref="ThemeKind.MovingFarAndInBetween"/>）専用の免責: 方位までは判定しない点を説明する。</summary>
+    /// <summary>海外・移住テーマ（<see cref="ThemeKind.Moving"/>）専用の免責: 方位までは判定しない点を説明する。</summary>
     public const string MovingDisclaimerText = "住まい・移動の動きが出やすい時期の目安です。インド占星術では方位までは判定しません（方位が出せるのは九星気学です）。";
 
     private readonly IJyotishEngine _engine;
@@ -86,9 +84,9 @@ public sealed partial class ThemeDetailViewModel : ObservableObject
     public string ExtraDisclaimer =>
         Theme switch
         {
-            ThemeKind.HealthTendency => HealthDisclaimerText,
-            ThemeKind.RelationshipMoon => RelationshipDisclaimerText,
-            ThemeKind.MovingFarAndInBetween => MovingDisclaimerText,
+            ThemeKind.Health => HealthDisclaimerText,
+            ThemeKind.Relationship => RelationshipDisclaimerText,
+            ThemeKind.Moving => MovingDisclaimerText,
             _ => string.Empty,
         };
 

@@ -145,14 +145,14 @@ public sealed partial class ThemeLifeMapViewModel : ObservableObject
     private void OpenSelectedThemeDetail()
     {
         var cell = SelectedCell;
-        // Reputation has no detail screen, so it is checked here as well as in the CanExecute
+        // Overall has no detail screen, so it is checked here as well as in the CanExecute
         // test.
-        if (cell is not null && cell.Theme != ThemeKind.Reputation)
+        if (cell is not null && cell.Theme != ThemeKind.Overall)
             NavigateToThemeDetailRequested?.Invoke(cell.Theme, cell.Year);
     }
 
     /// <summary>遷移先のあるテーマのセルが選ばれているとき、詳細画面への遷移ボタンを有効にする。</summary>
-    public bool CanOpenSelectedThemeDetail => SelectedCell is not null && SelectedCell.Theme != ThemeKind.Reputation;
+    public bool CanOpenSelectedThemeDetail => SelectedCell is not null && SelectedCell.Theme != ThemeKind.Overall;
 
     partial void OnSelectedRangeOptionChanged(ThemeLifeMapRangeOption value) => Refresh();
 
