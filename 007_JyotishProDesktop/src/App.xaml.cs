@@ -650,6 +650,7 @@ public partial class App : System.Windows.Application
         {
             "" => "standard",
             "dasha-timeline" or "dasha_timeline" or "timeline" or "dashatimeline" => "dasha",
+            "相性" => "compatibility",
             _ => k,
         };
     }
@@ -752,7 +753,7 @@ public partial class App : System.Windows.Application
             {
                 "20" or "twenty" or "20y" => ThemeLifeMapRangeMode.TwentyYears,
                 "lifetime" or "life" or "一生" => ThemeLifeMapRangeMode.Lifetime,
-                _ => ThemeLifeMapRangeMode.Selected
+                _ => ThemeLifeMapRangeMode.TenYears
             };
 
             shell.ThemeLifeMap.SelectedRangeOption = shell.ThemeLifeMap.RangeOptions.First(o => o.Mode == mode);
@@ -1512,11 +1513,11 @@ public partial class App : System.Windows.Application
         return new ChartSettings(
             "STANDARD_LAHIRI",
             AyanamsaType.Lahiri,
-            Core.Domain.NodeType.True,
+            Core.Domain.NodeType.MeanNode,
             HouseSystem.WholeSign,
             false,
             Core.Domain.ChartStyle.NorthIndian,
-            Core.Domain.DashaDisplayDepth.MahaAntara,
+            Core.Domain.DashaDisplayDepth.Maha,
             true);
     }
 
@@ -2083,12 +2084,12 @@ public partial class App : System.Windows.Application
 
         var templateKind = (templateText ?? "1").Trim().ToLowerInvariant() switch
         {
-            "2" or "nine-grahas" or "grahas" => JyotishPro.Application.Operations.SnsCardTemplateKind.NineGrahasOverview,
-            "3" or "month-gochara" or "gochara" => JyotishPro.Application.Operations.SnsCardTemplateKind.MonthGocharaReading,
-            _ => JyotishPro.Application.Operations.SnsCardTemplateKind.TodayFortuneUniqueNakshatra
+            "2" or "nine-grahas" or "grahas" => JyotishPro.Application.Operations.SnsCardTemplateKind.NineGrahas,
+            "3" or "month-gochara" or "gochara" => JyotishPro.Application.Operations.SnsCardTemplateKind.MonthGochara,
+            _ => JyotishPro.Application.Operations.SnsCardTemplateKind.TodayPanchanga
         };
         var sizeKind = (sizeText ?? "square").Trim().Equals("portrait", StringComparison.OrdinalIgnoreCase)
-            ? JyotishPro.Application.Operations.SnsCardSizeKind.InstagramPortrait
+            ? JyotishPro.Application.Operations.SnsCardSizeKind.Portrait
             : JyotishPro.Application.Operations.SnsCardSizeKind.StandardSquare;
         var colorKind = (colorText ?? "white").Trim().ToLowerInvariant() switch
         {
@@ -2143,38 +2144,38 @@ public partial class App : System.Windows.Application
 
         shell.SelectedScreen = normalized switch
         {
-            "diagnostics" or "first-run" => AppScreen.Diagnostics,
+            "diagnostics" or "first-run" => AppScreen.FirstRun,
             "activation" or "manual-activation" => AppScreen.Activation,
             "dashboard" => AppScreen.Dashboard,
             "customers" or "customer" => AppScreen.Customers,
             "intake" => AppScreen.Intake,
-            "meiban" or "chart" or "board" => AppScreen.NatalChart,
-            "varga" or "details" => AppScreen.VargaDetails,
-            "timeline" or "dasha" or "dasha-timeline" or "lifetimeline" => AppScreen.DashaTimeline,
+            "meiban" or "chart" or "board" => AppScreen.Chart,
+            "varga" or "details" => AppScreen.Details,
+            "timeline" or "dasha" or "dasha-timeline" or "lifetimeline" => AppScreen.Dasha,
             "fortune" => AppScreen.Fortune,
-            "comparison" => AppScreen.RuleSetComparison,
+            "comparison" => AppScreen.Comparison,
             "compatibility" => AppScreen.Compatibility,
-            "group" => AppScreen.GroupFormation,
-            "editor" or "reading-editor" => AppScreen.ReadingEditor,
-            "pdf" => AppScreen.PdfOutput,
+            "group" => AppScreen.Group,
+            "editor" or "reading-editor" => AppScreen.Editor,
+            "pdf" => AppScreen.Pdf,
             "practice" or "appointments" => AppScreen.Practice,
-            "dictionary" or "tools" or "encyclopedia" => AppScreen.Encyclopedia,
-            "ruleset-settings" or "rulesetsettings" => AppScreen.RuleSetSettings,
-            "master-data" or "master" => AppScreen.MasterData,
+            "dictionary" or "tools" or "encyclopedia" => AppScreen.Tools,
+            "ruleset-settings" or "rulesetsettings" => AppScreen.RulesetSettings,
+            "master-data" or "master" => AppScreen.Master,
             "settings" => AppScreen.Settings,
-            "assistant" or "social" or "ai-assistant" or "sns" or "ai" or "chat" => AppScreen.AiAssistant,
+            "assistant" or "social" or "ai-assistant" or "sns" or "ai" or "chat" => AppScreen.Ai,
             "studio" or "report-studio" => AppScreen.ReportStudio,
             "bunko" or "library" or "library-viewer" => AppScreen.LibraryViewer,
             "cockpit" or "live-cockpit" or "live" => AppScreen.LiveCockpit,
             "mail-pack" or "mail-reading-pack" or "mail" => AppScreen.MailReadingPack,
             "presentation-mode" or "presentation" => AppScreen.PresentationMode,
             "themes" or "lifemap" or "theme-lifemap" => AppScreen.ThemeLifeMap,
-            "wealth" or "theme-wealth" => AppScreen.ThemeWealthDetail,
-            "health" or "theme-health" => AppScreen.ThemeHealthDetail,
-            "relationship" or "theme-relationship" => AppScreen.ThemeRelationshipDetail,
-            "career" or "theme-career" => AppScreen.ThemeCareerDetail,
-            "moving" or "theme-moving" => AppScreen.ThemeMovingDetail,
-            _ => AppScreen.NatalChart
+            "wealth" or "theme-wealth" => AppScreen.ThemeWealth,
+            "health" or "theme-health" => AppScreen.ThemeHealth,
+            "relationship" or "theme-relationship" => AppScreen.ThemeRelationship,
+            "career" or "theme-career" => AppScreen.ThemeCareer,
+            "moving" or "theme-moving" => AppScreen.ThemeMoving,
+            _ => AppScreen.Chart
         };
     }
 
@@ -2266,8 +2267,8 @@ public partial class App : System.Windows.Application
         int pada)
     {
         // アシュタクータ計算は月の宿・ラシ情報のみ参照するため、最小構成のダミー命式を組む。
-        var birth = new BirthData(2000, 1, 1, 0, 0, 0, "Asia/Tokyo", 0d, 35.0d, 139.0d, "テスト");
-        var chart = new ChartSettings("TEST", AyanamsaType.Lahiri, Core.Domain.NodeType.True, HouseSystem.WholeSign, false, Core.Domain.ChartStyle.NorthIndian, Core.Domain.DashaDisplayDepth.MahaAntara, false);
+        var birth = new BirthData(2000, 1, 1, 0, 0, 0, "Asia/Tokyo", 0, 35.0d, 139.0d, "テスト");
+        var chart = new ChartSettings("TEST", AyanamsaType.Lahiri, Core.Domain.NodeType.True, HouseSystem.WholeSign, false, Core.Domain.ChartStyle.NorthIndian, Core.Domain.DashaDisplayDepth.Maha, false);
         var birthChart = new BirthChart(birth, chart, HouseSystem.WholeSign, 0d, Rashi.Mesha, 0d, Enum.GetValues<Rashi>().ToList());
         var nakshatra = new Nakshatra(nakshatraNo, sanskrit, kana, rulingPlanet, pada);
         var moon = new GrahaPosition(Graha.Moon, (int)moonRashi * 30.0d + 15.0d, moonRashi, 15.0d, nakshatra, false, false, 13.0d);

@@ -225,14 +225,14 @@ public static class SnsCardElementBuilder
     }
 
     /// <summary>
-    /// Indigo uses the default profile's accent hex as the background with white text, and Cream
+    /// Navy uses the default profile's accent hex as the background with white text, and Kinari
     /// uses a light warm background with dark text. Any other value, including an undefined one,
     /// falls back to a white background.
     /// </summary>
     private static (Brush bg, Brush fg, Brush muted) ThemeColors(SnsCardColorThemeKind theme) => theme switch
     {
-        SnsCardColorThemeKind.Indigo => (Brush(JyotishBranding.DefaultProfile.AccentColorHex), Brushes.White, Brush(185, 194, 208)),
-        SnsCardColorThemeKind.Cream => (Brush(243, 235, 221), Brush(31, 36, 48), Brush(124, 115, 99)),
+        SnsCardColorThemeKind.Navy => (Brush(JyotishBranding.DefaultProfile.AccentColorHex), Brushes.White, Brush(185, 194, 208)),
+        SnsCardColorThemeKind.Kinari => (Brush(243, 235, 221), Brush(31, 36, 48), Brush(124, 115, 99)),
         _ => (Brushes.White, Brush(31, 36, 48), Brush(107, 114, 128)),
     };
 

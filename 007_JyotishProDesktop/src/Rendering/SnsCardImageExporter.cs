@@ -106,9 +106,9 @@ public sealed class SnsCardImageExporter : ISnsCardImageExporter
                     request.ColorTheme, request.Profile, width, height),
         };
 
-    // SnsCardSizeKind.Story = 1080x1920, それ以外 = 1080x1080
+    // SnsCardSizeKind.Portrait = 1080x1920, それ以外 = 1080x1080
     private static (int width, int height) SizeOf(SnsCardSizeKind size) =>
-        size == SnsCardSizeKind.Story ? (1080, 1920) : (1080, 1080);
+        size == SnsCardSizeKind.Portrait ? (1080, 1920) : (1080, 1080);
 
     private static void RenderElementToPng(FrameworkElement element, string outputPath, int width, int height)
     {

@@ -216,9 +216,10 @@ public abstract partial class FortuneShellViewModelBase : ObservableObject
 
     #region PDF 設定
 
-    public IReadOnlyList<ReportDesignThemeInfo> DesignThemeOptions { get; } = [new("default", "既定")];
+    public IReadOnlyList<ReportDesignThemeInfo> DesignThemeOptions { get; } =
+        FortuneKit.Pdf.ReportDesignThemes.All.Select(t => new ReportDesignThemeInfo(t.Id, t.DisplayName)).ToArray();
 
-    [ObservableProperty] private string _selectedDesignThemeId = "default";
+    [ObservableProperty] private string _selectedDesignThemeId = FortuneKit.Pdf.ReportDesignThemes.Default.Id;
 
     [ObservableProperty]
     [NotifyPropertyChangedFor(nameof(PdfSaveFolderDisplay))]
