@@ -598,6 +598,10 @@ public partial class App : System.Windows.Application
         services.AddSingleton<MainWindow>();
     }
 
+    /// <summary>CLI の出力もライセンス状態に従う（未認証なら体験版として透かし入り）。</summary>
+    private static bool IsTrialLicense(IServiceProvider provider) =>
+        !provider.GetRequiredService<GetLicenseStatusUseCase>().Execute().IsActivated;
+
     private static string? TryGetArgValue(string[] args, string key)
     {
         for (var i = 0; i < args.Length; i++)
@@ -672,7 +676,7 @@ public partial class App : System.Windows.Application
     {
         var shell = provider.GetRequiredService<ShellViewModel>();
         var normalized = screen.Trim().ToLowerInvariant();
-        shell.IsActivated = !isTrial;
+        shell.IsActivated &= !isTrial;
 
         if (!string.IsNullOrWhiteSpace(name))
         {
@@ -779,7 +783,7 @@ public partial class App : System.Windows.Application
             detail?.ApplySelectedYear(selectedYear);
         }
 
-        ApplyScreen(shell, normalized, allowUnlock: !isTrial);
+        ApplyScreen(shell, normalized, allowUnlock: false);
         var window = provider.GetRequiredService<MainWindow>();
         window.RenderToPng(path, double.TryParse(TryGetArgValue(Environment.GetCommandLineArgs(), "--render-height"), out var h) ? h : 980);
     }
@@ -825,7 +829,7 @@ public partial class App : System.Windows.Application
         var kind = NormalizePdfKindArg(requestedKind);
 
         var shell = provider.GetRequiredService<ShellViewModel>();
-        shell.IsActivated = !isTrial;
+        shell.IsActivated &= !isTrial;
         if (!string.IsNullOrWhiteSpace(designThemeId))
         {
             shell.SelectedDesignThemeId = designThemeId.Trim();
@@ -954,7 +958,7 @@ public partial class App : System.Windows.Application
             baseYears,
             dir,
             profile,
-            false,
+            IsTrialLicense(provider),
             designThemeId));
 
         File.WriteAllText(Path.Combine(dir, "lifemap-pdf-result.json"), System.Text.Json.JsonSerializer.Serialize(result, new System.Text.Json.JsonSerializerOptions { WriteIndented = true }), System.Text.Encoding.UTF8);
@@ -1040,7 +1044,7 @@ public partial class App : System.Windows.Application
             baseYears,
             dir,
             profile,
-            false,
+            IsTrialLicense(provider),
             designThemeId));
 
         File.WriteAllText(Path.Combine(dir, "theme-detail-pdf-result.json"), System.Text.Json.JsonSerializer.Serialize(result, new System.Text.Json.JsonSerializerOptions { WriteIndented = true }), System.Text.Encoding.UTF8);
@@ -1078,7 +1082,7 @@ public partial class App : System.Windows.Application
         var exporter = provider.GetRequiredService<IPanchangaCalendarPdfExporter>();
         var profile = provider.GetRequiredService<IPractitionerProfileStore>().Load();
         var result = exporter.Export(new PanchangaCalendarPdfRequest(year, dir,
-            profile, false));
+            profile, IsTrialLicense(provider)));
 
         File.WriteAllText(Path.Combine(dir, "calendar-pdf-result.json"), System.Text.Json.JsonSerializer.Serialize(result, new System.Text.Json.JsonSerializerOptions { WriteIndented = true }), System.Text.Encoding.UTF8);
         if (string.IsNullOrEmpty(result.OutputPath))
@@ -1114,7 +1118,7 @@ public partial class App : System.Windows.Application
             dir,
             null,
             provider.GetRequiredService<IPractitionerProfileStore>().Load(),
-            false));
+            IsTrialLicense(provider)));
 
         File.WriteAllText(Path.Combine(dir, "takujitsu-pdf-result.json"), System.Text.Json.JsonSerializer.Serialize(result, new System.Text.Json.JsonSerializerOptions { WriteIndented = true }), System.Text.Encoding.UTF8);
         if (string.IsNullOrEmpty(result.OutputPath))
@@ -1145,7 +1149,7 @@ public partial class App : System.Windows.Application
             reading,
             dir,
             provider.GetRequiredService<IPractitionerProfileStore>().Load(),
-            false));
+            IsTrialLicense(provider)));
 
         File.WriteAllText(Path.Combine(dir, "techo-pdf-result.json"), System.Text.Json.JsonSerializer.Serialize(result, new System.Text.Json.JsonSerializerOptions { WriteIndented = true }), System.Text.Encoding.UTF8);
         if (string.IsNullOrEmpty(result.OutputPath))
@@ -1191,7 +1195,7 @@ public partial class App : System.Windows.Application
             dashaSummary,
             dir,
             profile,
-            false));
+            IsTrialLicense(provider)));
 
         File.WriteAllText(Path.Combine(dir, "diff-pdf-result.json"), System.Text.Json.JsonSerializer.Serialize(result, new System.Text.Json.JsonSerializerOptions { WriteIndented = true }), System.Text.Encoding.UTF8);
         if (string.IsNullOrEmpty(result.OutputPath))
@@ -1223,7 +1227,7 @@ public partial class App : System.Windows.Application
             reading,
             dir,
             provider.GetRequiredService<IPractitionerProfileStore>().Load(),
-            false,
+            IsTrialLicense(provider),
             string.IsNullOrWhiteSpace(designThemeId) ? null : designThemeId.Trim()));
 
         File.WriteAllText(Path.Combine(dir, "monthly-deep-report-pdf-result.json"), System.Text.Json.JsonSerializer.Serialize(result, new System.Text.Json.JsonSerializerOptions { WriteIndented = true }), System.Text.Encoding.UTF8);
@@ -1402,7 +1406,7 @@ public partial class App : System.Windows.Application
                     {
                         case JyotishPro.Application.Operations.PremiumBatchKind.Techo:
                             {
-                                var pdf = techoExporter.Export(new KaiunTechoPdfRequest(target.DisplayName, year, reading, dir2, profile, false));
+                                var pdf = techoExporter.Export(new KaiunTechoPdfRequest(target.DisplayName, year, reading, dir2, profile, IsTrialLicense(provider)));
                                 perCustomer.Add(new { target.CustomerId, target.DisplayName, Kind = "techo", pdf.OutputPath, pdf.PageCount });
                                 break;
                             }
@@ -1415,14 +1419,14 @@ public partial class App : System.Windows.Application
                                     ?? "評価基準日はヴィムショッタリ・ダシャーの表示範囲外のため、現行ダシャーは表示できません。";
                                 var pdf = diffExporter.Export(new DiffReportPdfRequest(
                                     target.DisplayName, now2, now2, false,
-                                    Array.Empty<JyotishChangeEvent>(), outlook, dashaSummary, dir2, profile, false));
+                                    Array.Empty<JyotishChangeEvent>(), outlook, dashaSummary, dir2, profile, IsTrialLicense(provider)));
                                 perCustomer.Add(new { target.CustomerId, target.DisplayName, Kind = "diff", pdf.OutputPath, pdf.PageCount });
                                 break;
                             }
 
                         case JyotishPro.Application.Operations.PremiumBatchKind.Monthly:
                             {
-                                var pdf = monthlyExporter.Export(new MonthlyDeepReportPdfRequest(target.DisplayName, year, reading, dir2, profile, false));
+                                var pdf = monthlyExporter.Export(new MonthlyDeepReportPdfRequest(target.DisplayName, year, reading, dir2, profile, IsTrialLicense(provider)));
                                 perCustomer.Add(new { target.CustomerId, target.DisplayName, Kind = "monthly", pdf.OutputPath, pdf.PageCount });
                                 break;
                             }
@@ -1579,7 +1583,7 @@ public partial class App : System.Windows.Application
             allEntries,
             dir,
             profile,
-            false));
+            IsTrialLicense(provider)));
 
         File.WriteAllText(Path.Combine(dir, "ruleset-comparison-pdf-result.json"), System.Text.Json.JsonSerializer.Serialize(result, new System.Text.Json.JsonSerializerOptions { WriteIndented = true }), System.Text.Encoding.UTF8);
         if (string.IsNullOrEmpty(result.OutputPath))
@@ -1660,7 +1664,7 @@ public partial class App : System.Windows.Application
             columns,
             dir,
             profile,
-            false));
+            IsTrialLicense(provider)));
 
         File.WriteAllText(Path.Combine(dir, "family-matrix-pdf-result.json"), System.Text.Json.JsonSerializer.Serialize(result, new System.Text.Json.JsonSerializerOptions { WriteIndented = true }), System.Text.Encoding.UTF8);
         if (string.IsNullOrEmpty(result.OutputPath))
@@ -1715,7 +1719,7 @@ public partial class App : System.Windows.Application
             Fill(mailTemplates.Disclaimer),
             dir,
             profile,
-            false));
+            IsTrialLicense(provider)));
 
         var detail = new
         {
@@ -1832,7 +1836,7 @@ public partial class App : System.Windows.Application
             exercise,
             dir,
             profile,
-            false));
+            IsTrialLicense(provider)));
 
         var detail = new
         {
@@ -1950,7 +1954,7 @@ public partial class App : System.Windows.Application
         var profile = provider.GetRequiredService<IPractitionerProfileStore>().Load();
         var result = centerExporter.Export(new JyotishPro.Application.Operations.FollowUpCenterPdfRequest(
             asOf, dueDate, months, customers.Count, letters, skipped,
-            Fill(mailTemplates.Disclaimer, ""), dir, profile, false));
+            Fill(mailTemplates.Disclaimer, ""), dir, profile, IsTrialLicense(provider)));
 
         File.WriteAllText(
             Path.Combine(dir, "followup-letter-result.json"),
@@ -2036,7 +2040,7 @@ public partial class App : System.Windows.Application
         var prepExporter = provider.GetRequiredService<IPrepSheetPdfExporter>();
         var profile = provider.GetRequiredService<IPractitionerProfileStore>().Load();
         var result = prepExporter.Export(new JyotishPro.Application.Operations.PrepSheetPdfRequest(
-            targetDate, prepInputs, dir, profile, false));
+            targetDate, prepInputs, dir, profile, IsTrialLicense(provider)));
 
         File.WriteAllText(
             Path.Combine(dir, "prepsheet-result.json"),
