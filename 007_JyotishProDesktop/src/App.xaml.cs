@@ -2309,6 +2309,7 @@ public partial class App : System.Windows.Application
         var initialTitle = shell.CurrentScreenTitle;
         var initialLocked = shell.IsLocked;
         var initialNav = shell.IsNavigationEnabled;
+        var initialTrial = shell.IsTrial;
 
         var trialProbe = ProbeTrialRestrictions(shell);
 
@@ -2406,7 +2407,7 @@ public partial class App : System.Windows.Application
         {
             Result = passed ? "PASS" : "FAIL",
             BirthDataFollowsCustomer = birthDataFollowsCustomer,
-            IsTrialAtStartup = shell.IsTrial,
+            IsTrialAtStartup = initialTrial,
             TrialProductName = trialProbe.ProductName,
             TrialIsLocked = trialProbe.IsLocked,
             TrialNavEnabled = trialProbe.NavEnabled,
