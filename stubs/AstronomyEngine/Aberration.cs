@@ -1,7 +1,7 @@
 /*
  * Stand-in for CosineKitty.AstronomyEngine (the NuGet package is not served here).
- * Whether GeoVector gives the apparent direction (light-time and annual aberration taken in) or the
- * geometric one.
+ * Whether GeoVector gives the apparent direction (light-time and annual aberration taken in); the
+ * ephemeris asks only for the apparent one, so that is the only choice here.
  */
 namespace CosineKitty;
 
@@ -9,5 +9,4 @@ namespace CosineKitty;
 public enum Aberration
 {
     Corrected,
-    None,
 }

@@ -23,8 +23,6 @@ public static class Astronomy
     /// <summary>光が1AU進むのにかかる日数。</summary>
     private const double LightDaysPerAu = 0.0057755183;
 
-    private const double KmPerAu = 149597870.7;
-
     /// <summary>
     /// Elements per body as {N, dN, i, di, w, dw, a, e, de, M, dM}: node, inclination, argument of
     /// perihelion, mean anomaly in degrees, semi-major axis in AU, with rates per day from 2000-01-00.0 TT.
@@ -41,30 +39,30 @@ public static class Astronomy
     };
 
     /// <summary>
-    /// Moon terms {D, M, M', F, longitude (1e-6 deg), distance (1e-3 km)} and {D, M, M', F, latitude (1e-6 deg)}.
+    /// Moon terms {D, M, M', F, longitude (1e-6 deg)} and {D, M, M', F, latitude (1e-6 deg)}.
     /// </summary>
-    private static readonly int[] MoonLonDist =
+    private static readonly int[] MoonLon =
     [
-        0, 0, 1, 0, 6288774, -20905355, 2, 0, -1, 0, 1274027, -3699111, 2, 0, 0, 0, 658314, -2955968,
-        0, 0, 2, 0, 213618, -569925, 0, 1, 0, 0, -185116, 48888, 0, 0, 0, 2, -114332, -3149,
-        2, 0, -2, 0, 58793, 246158, 2, -1, -1, 0, 57066, -152138, 2, 0, 1, 0, 53322, -170733,
-        2, -1, 0, 0, 45758, -204586, 0, 1, -1, 0, -40923, -129620, 1, 0, 0, 0, -34720, 108743,
-        0, 1, 1, 0, -30383, 104755, 2, 0, 0, -2, 15327, 10321, 0, 0, 1, 2, -12528, 0,
-        0, 0, 1, -2, 10980, 79661, 4, 0, -1, 0, 10675, -34782, 0, 0, 3, 0, 10034, -23210,
-        4, 0, -2, 0, 8548, -21636, 2, 1, -1, 0, -7888, 24208, 2, 1, 0, 0, -6766, 30824,
-        1, 0, -1, 0, -5163, -8379, 1, 1, 0, 0, 4987, -16675, 2, -1, 1, 0, 4036, -12831,
-        2, 0, 2, 0, 3994, -10445, 4, 0, 0, 0, 3861, -11650, 2, 0, -3, 0, 3665, 14403,
-        0, 1, -2, 0, -2689, -7003, 2, 0, -1, 2, -2602, 0, 2, -1, -2, 0, 2390, 10056,
-        1, 0, 1, 0, -2348, 6322, 2, -2, 0, 0, 2236, -9884, 0, 1, 2, 0, -2120, 5751,
-        0, 2, 0, 0, -2069, 0, 2, -2, -1, 0, 2048, -4950, 2, 0, 1, -2, -1773, 4130,
-        2, 0, 0, 2, -1595, 0, 4, -1, -1, 0, 1215, -3958, 0, 0, 2, 2, -1110, 0,
-        3, 0, -1, 0, -892, 3258, 2, 1, 1, 0, -810, 2616, 4, -1, -2, 0, 759, -1897,
-        0, 2, -1, 0, -713, -2117, 2, 2, -1, 0, -700, 2354, 2, 1, -2, 0, 691, 0,
-        2, -1, 0, -2, 596, 0, 4, 0, 1, 0, 549, -1423, 0, 0, 4, 0, 537, -1117,
-        4, -1, 0, 0, 520, -1571, 1, 0, -2, 0, -487, -1739, 2, 1, 0, -2, -399, 0,
-        0, 0, 2, -2, -381, -4421, 1, 1, 1, 0, 351, 0, 3, 0, -2, 0, -340, 0,
-        4, 0, -3, 0, 330, 0, 2, -1, 2, 0, 327, 0, 0, 2, 1, 0, -323, 1165,
-        1, 1, -1, 0, 299, 0, 2, 0, 3, 0, 294, 0, 2, 0, -1, -2, 0, 8752,
+        0, 0, 1, 0, 6288774, 2, 0, -1, 0, 1274027, 2, 0, 0, 0, 658314,
+        0, 0, 2, 0, 213618, 0, 1, 0, 0, -185116, 0, 0, 0, 2, -114332,
+        2, 0, -2, 0, 58793, 2, -1, -1, 0, 57066, 2, 0, 1, 0, 53322,
+        2, -1, 0, 0, 45758, 0, 1, -1, 0, -40923, 1, 0, 0, 0, -34720,
+        0, 1, 1, 0, -30383, 2, 0, 0, -2, 15327, 0, 0, 1, 2, -12528,
+        0, 0, 1, -2, 10980, 4, 0, -1, 0, 10675, 0, 0, 3, 0, 10034,
+        4, 0, -2, 0, 8548, 2, 1, -1, 0, -7888, 2, 1, 0, 0, -6766,
+        1, 0, -1, 0, -5163, 1, 1, 0, 0, 4987, 2, -1, 1, 0, 4036,
+        2, 0, 2, 0, 3994, 4, 0, 0, 0, 3861, 2, 0, -3, 0, 3665,
+        0, 1, -2, 0, -2689, 2, 0, -1, 2, -2602, 2, -1, -2, 0, 2390,
+        1, 0, 1, 0, -2348, 2, -2, 0, 0, 2236, 0, 1, 2, 0, -2120,
+        0, 2, 0, 0, -2069, 2, -2, -1, 0, 2048, 2, 0, 1, -2, -1773,
+        2, 0, 0, 2, -1595, 4, -1, -1, 0, 1215, 0, 0, 2, 2, -1110,
+        3, 0, -1, 0, -892, 2, 1, 1, 0, -810, 4, -1, -2, 0, 759,
+        0, 2, -1, 0, -713, 2, 2, -1, 0, -700, 2, 1, -2, 0, 691,
+        2, -1, 0, -2, 596, 4, 0, 1, 0, 549, 0, 0, 4, 0, 537,
+        4, -1, 0, 0, 520, 1, 0, -2, 0, -487, 2, 1, 0, -2, -399,
+        0, 0, 2, -2, -381, 1, 1, 1, 0, 351, 3, 0, -2, 0, -340,
+        4, 0, -3, 0, 330, 2, -1, 2, 0, 327, 0, 2, 1, 0, -323,
+        1, 1, -1, 0, 299, 2, 0, 3, 0, 294,
     ];
 
     private static readonly int[] MoonLat =
@@ -93,33 +91,25 @@ public static class Astronomy
     public static Spherical EclipticGeoMoon(AstroTime time)
     {
         Spherical mean = MoonMeanOfDate(time);
-        return new Spherical(mean.lat, Normalize(mean.lon + Nutation(time).Dpsi), mean.dist);
+        return new Spherical(mean.lat, Normalize(mean.lon + Nutation(time).Dpsi));
     }
 
     /// <summary>地心位置ベクトル（平均赤道・平均春分点、AU）。</summary>
     public static AstroVector GeoVector(Body body, AstroTime time, Aberration aberration)
     {
-        double x, y, z;
-        if (body == Body.Moon)
+        // d counts TT days from 2000-01-00.0, the epoch of the elements.
+        double d = time.tt + 1.5, lightTime = 0.0;
+        double x = 0, y = 0, z = 0;
+        for (int i = 0; i < 3; i++)
         {
-            Spherical m = MoonMeanOfDate(time);
-            (x, y, z) = (m.dist * Math.Cos(m.lat * Deg) * Math.Cos(m.lon * Deg), m.dist * Math.Cos(m.lat * Deg) * Math.Sin(m.lon * Deg), m.dist * Math.Sin(m.lat * Deg));
+            // Both bodies are taken when the light left: the planet's move is the light-time
+            // correction, the Earth's the annual aberration.
+            var p = body == Body.Sun ? (0.0, 0.0, 0.0) : Heliocentric(body, d - lightTime);
+            var e = Heliocentric(Body.Sun, d - lightTime);
+            (x, y, z) = (p.Item1 - e.X, p.Item2 - e.Y, p.Item3 - e.Z);
+            lightTime = Math.Sqrt((x * x) + (y * y) + (z * z)) * LightDaysPerAu;
         }
-        else
-        {
-            // d counts TT days from 2000-01-00.0, the epoch of the elements.
-            double d = time.tt + 1.5, lightTime = 0.0;
-            (x, y, z) = (0, 0, 0);
-            for (int i = 0; i < (aberration == Aberration.Corrected ? 3 : 1); i++)
-            {
-                // Both bodies are taken when the light left: the planet's move is the light-time
-                // correction, the Earth's the annual aberration.
-                var p = body == Body.Sun ? (0.0, 0.0, 0.0) : Heliocentric(body, d - lightTime);
-                var e = Heliocentric(Body.Sun, d - lightTime);
-                (x, y, z) = (p.Item1 - e.X, p.Item2 - e.Y, p.Item3 - e.Z);
-                lightTime = Math.Sqrt((x * x) + (y * y) + (z * z)) * LightDaysPerAu;
-            }
-        }
+
         double eps = MeanObliquity(time) * Deg;
         return new AstroVector(x, (y * Math.Cos(eps)) - (z * Math.Sin(eps)), (y * Math.Sin(eps)) + (z * Math.Cos(eps)), time);
     }
@@ -160,7 +150,8 @@ public static class Astronomy
         }
 
         // Mutual perturbations in degrees, from the two mean anomalies.
-        double mj = (19.8950 + (0.0830853001 * d)) * Deg, ms = (316.9670 + (0.0334442282 * d)) * Deg;
+        double[] jupiter = Elements[Body.Jupiter], saturn = Elements[Body.Saturn];
+        double mj = (jupiter[9] + (jupiter[10] * d)) * Deg, ms = (saturn[9] + (saturn[10] * d)) * Deg;
         double S(double kj, double ks, double phase) => Math.Sin((kj * mj) + (ks * ms) + (phase * Deg));
         double C(double kj, double ks, double phase) => Math.Cos((kj * mj) + (ks * ms) + (phase * Deg));
         double dLon = body == Body.Jupiter
@@ -173,7 +164,7 @@ public static class Astronomy
         return (r * Math.Cos(lat) * Math.Cos(lon), r * Math.Cos(lat) * Math.Sin(lon), r * Math.Sin(lat));
     }
 
-    /// <summary>Geocentric Moon on the ecliptic and mean equinox of date (degrees, AU).</summary>
+    /// <summary>Geocentric Moon on the ecliptic and mean equinox of date (degrees).</summary>
     private static Spherical MoonMeanOfDate(AstroTime time)
     {
         double t = time.tt / 36525.0;
@@ -189,12 +180,10 @@ public static class Astronomy
         double Arg(int[] terms, int i) => ((terms[i] * args[0]) + (terms[i + 1] * args[1]) + (terms[i + 2] * args[2]) + (terms[i + 3] * args[3])) * Deg;
         double Scale(int[] terms, int i) => Math.Pow(eFactor, Math.Abs(terms[i + 1]));
 
-        double sumL = 0, sumR = 0, sumB = 0;
-        for (int i = 0; i < MoonLonDist.Length; i += 6)
+        double sumL = 0, sumB = 0;
+        for (int i = 0; i < MoonLon.Length; i += 5)
         {
-            double arg = Arg(MoonLonDist, i), scale = Scale(MoonLonDist, i);
-            sumL += MoonLonDist[i + 4] * scale * Math.Sin(arg);
-            sumR += MoonLonDist[i + 5] * scale * Math.Cos(arg);
+            sumL += MoonLon[i + 4] * Scale(MoonLon, i) * Math.Sin(Arg(MoonLon, i));
         }
         for (int i = 0; i < MoonLat.Length; i += 5)
         {
@@ -207,7 +196,7 @@ public static class Astronomy
         sumL += (3958 * Math.Sin(a1)) + (1962 * Math.Sin(lpr - f)) + (318 * Math.Sin(a2));
         sumB += (-2235 * Math.Sin(lpr)) + (382 * Math.Sin(a3)) + (175 * Math.Sin(a1 - f)) + (175 * Math.Sin(a1 + f))
               + (127 * Math.Sin(lpr - mp)) - (115 * Math.Sin(lpr + mp));
-        return new Spherical(sumB / 1e6, Normalize(lp + (sumL / 1e6)), (385000.56 + (sumR / 1000.0)) / KmPerAu);
+        return new Spherical(sumB / 1e6, Normalize(lp + (sumL / 1e6)));
     }
 
     /// <summary>Nutation in longitude and obliquity (degrees).</summary>

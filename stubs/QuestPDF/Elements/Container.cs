@@ -17,6 +17,14 @@ internal class Container : Element, IContainer
         return child;
     }
 
+    /// <summary>The element itself when it already is a <typeparamref name="T"/> (so calls in a row combine), else a new one attached to it; <paramref name="edit"/> is applied to it.</summary>
+    internal static T Reuse<T>(IContainer container, Action<T> edit) where T : Element, new()
+    {
+        T element = container as T ?? Attach(container, new T());
+        edit(element);
+        return element;
+    }
+
     internal override Plan Measure(RenderContext c, float w, float h) => Child?.Measure(c, w, h) ?? new Plan(0, 0, Fit.Full);
 
     internal override void Draw(RenderContext c, float x, float y, float w, float h) => Child?.Draw(c, x, y, w, h);

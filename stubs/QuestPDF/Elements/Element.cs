@@ -21,12 +21,4 @@ internal abstract class Element
     internal virtual void ApplyStyle(TextStyle style)
     {
     }
-
-    internal static float Points(float value, Unit unit) => unit switch
-    {
-        Unit.Inch => value * 72,
-        Unit.Centimetre => value * 72 / 2.54f,
-        Unit.Millimetre => value * 72 / 25.4f,
-        _ => value,
-    };
 }

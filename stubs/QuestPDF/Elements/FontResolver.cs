@@ -52,11 +52,11 @@ internal static class FontResolver
     internal static SKTypeface Fallback(int codepoint, int weight, bool italic)
     {
         SKTypeface japanese = Typeface(null, weight, italic);
-        using SKFont probe = new(japanese);
         lock (Gate)
         {
             if (!Fallbacks.TryGetValue((codepoint, weight, italic), out SKTypeface? typeface))
             {
+                using SKFont probe = new(japanese);
                 SKTypeface? other = probe.ContainsGlyph(codepoint) ? null : SKFontManager.Default.MatchCharacter(null, Style(weight, italic), null, codepoint);
                 Fallbacks[(codepoint, weight, italic)] = typeface = other is null ? japanese : Outlined(other);
             }

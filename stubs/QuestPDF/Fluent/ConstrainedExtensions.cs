@@ -9,16 +9,9 @@ namespace QuestPDF.Fluent;
 
 public static class ConstrainedExtensions
 {
-    public static IContainer Width(this IContainer element, float value, Unit unit = Unit.Point) =>
-        Edit(element, k => k.Width = Element.Points(value, unit));
+    public static IContainer Width(this IContainer element, float value) =>
+        Container.Reuse<ConstrainedElement>(element, k => k.Width = value);
 
-    public static IContainer Height(this IContainer element, float value, Unit unit = Unit.Point) =>
-        Edit(element, k => k.Height = Element.Points(value, unit));
-
-    private static ConstrainedElement Edit(IContainer element, Action<ConstrainedElement> edit)
-    {
-        ConstrainedElement constrained = element as ConstrainedElement ?? Container.Attach(element, new ConstrainedElement());
-        edit(constrained);
-        return constrained;
-    }
+    public static IContainer Height(this IContainer element, float value) =>
+        Container.Reuse<ConstrainedElement>(element, k => k.Height = value);
 }

@@ -9,6 +9,6 @@ namespace QuestPDF.Fluent;
 
 public static class LineExtensions
 {
-    public static LineDescriptor LineHorizontal(this IContainer element, float thickness, Unit unit = Unit.Point) =>
-        new(Container.Attach(element, new LineElement(Element.Points(thickness, unit))));
+    public static LineDescriptor LineHorizontal(this IContainer element, float thickness) =>
+        new(Container.Attach(element, new LineElement(thickness)));
 }

@@ -9,15 +9,12 @@ namespace QuestPDF.Fluent;
 
 public static class PaddingExtensions
 {
-    public static IContainer Padding(this IContainer element, float value, Unit unit = Unit.Point)
-    {
-        float v = Element.Points(value, unit);
-        return Container.Attach(element, new PaddingElement(v, v, v, v));
-    }
+    public static IContainer Padding(this IContainer element, float value) =>
+        Container.Attach(element, new PaddingElement(value, value, value, value));
 
-    public static IContainer PaddingTop(this IContainer element, float value, Unit unit = Unit.Point) =>
-        Container.Attach(element, new PaddingElement(0, Element.Points(value, unit), 0, 0));
+    public static IContainer PaddingTop(this IContainer element, float value) =>
+        Container.Attach(element, new PaddingElement(0, value, 0, 0));
 
-    public static IContainer PaddingLeft(this IContainer element, float value, Unit unit = Unit.Point) =>
-        Container.Attach(element, new PaddingElement(Element.Points(value, unit), 0, 0, 0));
+    public static IContainer PaddingLeft(this IContainer element, float value) =>
+        Container.Attach(element, new PaddingElement(value, 0, 0, 0));
 }

@@ -22,15 +22,9 @@ public sealed class PageDescriptor
 
     public void Size(PageSize pageSize) => SheetSize = pageSize;
 
-    public void Margin(float value, Unit unit = Unit.Point)
-    {
-        MarginHorizontal(value, unit);
-        MarginVertical(value, unit);
-    }
+    public void MarginHorizontal(float value) => left = right = value;
 
-    public void MarginHorizontal(float value, Unit unit = Unit.Point) => left = right = Element.Points(value, unit);
-
-    public void MarginVertical(float value, Unit unit = Unit.Point) => top = bottom = Element.Points(value, unit);
+    public void MarginVertical(float value) => top = bottom = value;
 
     public void PageColor(Color color) => this.color = color;
 

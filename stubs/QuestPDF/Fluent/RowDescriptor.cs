@@ -13,7 +13,7 @@ public sealed class RowDescriptor
 
     public IContainer RelativeItem(float size = 1) => Add(RowElement.Kind.Relative, size);
 
-    public IContainer ConstantItem(float size, Unit unit = Unit.Point) => Add(RowElement.Kind.Constant, Element.Points(size, unit));
+    public IContainer ConstantItem(float size) => Add(RowElement.Kind.Constant, size);
 
     public IContainer AutoItem() => Add(RowElement.Kind.Auto, 0);
 

@@ -11,21 +11,14 @@ public static class StyledBoxExtensions
 {
     public static IContainer Background(this IContainer element, Color color) => Container.Attach(element, new BackgroundElement(color));
 
-    public static IContainer Border(this IContainer element, float value, Unit unit = Unit.Point) =>
-        Edit(element, b => b.Left = b.Top = b.Right = b.Bottom = Element.Points(value, unit));
+    public static IContainer Border(this IContainer element, float value) =>
+        Container.Reuse<BorderElement>(element, b => b.Left = b.Top = b.Right = b.Bottom = value);
 
-    public static IContainer BorderTop(this IContainer element, float value, Unit unit = Unit.Point) =>
-        Edit(element, b => b.Top = Element.Points(value, unit));
+    public static IContainer BorderTop(this IContainer element, float value) =>
+        Container.Reuse<BorderElement>(element, b => b.Top = value);
 
-    public static IContainer BorderBottom(this IContainer element, float value, Unit unit = Unit.Point) =>
-        Edit(element, b => b.Bottom = Element.Points(value, unit));
+    public static IContainer BorderBottom(this IContainer element, float value) =>
+        Container.Reuse<BorderElement>(element, b => b.Bottom = value);
 
-    public static IContainer BorderColor(this IContainer element, Color color) => Edit(element, b => b.Color = color);
-
-    private static BorderElement Edit(IContainer element, Action<BorderElement> edit)
-    {
-        BorderElement border = element as BorderElement ?? Container.Attach(element, new BorderElement());
-        edit(border);
-        return border;
-    }
+    public static IContainer BorderColor(this IContainer element, Color color) => Container.Reuse<BorderElement>(element, b => b.Color = color);
 }

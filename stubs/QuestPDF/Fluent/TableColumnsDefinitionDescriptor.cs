@@ -3,7 +3,6 @@
  * Adds the columns of a table: constant (fixed width) or relative (share of the rest by weight).
  */
 using QuestPDF.Elements;
-using QuestPDF.Infrastructure;
 
 namespace QuestPDF.Fluent;
 
@@ -13,7 +12,7 @@ public sealed class TableColumnsDefinitionDescriptor
 
     internal TableColumnsDefinitionDescriptor(TableElement table) => this.table = table;
 
-    public void ConstantColumn(float width, Unit unit = Unit.Point) => table.Columns.Add((false, Element.Points(width, unit)));
+    public void ConstantColumn(float width) => table.Columns.Add((false, width));
 
     public void RelativeColumn(float width = 1) => table.Columns.Add((true, width));
 }
