@@ -5,16 +5,13 @@
 using JyotishPro.Core.Calendar;
 using JyotishPro.Core.Domain;
 using JyotishPro.Core.Ephemeris;
-using JyotishPro.Core.Services;
 
 namespace JyotishPro.Tests;
 
 public class PanchangaTests
 {
-    private static readonly IJyotishMasterProvider Master = new EmbeddedJyotishMasterProvider();
-
     private static Panchanga At(string utc) =>
-        PanchangaCalculator.Compute(DateTimeOffset.Parse(utc), AyanamsaType.Lahiri, new AstronomyEngineEphemeris(), Master.NakshatraPadas);
+        PanchangaCalculator.Compute(DateTimeOffset.Parse(utc), AyanamsaType.Lahiri, new AstronomyEngineEphemeris(), TextReadings.Master.NakshatraPadas);
 
     [Fact]
     public void Panchanga_before_the_new_moon_of_2024_04_08()

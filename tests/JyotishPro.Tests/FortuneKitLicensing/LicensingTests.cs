@@ -10,8 +10,8 @@ namespace JyotishPro.Tests;
 
 public sealed class LicensingTests : IDisposable
 {
-    // App.xaml.cs ConfigureServices の埋め込み公開鍵（対応する秘密鍵はここには無い）。
-    private const string ProductPublicKeyPem =
+    // App.xaml.cs ConfigureServices の埋め込み公開鍵（対応する秘密鍵はここには無い）。ShellFixture もこれを使う。
+    internal const string ProductPublicKeyPem =
         "-----BEGIN PUBLIC KEY-----\nMFkwEwYHKoZIzj0CAQYIKoZIzj0DAQcDQgAEpwEORdSo/U7GNLLGo7ZCMUGLUFPE\nN2N0EwzpqCS0Ak1xJmYZBdAUAXXcnlvHsizyjJdOnhWG1VPue7kcBqzqZA==\n-----END PUBLIC KEY-----";
 
     private static readonly string ThisMachine = Environment.MachineName + "|" + Environment.UserName;

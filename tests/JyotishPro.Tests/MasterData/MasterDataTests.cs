@@ -5,25 +5,16 @@
  */
 using System.Reflection;
 using JyotishPro.Core.Domain;
-using JyotishPro.Core.Ephemeris;
 using JyotishPro.Core.Services;
-using JyotishPro.Rulesets;
 
 namespace JyotishPro.Tests;
 
 public class MasterDataTests
 {
-    private static readonly EmbeddedJyotishMasterProvider Master = new();
-    private static readonly JyotishEngine Engine = new(new AstronomyEngineEphemeris(), Master);
-
-    private static JyotishReading SampleReading(DateTimeOffset asOfUtc)
-    {
-        var place = BirthPlaceGazetteer.ResolveCity("東京都", BirthPlaceGazetteer.CitiesIn("東京都").First())!;
-        var p = new DefaultRulesetCatalog().GetRequired(JyotishRulesetIds.StandardLahiri);
-        var settings = new ChartSettings(p.RulesetId, p.Ayanamsa, p.Node, p.PrimaryHouseSystem, p.ShowBhavaChalitSupplement, p.ChartStyle, p.DashaDepth, p.ApplyManglikDosha);
-        var birth = new BirthData(1985, 6, 15, 12, 0, 0, place.TimeZoneId, 0, place.Latitude, place.Longitude, place.Prefecture + place.Name);
-        return Engine.Calculate(birth, settings, asOfUtc);
-    }
+    // TextReadings' Tokyo 1985-06-15 12:00 birth and Lahiri settings, but at the given as-of instant
+    // (TextReadings.Reading() uses its own AsOf).
+    private static JyotishReading SampleReading(DateTimeOffset asOfUtc) =>
+        TextReadings.Engine.Calculate(TextReadings.Birth(), TextReadings.Settings, asOfUtc);
 
     // Built as App.xaml.cs BuildAshtakutaStubReading does: only the Moon is placed.
     private static JyotishReading StubReading(Rashi moonRashi, int nakshatraNo, string sanskrit, string kana, Graha lord)
@@ -41,11 +32,11 @@ public class MasterDataTests
     [Fact]
     public void EmbeddedMaster_LoadsAndPassesVerifyMaster()
     {
-        var report = Master.VerifyMaster();
+        var report = TextReadings.Master.VerifyMaster();
         Assert.Empty(report.Issues);
         Assert.True(report.IsValid);
-        Assert.Equal("アシュヴィニー", Master.NakshatraPadas[0].JapaneseKana);
-        Assert.NotNull(Master.FindNakshatraPadaNote(27, 4));
+        Assert.Equal("アシュヴィニー", TextReadings.Master.NakshatraPadas[0].JapaneseKana);
+        Assert.NotNull(TextReadings.Master.FindNakshatraPadaNote(27, 4));
     }
 
     [Fact]
@@ -73,7 +64,7 @@ public class MasterDataTests
     [Fact]
     public void ComputeAshtakuta_SelfTestPair_Gives31Point5()
     {
-        var result = Engine.ComputeAshtakuta(
+        var result = TextReadings.Engine.ComputeAshtakuta(
             StubReading(Rashi.Mesha, 1, "Ashvini", "アシュヴィニー", Graha.Ketu),
             StubReading(Rashi.Vrishchika, 17, "Anuradha", "アヌラーダー", Graha.Saturn));
         Assert.Equal(31.5, result.TotalPoints, 3);
@@ -88,15 +79,15 @@ public class MasterDataTests
     {
         var reading = SampleReading(new DateTimeOffset(2000, 1, 1, 0, 0, 0, TimeSpan.Zero));
         var asOf = new DateTimeOffset(2025, 6, 1, 3, 0, 0, TimeSpan.Zero);
-        var gochara = Engine.ComputeGochara(reading, asOf);
+        var gochara = TextReadings.Engine.ComputeGochara(reading, asOf);
         Assert.Equal(9, gochara.Transits.Count);
         // Sidereal Saturn entered Meena at the end of March 2025: 12th from the natal Moon in Mesha.
         var saturn = gochara.Transits.Single(t => t.Graha == Graha.Saturn);
         Assert.Equal((Rashi.Meena, 12), (saturn.TransitingRashi, saturn.HouseFromMoon));
-        var sadeSati = Engine.ComputeSadeSati(reading, asOf);
+        var sadeSati = TextReadings.Engine.ComputeSadeSati(reading, asOf);
         Assert.True(sadeSati.IsActive);
         Assert.Equal(SadeSatiPhase.Rising, sadeSati.Phase);
-        var panchanga = Engine.ComputePanchanga(asOf);
+        var panchanga = TextReadings.Engine.ComputePanchanga(asOf);
         var moon = gochara.Transits.Single(t => t.Graha == Graha.Moon);
         Assert.Equal(DayOfWeek.Sunday, panchanga.Vara);
         // The pada found from the master rows lies in the Moon's transit sign.

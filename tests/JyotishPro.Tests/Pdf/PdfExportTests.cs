@@ -24,13 +24,16 @@ public sealed class PdfExportTests : IDisposable
 
     public void Dispose() => Directory.Delete(_dir, true);
 
-    /// <summary>The file exists with the reported size, is a PDF, and has the reported number of pages, at least minPages.</summary>
-    private static void AssertPdf(string path, long bytes, int pages, int minPages)
+    /// <summary>The file exists with the reported size, is a PDF, and has at least minPages pages; when pages
+    /// is given (the count the exporter reported), the file's page tree has exactly that many.</summary>
+    private static void AssertPdf(string path, long bytes, int minPages, int? pages = null)
     {
         Assert.Equal(bytes, new FileInfo(path).Length);
         Assert.Equal("%PDF", Encoding.ASCII.GetString(File.ReadAllBytes(path), 0, 4));
-        Assert.Equal(PdfReadings.PageTreeCount(path), pages);
-        Assert.InRange(pages, minPages, 200);
+        var actualPages = PdfReadings.PageTreeCount(path);
+        if (pages is not null)
+            Assert.Equal(actualPages, pages.Value);
+        Assert.InRange(actualPages, minPages, 200);
     }
 
     private ReportExportRequest Report(ReportExportKind kind, bool trial = false) =>
@@ -51,7 +54,7 @@ public sealed class PdfExportTests : IDisposable
         var result = await new JyotishPdfReportExporter().ExportAsync(Report(kind));
 
         Assert.Contains($"_インド占星術鑑定_{suffix}_", Path.GetFileName(result.OutputPath));
-        AssertPdf(result.OutputPath, result.BytesWritten, PdfReadings.PageTreeCount(result.OutputPath), minPages);
+        AssertPdf(result.OutputPath, result.BytesWritten, minPages);
     }
 
     [Fact]
@@ -79,14 +82,14 @@ public sealed class PdfExportTests : IDisposable
     public void Panchanga_calendar_has_a_cover_twelve_months_and_a_closing_page()
     {
         var r = new PanchangaCalendarPdfExporter(TextReadings.Engine).Export(new PanchangaCalendarPdfRequest(2026, _dir));
-        AssertPdf(r.OutputPath, r.BytesWritten, r.PageCount, 14);
+        AssertPdf(r.OutputPath, r.BytesWritten, 14, r.PageCount);
     }
 
     [Fact]
     public void Takujitsu_report_lists_candidate_days()
     {
         var r = new TakujitsuReportPdfExporter(TextReadings.Engine).Export(new TakujitsuReportPdfRequest("総合", new DateOnly(2026, 3, 1), 60, _dir, "山田 花子"));
-        AssertPdf(r.OutputPath, r.BytesWritten, r.PageCount, 3);
+        AssertPdf(r.OutputPath, r.BytesWritten, 3, r.PageCount);
         Assert.InRange(r.RecommendedCount, 1, 30);
     }
 
@@ -94,7 +97,7 @@ public sealed class PdfExportTests : IDisposable
     public void Kaiun_techo_has_sixteen_sections()
     {
         var r = new KaiunTechoPdfExporter(TextReadings.Engine).Export(new KaiunTechoPdfRequest("山田 花子", 2026, PdfReadings.Person, _dir));
-        AssertPdf(r.OutputPath, r.BytesWritten, r.PageCount, 16);
+        AssertPdf(r.OutputPath, r.BytesWritten, 16, r.PageCount);
     }
 
     [Fact]
@@ -105,7 +108,7 @@ public sealed class PdfExportTests : IDisposable
         var ahead = JyotishChangeTimelineBuilder.Build(TextReadings.Engine, PdfReadings.Person, asOf, asOf.AddMonths(6));
         var r = new DiffReportPdfExporter().Export(new DiffReportPdfRequest("山田 花子", asOf.AddYears(-2), asOf, true, since, ahead,
             CurrentDashaSummary.Describe(PdfReadings.Person.VimshottariTimeline, asOf)!, _dir));
-        AssertPdf(r.OutputPath, r.BytesWritten, r.PageCount, 4);
+        AssertPdf(r.OutputPath, r.BytesWritten, 4, r.PageCount);
         Assert.Contains($"{since.Count + ahead.Count} 件", r.Message);
     }
 
@@ -114,7 +117,7 @@ public sealed class PdfExportTests : IDisposable
     {
         var r = new MonthlyDeepReportPdfExporter(TextReadings.Engine, TextReadings.Master)
             .Export(new MonthlyDeepReportPdfRequest("山田 花子", 2026, PdfReadings.Person, _dir, DesignThemeId: "indo-shu"));
-        AssertPdf(r.OutputPath, r.BytesWritten, r.PageCount, 15);
+        AssertPdf(r.OutputPath, r.BytesWritten, 15, r.PageCount);
     }
 
     private TextReportExportResult TextReport(TextReportFormat format) =>
@@ -179,7 +182,7 @@ public sealed class PdfExportTests : IDisposable
     {
         var r = new LifeMapPdfExporter(TextReadings.Engine, TextReadings.Master)
             .Export(new LifeMapPdfRequest("山田 花子", PdfReadings.Person, [2026, 2027, 2028, 2029, 2030], _dir));
-        AssertPdf(r.OutputPath, r.BytesWritten, r.PageCount, 2);
+        AssertPdf(r.OutputPath, r.BytesWritten, 2, r.PageCount);
         Assert.Equal(2, r.PageCount);
     }
 
@@ -200,7 +203,7 @@ public sealed class PdfExportTests : IDisposable
     {
         var r = new ThemeDetailPdfExporter(TextReadings.Engine, TextReadings.Master)
             .Export(new ThemeDetailPdfRequest("山田 花子", PdfReadings.Person, ThemeKind.Health, [2026, 2028, 2030], _dir));
-        AssertPdf(r.OutputPath, r.BytesWritten, r.PageCount, 2);
+        AssertPdf(r.OutputPath, r.BytesWritten, 2, r.PageCount);
         Assert.Equal(2, r.PageCount);
     }
 
@@ -209,7 +212,7 @@ public sealed class PdfExportTests : IDisposable
     {
         var entries = RuleSetComparisonBuilder.Compare(TextReadings.Engine, new DefaultRulesetCatalog(), TextReadings.Birth(), TextReadings.AsOf);
         var r = new RuleSetComparisonPdfExporter().Export(new RuleSetComparisonPdfRequest("山田 花子", entries, _dir));
-        AssertPdf(r.OutputPath, r.BytesWritten, r.PageCount, 6);
+        AssertPdf(r.OutputPath, r.BytesWritten, 6, r.PageCount);
         Assert.Contains($"{entries.Count}流派", r.Message);
     }
 
@@ -222,7 +225,7 @@ public sealed class PdfExportTests : IDisposable
         ];
         var exporter = new FamilyMatrixPdfExporter(TextReadings.Engine);
         var r = exporter.Export(new FamilyMatrixPdfRequest("山田家", members, _dir, IsTrial: true));
-        AssertPdf(r.OutputPath, r.BytesWritten, r.PageCount, 4);
+        AssertPdf(r.OutputPath, r.BytesWritten, 4, r.PageCount);
         Assert.Equal(3, r.PairCount);
 
         File.Delete(r.OutputPath);
@@ -237,7 +240,7 @@ public sealed class PdfExportTests : IDisposable
         var draft = MailDraftBuilder.Build(PdfReadings.Text, category.Id, 1600);
         var r = new MailReadingPdfExporter().Export(new MailReadingPdfRequest("山田 花子", category.Label, 1600, draft.Text,
             "山田 花子様\nこのたびはご依頼ありがとうございます。", "今後ともよろしくお願いいたします。", "本鑑定は傾向の整理です。", _dir));
-        AssertPdf(r.OutputPath, r.BytesWritten, r.PageCount, 1);
+        AssertPdf(r.OutputPath, r.BytesWritten, 1, r.PageCount);
         Assert.Equal(draft.Text.Length, r.CharCount);
     }
 
@@ -248,7 +251,7 @@ public sealed class PdfExportTests : IDisposable
         var r = new LecturerKitPdfExporter().Export(new LecturerKitPdfRequest("インド占星術 講師キット", new DateOnly(1985, 6, 15), Gender.Female, level,
             LecturerKitContentBuilder.BuildSteps(PdfReadings.Person, level), [new("ラグナとは？", "上昇宮のこと。")],
             LecturerKitContentBuilder.BuildQuiz(PdfReadings.Person, TextReadings.Master, level), _dir));
-        AssertPdf(r.OutputPath, r.BytesWritten, r.PageCount, 5);
+        AssertPdf(r.OutputPath, r.BytesWritten, 5, r.PageCount);
     }
 
     [Fact]
@@ -261,7 +264,7 @@ public sealed class PdfExportTests : IDisposable
         FollowUpLetterInput[] letters = [new("c1", "山田 花子", dasha, events, "山田 花子様\nお元気でお過ごしでしょうか。", "またお目にかかれますように。")];
 
         var r = new FollowUpCenterPdfExporter().Export(new FollowUpCenterPdfRequest(today, today.AddMonths(3), 3, 2, letters, ["鈴木 太郎"], "本便りは目安です。", _dir));
-        AssertPdf(r.OutputPath, r.BytesWritten, r.PageCount, 3);
+        AssertPdf(r.OutputPath, r.BytesWritten, 3, r.PageCount);
         Assert.Contains(events, e => e.Kind == JyotishFollowUpKinds.Birthday);
         Assert.Equal((1, events.Count), (r.CustomerCount, r.EventCount));
     }
@@ -279,6 +282,6 @@ public sealed class PdfExportTests : IDisposable
             PrepSheetContentBuilder.Build(TextReadings.Engine, TextReadings.Settings, Appointment("未登録 客", 14), null, date, null, null),
         ];
         var r = new PrepSheetPdfExporter().Export(new PrepSheetPdfRequest(date, inputs, _dir));
-        AssertPdf(r.OutputPath, r.BytesWritten, r.PageCount, 2);
+        AssertPdf(r.OutputPath, r.BytesWritten, 2, r.PageCount);
     }
 }

@@ -17,7 +17,6 @@ using FortuneKit.LocalAi;
 using FortuneKit.Presentation.Services;
 using FortuneKit.Security;
 using JyotishPro.Application.Operations;
-using JyotishPro.Core.Ephemeris;
 using JyotishPro.Core.Services;
 using JyotishPro.Presentation.ViewModels;
 using JyotishPro.Rulesets;
@@ -26,8 +25,6 @@ namespace JyotishPro.Tests;
 
 public sealed class ShellFixture : IDisposable, IConfirmationDialog, ISaveLocationPicker
 {
-    private const string PublicKeyPem = "-----BEGIN PUBLIC KEY-----\nMFkwEwYHKoZIzj0CAQYIKoZIzj0DAQcDQgAEpwEORdSo/U7GNLLGo7ZCMUGLUFPE\nN2N0EwzpqCS0Ak1xJmYZBdAUAXXcnlvHsizyjJdOnhWG1VPue7kcBqzqZA==\n-----END PUBLIC KEY-----";
-    private static readonly EmbeddedJyotishMasterProvider SharedMaster = new();
     private readonly LlamaServerHost _host;
 
     public ShellFixture()
@@ -39,8 +36,8 @@ public sealed class ShellFixture : IDisposable, IConfirmationDialog, ISaveLocati
     public string Dir { get; }
     public bool ConfirmAnswer { get; set; } = true;
     public string? PickedFolder { get; set; }
-    public IJyotishMasterProvider Master => SharedMaster;
-    public IJyotishEngine Engine { get; } = new JyotishEngine(new AstronomyEngineEphemeris(), SharedMaster);
+    public IJyotishMasterProvider Master => TextReadings.Master;
+    public IJyotishEngine Engine => TextReadings.Engine;
     public string P(string name) => Path.Combine(Dir, name);
 
     public bool Confirm(string title, string message) => ConfirmAnswer;
@@ -49,7 +46,7 @@ public sealed class ShellFixture : IDisposable, IConfirmationDialog, ISaveLocati
     /// <summary>同じ一時フォルダ上に（DB・設定を共有する）新しいシェルを作る。</summary>
     public ShellViewModel NewShell(bool activated = false)
     {
-        var licenseManager = new LicenseManager(new LicenseService(), PublicKeyPem, P("license.token"), null);
+        var licenseManager = new LicenseManager(new LicenseService(), LicensingTests.ProductPublicKeyPem, P("license.token"), null);
         var appState = new JsonAppStateStore(P("app-state.json"));
         var connections = new SqliteConnectionFactory(new SqliteDataOptions(P("data.db")));
         var customers = new SqliteCustomerRepository(connections);
