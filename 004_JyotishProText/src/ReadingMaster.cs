@@ -18,12 +18,10 @@ namespace JyotishPro.Text;
 internal static class ReadingMaster
 {
     /// <summary>
-    /// The embedded master tables, loaded once on first use, for the static text libraries and
-    /// masters that have no provider passed in.
+    /// The embedded master tables (the program's shared instance), for the static text libraries
+    /// and masters that have no provider passed in.
     /// </summary>
-    private static readonly Lazy<IJyotishMasterProvider> EmbeddedLazy = new(() => new EmbeddedJyotishMasterProvider());
-
-    public static IJyotishMasterProvider Embedded => EmbeddedLazy.Value;
+    public static IJyotishMasterProvider Embedded => EmbeddedJyotishMasterProvider.Shared;
 
     /// <summary>
     /// The enum's underlying value plus one is compared with the one-based GrahaNo, and the first

@@ -69,7 +69,7 @@ public sealed class LecturerKitPdfExporter : ILecturerKitPdfExporter
                 page.AddFooter(ctx);
             });
 
-            AddSection(container, ctx, "読み解きの手順", "命式を順に読み進めるステップ", column =>
+            PdfReportComponents.AddSectionPage(container, ctx, "読み解きの手順", "命式を順に読み進めるステップ", column =>
             {
                 foreach (var step in request.Steps)
                 {
@@ -81,7 +81,7 @@ public sealed class LecturerKitPdfExporter : ILecturerKitPdfExporter
                 }
             });
 
-            AddSection(container, ctx, "演習問題", "正しいものを一つ選んでください", column =>
+            PdfReportComponents.AddSectionPage(container, ctx, "演習問題", "正しいものを一つ選んでください", column =>
             {
                 for (var i = 0; i < request.Exercise.Count; i++)
                 {
@@ -94,7 +94,7 @@ public sealed class LecturerKitPdfExporter : ILecturerKitPdfExporter
                 }
             });
 
-            AddSection(container, ctx, "演習問題の解答と解説", null, column =>
+            PdfReportComponents.AddSectionPage(container, ctx, "演習問題の解答と解説", null, column =>
             {
                 for (var i = 0; i < request.Exercise.Count; i++)
                 {
@@ -104,7 +104,7 @@ public sealed class LecturerKitPdfExporter : ILecturerKitPdfExporter
                 }
             });
 
-            AddSection(container, ctx, "よくある質問", "講義で出やすい用語の質問と答え", column =>
+            PdfReportComponents.AddSectionPage(container, ctx, "よくある質問", "講義で出やすい用語の質問と答え", column =>
             {
                 foreach (var faq in request.Faq)
                 {
@@ -122,19 +122,5 @@ public sealed class LecturerKitPdfExporter : ILecturerKitPdfExporter
         var pageCount = PdfPageCounter.Count(path);
         return new LecturerKitPdfResult(path, new FileInfo(path).Length, pageCount, DateTimeOffset.Now,
             $"講師キットPDF（{levelLabel}・{pageCount}頁）を作成しました。");
-    }
-
-    private static void AddSection(IDocumentContainer container, PdfReportContext ctx, string title, string? subtitle, Action<ColumnDescriptor> body)
-    {
-        container.Page(page =>
-        {
-            page.ConfigurePage(ctx);
-            page.Content().Column(column =>
-            {
-                column.AddHeading(ctx, title, subtitle);
-                body(column);
-            });
-            page.AddFooter(ctx);
-        });
     }
 }

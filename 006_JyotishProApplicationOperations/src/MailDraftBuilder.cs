@@ -6,6 +6,7 @@
  * is cut at a sentence end. An unknown category id resolves to the general category.
  */
 using System.Text;
+using JyotishPro.Application.Readings;
 
 namespace JyotishPro.Application.Operations;
 
@@ -44,7 +45,10 @@ public static class MailDraftBuilder
     public static MailDraft Build(string readingText, string categoryId, int targetChars)
     {
         int lower = targetChars * 9 / 10, upper = targetChars * 11 / 10;
-        var sections = Split(readingText).Where(s => !s.Heading.StartsWith("鑑定にあたって", StringComparison.Ordinal)).ToList();
+        // Each body keeps its non-blank lines, trimmed.
+        var sections = ReadingTextSections.Split(readingText)
+            .Select(s => (s.Heading, Body: string.Join("\n", s.Body.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0))))
+            .Where(s => !s.Heading.StartsWith("鑑定にあたって", StringComparison.Ordinal)).ToList();
         var lead = ResolveCategory(categoryId).Id == "general" ? "総論" : "テーマ別深掘り";
         var ordered = sections.Where(s => s.Heading.StartsWith(lead, StringComparison.Ordinal))
             .Concat(sections.Where(s => !s.Heading.StartsWith(lead, StringComparison.Ordinal)));
@@ -64,20 +68,6 @@ public static class MailDraftBuilder
 
         var draft = sb.ToString().TrimEnd();
         return new MailDraft(draft, targetChars, draft.Length, lower, upper, used);
-    }
-
-    /// <summary>【見出し】行ごとに本文を切り分ける（見出しより前の文は捨てる）。</summary>
-    private static List<(string Heading, string Body)> Split(string text)
-    {
-        var result = new List<(string Heading, string Body)>();
-        foreach (var line in text.Replace("\r\n", "\n").Split('\n'))
-        {
-            if (line.StartsWith('【') && line.EndsWith('】'))
-                result.Add((line[1..^1], ""));
-            else if (result.Count > 0 && line.Trim().Length > 0)
-                result[^1] = (result[^1].Heading, result[^1].Body.Length == 0 ? line.Trim() : result[^1].Body + "\n" + line.Trim());
-        }
-        return result;
     }
 
     /// <summary>最大 max 字までで最後の「。」の直後で切る（無ければ空）。</summary>

@@ -402,7 +402,7 @@ public partial class App : System.Windows.Application
         var shell = _serviceProvider.GetRequiredService<ShellViewModel>();
         if (TryGetArgValue(e.Args, "--open-screen") is { } openScreen)
         {
-            ApplyScreen(shell, openScreen, allowUnlock: false);
+            ApplyScreen(shell, openScreen);
         }
 
         var window = _serviceProvider.GetRequiredService<MainWindow>();
@@ -430,7 +430,7 @@ public partial class App : System.Windows.Application
             null));
 
         // 計算エンジン層（マスタは埋め込みリソースから読み込む）
-        services.AddSingleton<IJyotishMasterProvider, EmbeddedJyotishMasterProvider>();
+        services.AddSingleton<IJyotishMasterProvider>(_ => EmbeddedJyotishMasterProvider.Shared);
         services.AddSingleton<IEphemerisSource, AstronomyEngineEphemeris>();
         services.AddSingleton<IJyotishEngine>(sp => new JyotishEngine(
             sp.GetRequiredService<IEphemerisSource>(),
@@ -783,7 +783,7 @@ public partial class App : System.Windows.Application
             detail?.ApplySelectedYear(selectedYear);
         }
 
-        ApplyScreen(shell, normalized, allowUnlock: false);
+        ApplyScreen(shell, normalized);
         var window = provider.GetRequiredService<MainWindow>();
         window.RenderToPng(path, double.TryParse(TryGetArgValue(Environment.GetCommandLineArgs(), "--render-height"), out var h) ? h : 980);
     }
@@ -1370,6 +1370,7 @@ public partial class App : System.Windows.Application
         var diffExporter = provider.GetRequiredService<IDiffReportPdfExporter>();
         var monthlyExporter = provider.GetRequiredService<IMonthlyDeepReportPdfExporter>();
 
+        var isTrial = IsTrialLicense(provider);
         var perCustomer = new List<object>();
         var errors = new List<object>();
         var messageSkipped = new List<string>();
@@ -1406,7 +1407,7 @@ public partial class App : System.Windows.Application
                     {
                         case JyotishPro.Application.Operations.PremiumBatchKind.Techo:
                             {
-                                var pdf = techoExporter.Export(new KaiunTechoPdfRequest(target.DisplayName, year, reading, dir2, profile, IsTrialLicense(provider)));
+                                var pdf = techoExporter.Export(new KaiunTechoPdfRequest(target.DisplayName, year, reading, dir2, profile, isTrial));
                                 perCustomer.Add(new { target.CustomerId, target.DisplayName, Kind = "techo", pdf.OutputPath, pdf.PageCount });
                                 break;
                             }
@@ -1419,14 +1420,14 @@ public partial class App : System.Windows.Application
                                     ?? "評価基準日はヴィムショッタリ・ダシャーの表示範囲外のため、現行ダシャーは表示できません。";
                                 var pdf = diffExporter.Export(new DiffReportPdfRequest(
                                     target.DisplayName, now2, now2, false,
-                                    Array.Empty<JyotishChangeEvent>(), outlook, dashaSummary, dir2, profile, IsTrialLicense(provider)));
+                                    Array.Empty<JyotishChangeEvent>(), outlook, dashaSummary, dir2, profile, isTrial));
                                 perCustomer.Add(new { target.CustomerId, target.DisplayName, Kind = "diff", pdf.OutputPath, pdf.PageCount });
                                 break;
                             }
 
                         case JyotishPro.Application.Operations.PremiumBatchKind.Monthly:
                             {
-                                var pdf = monthlyExporter.Export(new MonthlyDeepReportPdfRequest(target.DisplayName, year, reading, dir2, profile, IsTrialLicense(provider)));
+                                var pdf = monthlyExporter.Export(new MonthlyDeepReportPdfRequest(target.DisplayName, year, reading, dir2, profile, isTrial));
                                 perCustomer.Add(new { target.CustomerId, target.DisplayName, Kind = "monthly", pdf.OutputPath, pdf.PageCount });
                                 break;
                             }
@@ -2138,14 +2139,9 @@ public partial class App : System.Windows.Application
         return false;
     }
 
-    private static void ApplyScreen(ShellViewModel shell, string screen, bool allowUnlock)
+    private static void ApplyScreen(ShellViewModel shell, string screen)
     {
         var normalized = screen.ToLowerInvariant();
-        if (allowUnlock && normalized is not ("activation" or "manual-activation"))
-        {
-            shell.IsActivated = true;
-        }
-
         shell.SelectedScreen = normalized switch
         {
             "diagnostics" or "first-run" => AppScreen.FirstRun,

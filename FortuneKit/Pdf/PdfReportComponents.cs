@@ -74,49 +74,59 @@ public static class PdfReportComponents
         return string.Concat(fileName.Select(ch => invalid.Contains(ch) ? '_' : ch));
     }
 
-    /// <summary>Group が groups のいずれかに一致する行を「項目・内容・補足」の表1頁（溢れれば続き頁）にする。</summary>
-    public static void AddGroupTablePage(IDocumentContainer container, PdfReportContext ctx, string title, string subtitle,
-        IReadOnlyList<ReadingLineDto> lines, params string[] groups)
+    /// <summary>見出し（title・subtitle）と本文 body の1頁（溢れれば続き頁）を足す。</summary>
+    public static void AddSectionPage(IDocumentContainer container, PdfReportContext ctx, string title, string? subtitle,
+        Action<ColumnDescriptor> body)
     {
-        var p = ctx.Palette;
-        var rows = lines.Where(l => groups.Contains(l.Group)).ToList();
         container.Page(page =>
         {
             page.ConfigurePage(ctx);
             page.Content().Column(column =>
             {
                 column.AddHeading(ctx, title, subtitle);
-                column.Item().PaddingTop(12).Table(table =>
-                {
-                    table.ColumnsDefinition(columns =>
-                    {
-                        columns.ConstantColumn(120);
-                        columns.RelativeColumn(1.5f);
-                        columns.RelativeColumn();
-                    });
-                    table.Header(header =>
-                    {
-                        foreach (var head in new[] { "項目", "内容", "補足" })
-                        {
-                            header.Cell().Background(p.Navy).Padding(5).Text(head).FontSize(9.5f).SemiBold().FontColor(Colors.White);
-                        }
-                    });
-                    if (rows.Count == 0)
-                    {
-                        table.Cell().ColumnSpan(3).BorderBottom(1).BorderColor(p.Line).Padding(6)
-                            .Text("該当データなし（鑑定実行後に出力されます）").FontSize(9.5f);
-                    }
-
-                    for (var i = 0; i < rows.Count; i++)
-                    {
-                        var background = ctx.PremiumInnerPages && i % 2 == 1 ? p.Washi : "#FFFFFF";
-                        table.Cell().Background(background).BorderBottom(0.8f).BorderColor(p.Line).Padding(5).Text(rows[i].Label).FontSize(9.3f).SemiBold();
-                        table.Cell().Background(background).BorderBottom(0.8f).BorderColor(p.Line).Padding(5).Text(rows[i].Value).FontSize(9.3f).LineHeight(1.45f);
-                        table.Cell().Background(background).BorderBottom(0.8f).BorderColor(p.Line).Padding(5).Text(rows[i].Note).FontSize(8.8f).LineHeight(1.45f).FontColor(p.Navy);
-                    }
-                });
+                body(column);
             });
             page.AddFooter(ctx);
+        });
+    }
+
+    /// <summary>Group が groups のいずれかに一致する行を「項目・内容・補足」の表1頁（溢れれば続き頁）にする。</summary>
+    public static void AddGroupTablePage(IDocumentContainer container, PdfReportContext ctx, string title, string subtitle,
+        IReadOnlyList<ReadingLineDto> lines, params string[] groups)
+    {
+        var p = ctx.Palette;
+        var rows = lines.Where(l => groups.Contains(l.Group)).ToList();
+        AddSectionPage(container, ctx, title, subtitle, column =>
+        {
+            column.Item().PaddingTop(12).Table(table =>
+            {
+                table.ColumnsDefinition(columns =>
+                {
+                    columns.ConstantColumn(120);
+                    columns.RelativeColumn(1.5f);
+                    columns.RelativeColumn();
+                });
+                table.Header(header =>
+                {
+                    foreach (var head in new[] { "項目", "内容", "補足" })
+                    {
+                        header.Cell().Background(p.Navy).Padding(5).Text(head).FontSize(9.5f).SemiBold().FontColor(Colors.White);
+                    }
+                });
+                if (rows.Count == 0)
+                {
+                    table.Cell().ColumnSpan(3).BorderBottom(1).BorderColor(p.Line).Padding(6)
+                        .Text("該当データなし（鑑定実行後に出力されます）").FontSize(9.5f);
+                }
+
+                for (var i = 0; i < rows.Count; i++)
+                {
+                    var background = ctx.PremiumInnerPages && i % 2 == 1 ? p.Washi : "#FFFFFF";
+                    table.Cell().Background(background).BorderBottom(0.8f).BorderColor(p.Line).Padding(5).Text(rows[i].Label).FontSize(9.3f).SemiBold();
+                    table.Cell().Background(background).BorderBottom(0.8f).BorderColor(p.Line).Padding(5).Text(rows[i].Value).FontSize(9.3f).LineHeight(1.45f);
+                    table.Cell().Background(background).BorderBottom(0.8f).BorderColor(p.Line).Padding(5).Text(rows[i].Note).FontSize(8.8f).LineHeight(1.45f).FontColor(p.Navy);
+                }
+            });
         });
     }
 
@@ -128,31 +138,25 @@ public static class PdfReportComponents
         var sections = SplitReadingTextOrdered(readingText)
             .Where(s => headings is null || headings.Any(h => s.Label.StartsWith(h, StringComparison.Ordinal)))
             .ToList();
-        container.Page(page =>
+        AddSectionPage(container, ctx, title, subtitle, column =>
         {
-            page.ConfigurePage(ctx);
-            page.Content().Column(column =>
+            if (sections.Count == 0)
             {
-                column.AddHeading(ctx, title, subtitle);
-                if (sections.Count == 0)
+                column.Item().PaddingTop(14).Text("鑑定文がありません（鑑定実行後に出力されます）。").FontSize(10.2f).FontColor(p.SubInk);
+            }
+
+            foreach (var (label, content) in sections)
+            {
+                if (label.Length > 0)
                 {
-                    column.Item().PaddingTop(14).Text("鑑定文がありません（鑑定実行後に出力されます）。").FontSize(10.2f).FontColor(p.SubInk);
+                    column.Item().PaddingTop(14).Text($"【{label}】").FontSize(12).SemiBold().FontColor(p.Enji);
                 }
 
-                foreach (var (label, content) in sections)
+                foreach (var paragraph in content.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
                 {
-                    if (label.Length > 0)
-                    {
-                        column.Item().PaddingTop(14).Text($"【{label}】").FontSize(12).SemiBold().FontColor(p.Enji);
-                    }
-
-                    foreach (var paragraph in content.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
-                    {
-                        column.Item().PaddingTop(4).Text(paragraph).FontSize(10.2f).LineHeight(1.62f).FontColor(p.Ink);
-                    }
+                    column.Item().PaddingTop(4).Text(paragraph).FontSize(10.2f).LineHeight(1.62f).FontColor(p.Ink);
                 }
-            });
-            page.AddFooter(ctx);
+            }
         });
     }
 
@@ -161,30 +165,24 @@ public static class PdfReportComponents
     {
         var p = ctx.Palette;
         var summary = SplitReadingTextOrdered(readingText).FirstOrDefault(s => s.Label.StartsWith(summaryHeading, StringComparison.Ordinal)).Content;
-        container.Page(page =>
+        AddSectionPage(container, ctx, "結びに", "本書のまとめと、これからに向けて", column =>
         {
-            page.ConfigurePage(ctx);
-            page.Content().Column(column =>
+            if (!string.IsNullOrWhiteSpace(summary))
             {
-                column.AddHeading(ctx, "結びに", "本書のまとめと、これからに向けて");
-                if (!string.IsNullOrWhiteSpace(summary))
-                {
-                    column.Item().PaddingTop(14).Text($"【{summaryHeading}のふりかえり】").FontSize(11.5f).SemiBold().FontColor(p.Enji);
-                    column.Item().PaddingTop(4).Background(p.Washi).Border(1).BorderColor(p.Line).Padding(12)
-                        .Text(summary).FontSize(10.2f).LineHeight(1.62f);
-                }
+                column.Item().PaddingTop(14).Text($"【{summaryHeading}のふりかえり】").FontSize(11.5f).SemiBold().FontColor(p.Enji);
+                column.Item().PaddingTop(4).Background(p.Washi).Border(1).BorderColor(p.Line).Padding(12)
+                    .Text(summary).FontSize(10.2f).LineHeight(1.62f);
+            }
 
-                column.Item().PaddingTop(18).Text("鑑定者").FontSize(11).SemiBold().FontColor(p.Navy);
-                foreach (var value in new[] { ctx.Profile.Brand, ctx.Profile.PractitionerName, ctx.Profile.ContactEmail }.Where(v => !string.IsNullOrWhiteSpace(v)))
-                {
-                    column.Item().PaddingTop(3).Text(value).FontSize(10);
-                }
+            column.Item().PaddingTop(18).Text("鑑定者").FontSize(11).SemiBold().FontColor(p.Navy);
+            foreach (var value in new[] { ctx.Profile.Brand, ctx.Profile.PractitionerName, ctx.Profile.ContactEmail }.Where(v => !string.IsNullOrWhiteSpace(v)))
+            {
+                column.Item().PaddingTop(3).Text(value).FontSize(10);
+            }
 
-                column.Item().PaddingTop(18).Text("免責事項").FontSize(11).SemiBold().FontColor(p.Enji);
-                column.Item().PaddingTop(4).Text(ctx.Profile.Disclaimer + "\n・本書の内容を許可なく複製・転載することはご遠慮ください。")
-                    .FontSize(9.5f).LineHeight(1.6f);
-            });
-            page.AddFooter(ctx);
+            column.Item().PaddingTop(18).Text("免責事項").FontSize(11).SemiBold().FontColor(p.Enji);
+            column.Item().PaddingTop(4).Text(ctx.Profile.Disclaimer + "\n・本書の内容を許可なく複製・転載することはご遠慮ください。")
+                .FontSize(9.5f).LineHeight(1.6f);
         });
     }
 

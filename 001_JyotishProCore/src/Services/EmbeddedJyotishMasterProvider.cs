@@ -24,6 +24,14 @@ public sealed class EmbeddedJyotishMasterProvider : IJyotishMasterProvider
     /// </summary>
     private static readonly Assembly Assembly = typeof(EmbeddedJyotishMasterProvider).Assembly;
 
+    private static readonly Lazy<EmbeddedJyotishMasterProvider> SharedLazy = new(() => new EmbeddedJyotishMasterProvider());
+
+    /// <summary>
+    /// One process-wide instance, loaded on first use: the tables never change, so the program and
+    /// the static text libraries read the same copy instead of parsing the CSVs again.
+    /// </summary>
+    public static EmbeddedJyotishMasterProvider Shared => SharedLazy.Value;
+
     /// <summary>
     /// Holds one description per mansion number, taken from the first of that mansion's pada rows.
     /// </summary>

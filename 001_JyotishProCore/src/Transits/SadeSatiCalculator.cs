@@ -116,8 +116,6 @@ public static class SadeSatiCalculator
             var found = ScanForTrue(gapFrom, current - TimeSpan.FromDays(CoarseStepDays), t => inSpan(rashiAt(t)), scanBackward: true);
             if (found is null) return current;
             var newStart = BisectBoundary(found.Value, backward: true, t => inSpan(rashiAt(t)));
-            // Ends the loop when the start no longer moves earlier.
-            if (newStart >= current) return current;
             current = newStart;
         }
     }
@@ -131,7 +129,6 @@ public static class SadeSatiCalculator
             var found = ScanForTrue(current + TimeSpan.FromDays(CoarseStepDays), gapTo, t => inSpan(rashiAt(t)), scanBackward: false);
             if (found is null) return current;
             var newEnd = BisectBoundary(found.Value, backward: false, t => inSpan(rashiAt(t)));
-            if (newEnd <= current) return current;
             current = newEnd;
         }
     }

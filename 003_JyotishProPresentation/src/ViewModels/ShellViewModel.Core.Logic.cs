@@ -50,21 +50,17 @@ public partial class ShellViewModel
     /// <summary>サイドバーの選択表示を現在の画面に合わせる。</summary>
     private void SyncNavSelection()
     {
-        // A screen with no nav item (FirstRun, Activation) falls back to Intake, which both the
-        // trial and the full nav lists hold.
-        var startFallback = AppScreen.Intake;
-        var target = SelectedScreen;
-
         // The flag is true only while SelectedNavItem is assigned; the finally block clears it
         // even if the lookup throws.
         _isSyncingNav = true;
         try
         {
-            // Three lookups in turn: the exact screen, then the start fallback, then the first
-            // item. The result is null only when NavItems is empty.
+            // Three lookups in turn: the exact screen, then Intake (a screen with no nav item, such
+            // as FirstRun or Activation, falls back to it; both the trial and the full nav lists
+            // hold it), then the first item. The result is null only when NavItems is empty.
             SelectedNavItem =
-                NavItems.FirstOrDefault(n => n.Screen == target) ??
-                NavItems.FirstOrDefault(n => n.Screen == startFallback) ??
+                NavItems.FirstOrDefault(n => n.Screen == SelectedScreen) ??
+                NavItems.FirstOrDefault(n => n.Screen == AppScreen.Intake) ??
                 NavItems.FirstOrDefault();
         }
         finally

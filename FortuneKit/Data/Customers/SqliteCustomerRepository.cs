@@ -72,7 +72,17 @@ public sealed class SqliteCustomerRepository(ISqliteConnectionFactory connection
     public async Task<CustomerDetailDto?> GetAsync(string customerId)
     {
         await using var connection = await connections.OpenAsync();
-        return await ReadDetailAsync(connection, customerId);
+        await using var command = SqliteCommands.Create(connection,
+            "SELECT customer_id, display_name, birth_day, birth_time, gender, birth_place FROM customers WHERE customer_id = @id", ("@id", customerId));
+        await using var reader = await command.ExecuteReaderAsync();
+        if (!await reader.ReadAsync())
+        {
+            return null;
+        }
+
+        return new CustomerDetailDto(
+            reader.GetString(0), reader.GetString(1), DateOnly.FromDayNumber(reader.GetInt32(2)),
+            ReadTime(reader, 3), Enum.Parse<Gender>(reader.GetString(4)), reader.GetString(5));
     }
 
     public async Task<CustomerDetailDto> CreateAsync(CreateCustomerRequest request)
@@ -84,18 +94,18 @@ public sealed class SqliteCustomerRepository(ISqliteConnectionFactory connection
             INSERT INTO customers (customer_id, display_name, kana, birth_day, birth_time, gender, birth_place, notes, created_at, updated_at)
             VALUES (@id, @name, @kana, @day, @time, @gender, @place, @notes, @now, @now)
             """, [("@id", id), .. Fields(request), ("@now", now)]).ExecuteNonQueryAsync();
-        return (await ReadDetailAsync(connection, id))!;
+        return Detail(id, request);
     }
 
     public async Task<CustomerDetailDto?> UpdateAsync(string customerId, CreateCustomerRequest request)
     {
         await using var connection = await connections.OpenAsync();
-        await SqliteCommands.Create(connection, """
+        var rows = await SqliteCommands.Create(connection, """
             UPDATE customers SET display_name = @name, kana = @kana, birth_day = @day, birth_time = @time,
                 gender = @gender, birth_place = @place, notes = @notes, updated_at = @now
             WHERE customer_id = @id
             """, [("@id", customerId), .. Fields(request), ("@now", DateTimeOffset.UtcNow.UtcTicks)]).ExecuteNonQueryAsync();
-        return await ReadDetailAsync(connection, customerId);
+        return rows > 0 ? Detail(customerId, request) : null;
     }
 
     public async Task<bool> DeleteAsync(string customerId)
@@ -147,20 +157,8 @@ public sealed class SqliteCustomerRepository(ISqliteConnectionFactory connection
         ("@notes", request.Notes),
     ];
 
-    private static async Task<CustomerDetailDto?> ReadDetailAsync(SqliteConnection connection, string customerId)
-    {
-        await using var command = SqliteCommands.Create(connection,
-            "SELECT customer_id, display_name, birth_day, birth_time, gender, birth_place FROM customers WHERE customer_id = @id", ("@id", customerId));
-        await using var reader = await command.ExecuteReaderAsync();
-        if (!await reader.ReadAsync())
-        {
-            return null;
-        }
-
-        return new CustomerDetailDto(
-            reader.GetString(0), reader.GetString(1), DateOnly.FromDayNumber(reader.GetInt32(2)),
-            ReadTime(reader, 3), Enum.Parse<Gender>(reader.GetString(4)), reader.GetString(5));
-    }
+    private static CustomerDetailDto Detail(string customerId, CreateCustomerRequest request) =>
+        new(customerId, request.DisplayName, request.BirthDate, request.BirthTime, request.Gender, request.BirthPlace);
 
     private static TimeOnly? ReadTime(SqliteDataReader reader, int ordinal) =>
         reader.IsDBNull(ordinal) ? null : new TimeOnly(reader.GetInt64(ordinal));

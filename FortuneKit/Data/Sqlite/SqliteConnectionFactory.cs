@@ -16,13 +16,10 @@ public sealed class SqliteConnectionFactory(SqliteDataOptions options) : ISqlite
         Directory.CreateDirectory(Path.GetDirectoryName(path)!);
         var connection = new SqliteConnection(ConnectionString(path));
         await connection.OpenAsync();
-        using var pragma = connection.CreateCommand();
-        pragma.CommandText = "PRAGMA foreign_keys = ON;";
-        await pragma.ExecuteNonQueryAsync();
         return connection;
     }
 
-    /// <summary>プールしない接続文字列。</summary>
+    /// <summary>プールしない、外部キーを有効にした接続文字列。</summary>
     public static string ConnectionString(string path) =>
-        new SqliteConnectionStringBuilder { DataSource = path, Pooling = false }.ToString();
+        new SqliteConnectionStringBuilder { DataSource = path, Pooling = false, ForeignKeys = true }.ToString();
 }
