@@ -101,7 +101,7 @@ public sealed class FollowUpCenterPdfExporter : IFollowUpCenterPdfExporter
 
             PdfReportComponents.AddSectionPage(container, ctx, "ご利用にあたって", null, column =>
             {
-                column.Item().PaddingTop(12).Text(request.Disclaimer + "\n" + ctx.Profile.Disclaimer).FontSize(9.5f).LineHeight(1.6f);
+                column.Item().PaddingTop(12).Text(request.Disclaimer).FontSize(9.5f).LineHeight(1.6f);
             });
         });
 

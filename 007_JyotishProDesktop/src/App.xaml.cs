@@ -790,7 +790,7 @@ public partial class App : System.Windows.Application
 
     private static void EnsureSampleCustomers(ShellViewModel shell)
     {
-        // グループ画面が3人以上を必要とするため、サンプル顧客は必ず3人確保する。
+        // グループ画面が3人以上を必要とするため、サンプル顧客を3人用意する（体験版は顧客を作れないので用意しない）。
         var requiredNames = new[] { "サンプル 花子", "サンプル 次郎", "サンプル 三郎" };
         var existingNames = shell.Customers.Select(c => c.DisplayName).Distinct().Count();
         if (existingNames >= requiredNames.Length)
@@ -798,9 +798,7 @@ public partial class App : System.Windows.Application
             return;
         }
 
-        var wasActivated = shell.IsActivated;
         var originalName = shell.IntakeDisplayName;
-        shell.IsActivated = true;
 
         foreach (var name in requiredNames)
         {
@@ -812,7 +810,6 @@ public partial class App : System.Windows.Application
         }
 
         shell.IntakeDisplayName = originalName;
-        shell.IsActivated = wasActivated;
     }
 
     private static void ExportSamplePdf(
@@ -2183,7 +2180,6 @@ public partial class App : System.Windows.Application
     {
         Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path))!);
         var shell = provider.GetRequiredService<ShellViewModel>();
-        shell.IsActivated = true;
         shell.IntakeDisplayName = "サンプル 花子";
         shell.IntakeThemeText = "総合";
         shell.SelectedRulesetId = "STANDARD_LAHIRI";
@@ -2222,7 +2218,6 @@ public partial class App : System.Windows.Application
     {
         Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path))!);
         var shell = provider.GetRequiredService<ShellViewModel>();
-        shell.IsActivated = true;
         shell.IntakeDisplayName = "サンプル 花子";
         shell.IntakeThemeText = "仕事・転職";
         shell.SelectedRulesetId = "STANDARD_LAHIRI";

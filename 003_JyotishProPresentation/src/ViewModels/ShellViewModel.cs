@@ -398,6 +398,13 @@ public partial class ShellViewModel : FortuneShellViewModelBase
             return;
         }
 
+        if (IsTrial && value is not (AppScreen.FirstRun or AppScreen.Activation) && TrialNavItems.All(n => n.Screen != value))
+        {
+            // In trial, a screen outside the trial's navigation falls back to Intake the same way.
+            SelectedScreen = AppScreen.Intake;
+            return;
+        }
+
         if (value == AppScreen.Dashboard)
         {
             RefreshDashboardSummary();

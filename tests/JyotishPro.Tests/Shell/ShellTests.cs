@@ -55,6 +55,16 @@ public sealed class ShellTests : IDisposable
     }
 
     [Fact]
+    public void TrialOpensNoScreenOutsideItsMenuButActivation()
+    {
+        var shell = _f.NewShell();
+        shell.SelectedScreen = AppScreen.ThemeWealth;
+        Assert.Equal(AppScreen.Intake, shell.SelectedScreen);
+        shell.SelectedScreen = AppScreen.Activation;
+        Assert.Equal(AppScreen.Activation, shell.SelectedScreen);
+    }
+
+    [Fact]
     public void LicenceStateChangesRebuildTheMenuAndAForgedTokenIsRefused()
     {
         var shell = _f.NewShell();
