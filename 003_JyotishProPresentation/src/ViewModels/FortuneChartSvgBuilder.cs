@@ -124,9 +124,9 @@ public static class FortuneChartSvgBuilder
         {
             GroupPairRow p = pairs[i];
             double y = 26 + i * 26;
-            // Both names are cut to five characters, so a pair row fits to the left of the bar,
+            // Both names are cut to two characters, so a pair row fits to the left of the bar,
             // which starts at 106.
-            sb.Append($"<text x='{F(16)}' y='{F(y + 13)}' font-size='9' fill='{Ink}'>{Esc(Trunc(p.NameA, 5))}\u3000と\u3000{Esc(Trunc(p.NameB, 5))}</text>");
+            sb.Append($"<text x='{F(16)}' y='{F(y + 13)}' font-size='9' fill='{Ink}'>{Esc(Trunc(p.NameA, 2))}\u3000と\u3000{Esc(Trunc(p.NameB, 2))}</text>");
             double barX = 106;
             sb.Append($"<rect x='{F(barX)}' y='{F(y + 2)}' width='{F(300)}' height='13' fill='{Washi}' stroke='{Line}' stroke-width='0.5'/>");
             // A zero or negative maximum gives an empty bar, and a pair at half its maximum draws
