@@ -53,6 +53,7 @@ public sealed partial class MailReadingPackViewModel : ObservableObject
     /// addressee from one the practitioner typed.
     /// </summary>
     private string? _autoFilledAddressee;
+    private string? _draftCategoryId;
 
     public MailReadingPackViewModel(
         IJyotishReadingTextGenerator readingTextGenerator,
@@ -84,7 +85,7 @@ public sealed partial class MailReadingPackViewModel : ObservableObject
         if (!string.Equals(_customerId, customerId, System.StringComparison.Ordinal))
         {
             // 対象者が切り替わったら、古い宛名のドラフトを出さないようリセットする。
-            DraftText = ""; CharCount = 0;
+            DraftText = ""; CharCount = 0; _draftCategoryId = null;
             Status = "対象者が切り替わりました。「ドラフトを生成」を押してから出力してください。";
         }
         _customerId = customerId;
@@ -117,14 +118,15 @@ public sealed partial class MailReadingPackViewModel : ObservableObject
     {
         if (!AppEdition.IsPremium) { Status = "メール鑑定パックはプロプレミアム版限定の機能です。"; return; }
         if (_reading is null) { Status = "鑑定実行後にドラフトを生成できます。"; return; }
-        // The category is resolved again on every call, so a topic change between generation and
-        // export is reflected in the PDF's category label.
+        // The category is resolved again on every call, and the one used for the draft is kept so
+        // the PDF's category label matches the generated text.
         var category = MailDraftBuilder.ResolveCategory(SelectedCategoryId);
         try
         {
             var longReading = _readingTextGenerator.Generate(_reading, category.ReadingTheme);
             var draft = MailDraftBuilder.Build(longReading, category.Id, TargetChars);
             DraftText = draft.Text;
+            _draftCategoryId = category.Id;
             CharCount = draft.CharCount;
             // The draft is kept and shown even when its length falls outside the builder's bounds,
             // and only the status wording changes.
@@ -151,7 +153,7 @@ public sealed partial class MailReadingPackViewModel : ObservableObject
     {
         // Only the draft text is checked here, so edited text is exported as it stands.
         if (string.IsNullOrWhiteSpace(DraftText)) { Status = "先に「ドラフトを生成」してください。"; return; }
-        var category = MailDraftBuilder.ResolveCategory(SelectedCategoryId);
+        var category = MailDraftBuilder.ResolveCategory(_draftCategoryId ?? SelectedCategoryId);
         var name = string.IsNullOrWhiteSpace(Addressee) ? "ご相談者" : Addressee.Trim();
         // A null template becomes empty text, and "{customerName}" and "{category}" are replaced
         // everywhere they occur.
