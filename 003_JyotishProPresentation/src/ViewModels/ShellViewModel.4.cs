@@ -183,11 +183,13 @@ public partial class ShellViewModel : FortuneShellViewModelBase
         return r >= 0.75 ? "良好" : r >= 0.5 ? "普通" : r >= 0.3 ? "要工夫" : "要配慮";
     }
 
+    private bool _previewRefreshPending;
+
     [RelayCommand]
     private async Task RefreshPreviewAsync(string? kind = null)
     {
-        // This guard makes a second refresh while one is rendering, including one triggered by a
-        // theme change, return immediately.
+        // This guard makes a second refresh while one is rendering return immediately; a theme
+        // change during rendering is queued and re-rendered once the current render finishes.
         if (IsPreviewBusy)
         {
             return;
@@ -234,6 +236,12 @@ public partial class ShellViewModel : FortuneShellViewModelBase
             // from being blocked.
             IsPreviewBusy = false;
         }
+
+        if (_previewRefreshPending)
+        {
+            _previewRefreshPending = false;
+            await RefreshPreviewAsync(_previewKind);
+        }
     }
 
     /// <summary>
@@ -242,7 +250,11 @@ public partial class ShellViewModel : FortuneShellViewModelBase
     /// </summary>
     protected override void OnDesignThemeChanged()
     {
-        if (PreviewPages.Count > 0 || IsPreviewBusy)
+        if (IsPreviewBusy)
+        {
+            _previewRefreshPending = true;
+        }
+        else if (PreviewPages.Count > 0)
         {
             _ = RefreshPreviewAsync(_previewKind);
         }
