@@ -267,8 +267,8 @@ public partial class ShellViewModel : FortuneShellViewModelBase
             return;
         }
 
-        // Only the integer check rejects input. An impossible date such as 2023/2/30 passes it,
-        // makes the DateOnly constructor throw, and is stored as 2000-01-01.
+        // An impossible date such as 2023/2/30 passes the integer check, makes the DateOnly
+        // constructor throw, and is not registered.
         var name = DisplayNameOrGuest();
         var gender = ParseGender(IntakeGenderText);
         DateOnly date;
@@ -278,7 +278,8 @@ public partial class ShellViewModel : FortuneShellViewModelBase
         }
         catch
         {
-            date = new DateOnly(2000, 1, 1);
+            StatusMessage = "出生日の入力が正しくありません。";
+            return;
         }
 
         // Birth time is optional and is set only when both hour and minute parse. Values are

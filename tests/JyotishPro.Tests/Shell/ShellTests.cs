@@ -129,6 +129,11 @@ public sealed class ShellTests : IDisposable
         Assert.DoesNotContain("C-", created.CustomerId);
         shell.ExecuteCalculateCommand.Execute(null);
         Assert.Single(shell.ReadingHistory);
+        // A day the month does not have passes the number check but registers no one.
+        (shell.IntakeMonthText, shell.IntakeDayText) = ("2", "30");
+        shell.CreateCustomerCommand.Execute(null);
+        Assert.Single(shell.Customers);
+        Assert.Equal("出生日の入力が正しくありません。", shell.StatusMessage);
 
         // A new start loads the stored customer, selects it and copies its birth data in.
         var again = _f.NewShell(activated: true);
