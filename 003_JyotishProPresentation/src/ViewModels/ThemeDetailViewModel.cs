@@ -312,9 +312,9 @@ public sealed partial class ThemeDetailViewModel : ObservableObject
         // Uses the local system clock, so the anchor and the "next" searches move with the
         // calendar year.
         var thisYear = DateTime.Now.Year;
-        // If the current year is not in the list, the first listed year is used; this relies on a
-        // non-empty year list.
-        var anchorYear = years.Contains(thisYear) ? thisYear : years[0];
+        // If the current year is outside the listed span, the first listed year is used; this
+        // relies on a non-empty year list.
+        var anchorYear = thisYear >= years.Min() && thisYear <= years.Max() ? thisYear : years[0];
         // The anchor year is scored on its own call, so it works even when it is not part of the
         // listed range.
         var anchor = ThemeScoreCalculator
