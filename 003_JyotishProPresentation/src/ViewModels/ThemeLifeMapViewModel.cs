@@ -154,7 +154,13 @@ public sealed partial class ThemeLifeMapViewModel : ObservableObject
     /// <summary>遷移先のあるテーマのセルが選ばれているとき、詳細画面への遷移ボタンを有効にする。</summary>
     public bool CanOpenSelectedThemeDetail => SelectedCell is not null && SelectedCell.Theme != ThemeKind.Overall;
 
-    partial void OnSelectedRangeOptionChanged(ThemeLifeMapRangeOption value) => Refresh();
+    partial void OnSelectedRangeOptionChanged(ThemeLifeMapRangeOption value)
+    {
+        // Clearing the selection resets the reason text and disables the detail jump, so no cell
+        // from the old range stays selected.
+        SelectedCell = null;
+        Refresh();
+    }
 
     partial void OnSelectedCellChanged(ThemeLifeMapCell? value)
     {
