@@ -233,14 +233,14 @@ public sealed class KaiunTechoPdfExporter : IKaiunTechoPdfExporter
             // A period starting exactly at midnight UTC on the next January 1 is excluded here and
             // belongs to the following year's list.
             if (mahaData.StartUtc >= yearStart && mahaData.StartUtc < yearEnd)
-                events.Add((mahaData.StartUtc, $"{mahaData.StartUtc.ToLocalTime():M月d日}　マハーダシャーが{JyotishGlossary.JapaneseName(mahaData.Lord)}期へ切替"));
+                events.Add((mahaData.StartUtc, $"{mahaData.StartUtc.UtcDateTime:M月d日}　マハーダシャーが{JyotishGlossary.JapaneseName(mahaData.Lord)}期へ切替"));
             foreach (var antara in mahaData.Children)
             {
                 // Antaras are checked independently of their parent, so a maha starting this year
                 // usually adds both its own line and a line for its first antara with the same
                 // timestamp.
                 if (antara.StartUtc >= yearStart && antara.StartUtc < yearEnd)
-                    events.Add((antara.StartUtc, $"{antara.StartUtc.ToLocalTime():M月d日}　アンタルダシャーが{JyotishGlossary.JapaneseName(antara.Lord)}期へ切替（{JyotishGlossary.JapaneseName(mahaData.Lord)}期内）"));
+                    events.Add((antara.StartUtc, $"{antara.StartUtc.UtcDateTime:M月d日}　アンタルダシャーが{JyotishGlossary.JapaneseName(antara.Lord)}期へ切替（{JyotishGlossary.JapaneseName(mahaData.Lord)}期内）"));
             }
         }
         // OrderBy is a stable sort, so for equal timestamps the maha line, added first, stays
