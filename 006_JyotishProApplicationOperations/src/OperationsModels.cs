@@ -96,7 +96,9 @@ public sealed class JsonCockpitNoteStore : ICockpitNoteStore
 
     private void WriteAll(Dictionary<string, List<CockpitNoteEntry>> map)
     {
-        Directory.CreateDirectory(Path.GetDirectoryName(path) ?? throw new InvalidOperationException("鑑定メモの保存先が不正です。"));
+        var dir = Path.GetDirectoryName(path) ?? throw new InvalidOperationException("鑑定メモの保存先が不正です。");
+        if (dir.Length > 0)
+            Directory.CreateDirectory(dir);
         // The text is written to a temporary file and then moved over the real one, so a failed
         // write leaves the previous file in place.
         var tmp = path + ".tmp";
