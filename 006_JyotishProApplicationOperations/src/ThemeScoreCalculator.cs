@@ -425,7 +425,7 @@ public static class ThemeScoreCalculator
         var score = (aAdjust ? -1 : a.Level) + (bAdjust ? -1 : b.Level);
         var level = score switch
         {
-            -1 => LevelRising,
+            -1 => LevelAdjust,
             0 => LevelNormal,
             1 => LevelRising,
             _ => LevelStrong,

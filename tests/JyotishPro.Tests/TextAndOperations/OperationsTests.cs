@@ -57,6 +57,11 @@ public class OperationsTests
         var overlap = ThemeScoreCalculator.ComputeCompatibilityOverlap(TextReadings.Engine, TextReadings.Master, Reading, "A", TextReadings.Reading(1988, 2, 3, 9), "B", [2026, 2027]);
         Assert.Equal([2026, 2027], overlap.Select(s => s.Year));
         Assert.All(overlap, s => { Assert.Equal(ThemeKind.Relationship, s.Theme); Assert.Contains("A", s.ReasonCode); });
+        // One partner adjusting while the other is normal makes an adjust year for the pair.
+        var oneSided = ThemeScoreCalculator.ComputeCompatibilityOverlap(TextReadings.Engine, TextReadings.Master, Reading, "A", TextReadings.Reading(1988, 2, 3, 9), "B", Enumerable.Range(2000, 40).ToList())
+            .Where(s => s.ReasonText.Contains("負荷が寄りやすい")).ToList();
+        Assert.NotEmpty(oneSided);
+        Assert.All(oneSided, s => Assert.Equal(ThemeScoreCalculator.LevelAdjust, s.Level));
     }
 
     [Fact]
