@@ -114,9 +114,10 @@ public partial class App : System.Windows.Application
         }
 
         // 端末内LLMモデルの事前取得（CLI）。
-        if (e.Args.Contains("--download-model"))
+        if (e.Args.Contains("--download-model")
+            || TryGetArgValue(e.Args, "--download-model") is not null)
         {
-            var outFile = TryGetArgValue(e.Args, "--download-model");
+            var outFile = TryGetOptionalArgValue(e.Args, "--download-model");
             var options = JyotishAppPlatform.LocalAi;
             var downloader = new LocalModelDownloader(options);
             var sw = System.Diagnostics.Stopwatch.StartNew();
@@ -150,7 +151,7 @@ public partial class App : System.Windows.Application
             return;
         }
 
-        var chatTestPath = TryGetArgValue(e.Args, "--chat-test");
+        var chatTestPath = TryGetOptionalArgValue(e.Args, "--chat-test");
         if (chatTestPath is not null
             || e.Args.Contains("--chat-test"))
         {
@@ -162,7 +163,7 @@ public partial class App : System.Windows.Application
             return;
         }
 
-        var socialTestPath = TryGetArgValue(e.Args, "--social-test");
+        var socialTestPath = TryGetOptionalArgValue(e.Args, "--social-test");
         if (socialTestPath is not null
             || e.Args.Contains("--social-test"))
         {
@@ -619,6 +620,10 @@ public partial class App : System.Windows.Application
 
         return null;
     }
+
+    /// <summary>For an option whose value may be left out: a following option is not taken as its value.</summary>
+    private static string? TryGetOptionalArgValue(string[] args, string key) =>
+        TryGetArgValue(args, key) is { } value && !value.StartsWith("--", StringComparison.Ordinal) ? value : null;
 
     private static bool TryParseBirthDate(string text, out int year, out int month, out int day)
     {
