@@ -141,7 +141,7 @@ public static class ChartSvgBuilder
         // P and Q map unit coordinates 0–1 onto the board; with x0 = 20 and s = 320, P(0.25) =
         // 100.
         double P(double px) => x0 + (px * s);
-        double Q(double um) => y0 + (um * s);
+        double Q(double py) => y0 + (py * s);
 
         // a–d are the corners, e–h the edge midpoints, i the centre, and j–m the points where the
         // diagonals cross the inner diamond.
@@ -199,7 +199,7 @@ public static class ChartSvgBuilder
             var dy = (number.Y - center.Y) * 0.62;
 
             var rashi = houseRashis[house - 1];
-            var graha = byRashi.TryGetValue(rashi, out var grahas) ? grahas.Select(JyotishGlossary.ShortCode).ToList() : new List<string>();
+            var grahaCodes = byRashi.TryGetValue(rashi, out var grahas) ? grahas.Select(JyotishGlossary.ShortCode).ToList() : new List<string>();
 
             // 星座番号(1–12)を紺の丸に白字で書く
             sb.Append($"<circle cx='{F(center.X + dx)}' cy='{F(center.Y + dy)}' r='9' fill='{Navy}'/>");
@@ -213,7 +213,7 @@ public static class ChartSvgBuilder
 
             // La sits 14 px above the centroid of house 1, so its codes are lowered 2 px there
             // while other houses raise them 4 px.
-            AppendGrahaCodes(sb, center.X, center.Y + (house == 1 ? 2 : -4), graha);
+            AppendGrahaCodes(sb, center.X, center.Y + (house == 1 ? 2 : -4), grahaCodes);
         }
     }
 
@@ -260,10 +260,10 @@ public static class ChartSvgBuilder
                 sb.Append($"<rect x='{F(cx + 1.5)}' y='{F(cy + 1.5)}' width='{F(cell - 3)}' height='{F(cell - 3)}' fill='none' stroke='{Enji}' stroke-width='1.4'/>");
             }
 
-            var graha = byRashi.TryGetValue(rashi, out var g) ? g.Select(JyotishGlossary.ShortCode).ToList() : new List<string>();
+            var grahaCodes = byRashi.TryGetValue(rashi, out var g) ? g.Select(JyotishGlossary.ShortCode).ToList() : new List<string>();
             // Codes are centred 8 px below the cell centre to keep them clear of the badge in the
             // top-left corner.
-            AppendGrahaCodes(sb, cx + cell / 2, cy + cell / 2 + 8, graha);
+            AppendGrahaCodes(sb, cx + cell / 2, cy + cell / 2 + 8, grahaCodes);
         }
 
         // 中央の 2×2 区画は空白として塗る

@@ -40,7 +40,7 @@ public static class FortuneChartSvgBuilder
         double h = 46 + result.Kutas.Count * 28 + 40;
         StringBuilder sb = new();
         sb.Append($"<svg xmlns='http://www.w3.org/2000/svg' viewBox='0 0 {F(560)} {F(h)}' font-family='sans-serif'>");
-        sb.Append($"<text x='16' y='20' font-size='13' font-weight='bold' fill='#0C2236'>アシュタクータ（グナ ミラン36点法）</text>");
+        sb.Append($"<text x='16' y='20' font-size='13' font-weight='bold' fill='{Navy}'>アシュタクータ（グナ ミラン36点法）</text>");
         sb.Append($"<text x='16' y='34' font-size='9.5' fill='{Ink}'>合計 {F(result.TotalPoints)} / {F(result.MaxPoints)}\u3000（伝統的な指標の紹介であり、結婚可否を断定するものではありません）</text>");
 
         for (int i = 0; i < result.Kutas.Count; i++)
@@ -75,7 +75,7 @@ public static class FortuneChartSvgBuilder
         double h = 48 + Math.Max(items.Count, 1) * 26 + 30;
         StringBuilder sb = new();
         sb.Append($"<svg xmlns='http://www.w3.org/2000/svg' viewBox='0 0 {F(560)} {F(h)}' font-family='sans-serif'>");
-        sb.Append($"<text x='16' y='20' font-size='13' font-weight='bold' fill='#0C2236'>ゴーチャラ（トランジット、月ハウス基準）</text>");
+        sb.Append($"<text x='16' y='20' font-size='13' font-weight='bold' fill='{Navy}'>ゴーチャラ（トランジット、月ハウス基準）</text>");
         // The snapshot time is converted from UTC to the machine's local time before its date is
         // shown.
         sb.Append($"<text x='16' y='34' font-size='9' fill='{Ink}'>基準日 {gochara.AsOfUtc.ToLocalTime():yyyy/MM/dd}\u3000各バーは出生の月ラーシから見たハウス位置(1-12)</text>");

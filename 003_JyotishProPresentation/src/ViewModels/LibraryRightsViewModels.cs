@@ -95,7 +95,7 @@ public sealed partial class DictionaryViewModel : ObservableObject
         }
 
         NakshatraResultSummary = keyword.Length == 0
-            ? $"全27宿108パダ"
+            ? "全27宿108パダ"
             : $"該当 {matched.Count} 件（全108パダ中）";
 
         // A selection that is still visible is kept; otherwise the first match becomes selected,

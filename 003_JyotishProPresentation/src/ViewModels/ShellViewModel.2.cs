@@ -198,8 +198,8 @@ public partial class ShellViewModel : FortuneShellViewModelBase
         var pdfIndex = items.FindIndex(i => i.Screen == AppScreen.Pdf);
         items.Insert(pdfIndex + 1, new NavItem(AppScreen.ReportStudio, "鑑定書スタジオ", ""));
 
-        var chartIndex = items.FindIndex(i => i.Screen == AppScreen.ReportStudio);
-        items.Insert(chartIndex + 1, new NavItem(AppScreen.LiveCockpit, "ライブ鑑定コックピット", ""));
+        var reportStudioIndex = items.FindIndex(i => i.Screen == AppScreen.ReportStudio);
+        items.Insert(reportStudioIndex + 1, new NavItem(AppScreen.LiveCockpit, "ライブ鑑定コックピット", ""));
         var cockpitIndex = items.FindIndex(i => i.Screen == AppScreen.LiveCockpit);
         items.Insert(cockpitIndex + 1, new NavItem(AppScreen.MailReadingPack, "メール鑑定パック", ""));
         var mailIndex = items.FindIndex(i => i.Screen == AppScreen.MailReadingPack);

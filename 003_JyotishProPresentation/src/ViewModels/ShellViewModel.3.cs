@@ -246,12 +246,12 @@ public partial class ShellViewModel : FortuneShellViewModelBase
             : string.Empty;
 
         var active = VimshottariCalculator.FindActive(timeline, asOf);
-        // When FindActive returns a result, Item1 is the active major period and Item2 the
+        // When FindActive returns a result, Maha is the active major period and Antar the
         // sub-period, which may be null and is then left out. No result means the date lies
         // outside the timeline.
         CurrentDashaSummaryText = active is { } found
-            ? $"{Dt(asOf)}時点　マハーダシャー: {JyotishGlossary.JapaneseName(found.Item1.Lord)}（{Dt(found.Item1.StartUtc)} - {Dt(found.Item1.EndUtc)}）　" +
-              (found.Item2 is not null ? $"アンタルダシャー: {JyotishGlossary.JapaneseName(found.Item2.Lord)}（{Dt(found.Item2.StartUtc)} - {Dt(found.Item2.EndUtc)}）" : "")
+            ? $"{Dt(asOf)}時点　マハーダシャー: {JyotishGlossary.JapaneseName(found.Maha.Lord)}（{Dt(found.Maha.StartUtc)} - {Dt(found.Maha.EndUtc)}）　" +
+              (found.Antar is not null ? $"アンタルダシャー: {JyotishGlossary.JapaneseName(found.Antar.Lord)}（{Dt(found.Antar.StartUtc)} - {Dt(found.Antar.EndUtc)}）" : "")
             : $"{Dt(asOf)}時点はタイムラインの範囲外です。";
     }
 
@@ -534,7 +534,7 @@ public partial class ShellViewModel : FortuneShellViewModelBase
         var integrity = _engine.VerifyMaster();
         MasterIntegritySummary = integrity.IsValid
             ? $"master整合性: 正常（ナクシャトラ108パダ／品位{integrity.DignityRowCount}件／友好敵対{integrity.FriendshipRowCount}件／ヨーガ{integrity.YogaConditionCount}種）"
-            : $"master整合性: 異常あり - " + string.Join(" / ", integrity.Issues);
+            : "master整合性: 異常あり - " + string.Join(" / ", integrity.Issues);
     }
 
     /// <summary>

@@ -125,15 +125,15 @@ public partial class ShellViewModel : FortuneShellViewModelBase
             // appear in several pairs; four members give six pairs but only four calculations. A
             // member whose birth data cannot be resolved is not cached and is tried again for each
             // of their pairs.
-            var reads = new Dictionary<string, JyotishReading>();
-            JyotishReading? Readof(CustomerListItem c)
+            var readings = new Dictionary<string, JyotishReading>();
+            JyotishReading? ReadingOf(CustomerListItem c)
             {
-                if (reads.TryGetValue(c.CustomerId, out var cached)) return cached;
+                if (readings.TryGetValue(c.CustomerId, out var cached)) return cached;
                 var birth = ResolveBirthDataForCustomer(c);
                 if (birth is null) return null;
-                var read = _engine.Calculate(birth, settings);
-                reads[c.CustomerId] = read;
-                return read;
+                var reading = _engine.Calculate(birth, settings);
+                readings[c.CustomerId] = reading;
+                return reading;
             }
 
             GroupPairs.Clear();
@@ -144,8 +144,8 @@ public partial class ShellViewModel : FortuneShellViewModelBase
             {
                 for (var j = i + 1; j < selected.Count; j++)
                 {
-                    var ra = Readof(selected[i]);
-                    var rb = Readof(selected[j]);
+                    var ra = ReadingOf(selected[i]);
+                    var rb = ReadingOf(selected[j]);
                     if (ra is null || rb is null)
                     {
                         // A pair with a missing birthplace still gets a row, scored 0 out of 36
@@ -367,7 +367,7 @@ public partial class ShellViewModel : FortuneShellViewModelBase
     /// returning null when no pair has been scored. The tuple carries the joined pair name, the
     /// full reading text and the report lines.
     /// </summary>
-    private (string PartnerName, string FullText, IReadOnlyList<ReadingLineDto> Lines)? BuildCompatibilityExportContent()
+    private (string PairName, string FullText, IReadOnlyList<ReadingLineDto> Lines)? BuildCompatibilityExportContent()
     {
         var c = LastCompatibility;
         if (c is null) return null;
@@ -397,7 +397,7 @@ public partial class ShellViewModel : FortuneShellViewModelBase
     {
         var exportKind = MapKind(kind);
 
-        (string PartnerName, string FullText, IReadOnlyList<ReadingLineDto> Lines)? compatibility = null;
+        (string PairName, string FullText, IReadOnlyList<ReadingLineDto> Lines)? compatibility = null;
         // The compatibility kind needs only a scored pair; every other kind needs a computed
         // reading and non-blank preview text.
         if (exportKind == ReportExportKind.Compatibility)
@@ -438,7 +438,7 @@ public partial class ShellViewModel : FortuneShellViewModelBase
                 // The Ashtakuta bar chart fills the fourth chart slot and the first three are
                 // empty strings; the chart is the one drawn by the last one-to-one computation.
                 request = new ReportExportRequest(
-                    CustomerName: content.PartnerName,
+                    CustomerName: content.PairName,
                     Theme: "相性鑑定",
                     RuleSetName: CompatibilityRuleSetLabel,
                     ReadingText: content.FullText,
@@ -493,7 +493,7 @@ public partial class ShellViewModel : FortuneShellViewModelBase
             var c = BuildCompatibilityExportContent();
             if (c is null) return null;
             return new ReportExportRequest(
-                CustomerName: c.Value.PartnerName,
+                CustomerName: c.Value.PairName,
                 Theme: "相性鑑定",
                 RuleSetName: CompatibilityRuleSetLabel,
                 ReadingText: c.Value.FullText,

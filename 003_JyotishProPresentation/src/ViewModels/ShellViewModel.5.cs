@@ -36,10 +36,10 @@ public partial class ShellViewModel : FortuneShellViewModelBase
         // The result is never null, and the chapter order is fixed: the overlay summary (only when
         // a timeline exists), then the dasha guide base and deep dive, then the yoga guide base
         // and deep dive, then the domain readings.
-        var v2 = new List<ReadingLineDto>();
+        var lines = new List<ReadingLineDto>();
         if (!JyotishPro.Text.Library.PremiumReadingLibrary.Enabled)
         {
-            return v2;   // 文庫OFF: 章を出さない
+            return lines;   // 文庫OFF: 章を出さない
         }
 
         var timeline = reading.VimshottariTimeline;
@@ -54,16 +54,16 @@ public partial class ShellViewModel : FortuneShellViewModelBase
             // 今生の範囲での賦算オーバーレイ
             var episodes = LifetimeReportLineBuilder.ComputeSadeSatiEpisodes(_engine, reading, 100);
             var segments = DashaGocharaOverlayBuilder.ComputeSaturnSegments(_engine, reading, lifeStart, lifeEnd);
-            v2.AddRange(DashaGocharaOverlayBuilder.BuildOverlaySummaryLines(episodes, segments, lifeStart));
+            lines.AddRange(DashaGocharaOverlayBuilder.BuildOverlaySummaryLines(episodes, segments, lifeStart));
         }
 
         // 解説文庫 v2（新章）
-        v2.AddRange(DashaGocharaOverlayBuilder.BuildDashaGuideBaseLines(_master));
-        v2.AddRange(BuildDashaGuideDeepDiveLines());
-        v2.AddRange(DashaGocharaOverlayBuilder.BuildYogaGuideBaseLines(_master));
-        v2.AddRange(BuildYogaGuideDeepDiveLines(_master));
-        v2.AddRange(DashaGocharaOverlayBuilder.BuildDomainReadingLines(reading, _master));
-        return v2;
+        lines.AddRange(DashaGocharaOverlayBuilder.BuildDashaGuideBaseLines(_master));
+        lines.AddRange(BuildDashaGuideDeepDiveLines());
+        lines.AddRange(DashaGocharaOverlayBuilder.BuildYogaGuideBaseLines(_master));
+        lines.AddRange(BuildYogaGuideDeepDiveLines(_master));
+        lines.AddRange(DashaGocharaOverlayBuilder.BuildDomainReadingLines(reading, _master));
+        return lines;
     }
 
     /// <summary>
@@ -292,9 +292,9 @@ public partial class ShellViewModel : FortuneShellViewModelBase
         // with-expression swaps in the stored CustomerId.
         var item = new CustomerListItem($"C-{System.DateTime.Now:HHmmssfff}", name, "", date, time, GenderLabel(gender), place, "未実行");
 
-        // saved becomes true only in the failure path. That keeps the failure message from being
-        // overwritten by the success message at the end.
-        var saved = false;
+        // saveFailed keeps the failure message from being overwritten by the success message at
+        // the end.
+        var saveFailed = false;
         try
         {
             var detail = _createCustomer.ExecuteAsync(new CreateCustomerRequest(name, "", date, time, gender, place, "")).GetAwaiter().GetResult();
@@ -302,7 +302,7 @@ public partial class ShellViewModel : FortuneShellViewModelBase
         }
         catch (Exception ex)
         {
-            saved = true; // 画面上は登録済みとして扱い、DB未接続でも一覧には載せる。
+            saveFailed = true; // 画面上は登録済みとして扱い、DB未接続でも一覧には載せる。
             StatusMessage = "DB保存に失敗したため一覧のみへ追加しました: " + ex.Message;
         }
 
@@ -311,7 +311,7 @@ public partial class ShellViewModel : FortuneShellViewModelBase
         Customers.Insert(0, item);
         GroupMembers.Insert(0, new SelectableMember(item));
         SelectedCustomer = item;
-        if (!saved)
+        if (!saveFailed)
         {
             StatusMessage = "顧客「" + name + "」を登録しました。";
         }
@@ -508,19 +508,19 @@ public partial class ShellViewModel : FortuneShellViewModelBase
         {
             // 誕生日を「今年」に寄せて、今日からあと何日かを数える。
             // 2月29日生まれは閏年以外で2月28日に置く。
-            var thisYear = new DateOnly(today.Year, customer.BirthDate.Month, System.Math.Min(customer.BirthDate.Day, System.DateTime.DaysInMonth(today.Year, customer.BirthDate.Month)));
+            var nextBirthday = new DateOnly(today.Year, customer.BirthDate.Month, System.Math.Min(customer.BirthDate.Day, System.DateTime.DaysInMonth(today.Year, customer.BirthDate.Month)));
             // A birthday already past rolls to next year. With today at 12/20 and a 1/5 birthday,
             // the target is next year's 1/5 and daysLeft is 16.
-            if (thisYear < today)
+            if (nextBirthday < today)
             {
-                thisYear = new DateOnly(today.Year + 1, customer.BirthDate.Month, System.Math.Min(customer.BirthDate.Day, System.DateTime.DaysInMonth(today.Year + 1, customer.BirthDate.Month)));
+                nextBirthday = new DateOnly(today.Year + 1, customer.BirthDate.Month, System.Math.Min(customer.BirthDate.Day, System.DateTime.DaysInMonth(today.Year + 1, customer.BirthDate.Month)));
             }
 
-            var daysLeft = thisYear.DayNumber - today.DayNumber;
+            var daysLeft = nextBirthday.DayNumber - today.DayNumber;
             // A birthday today counts as 0 days. The window includes day 30 and excludes day 31.
             if (daysLeft is >= 0 and <= 30)
             {
-                BirthdayAlerts.Add(new CustomerAlert(customer.DisplayName, $"{thisYear:M/d}（あと{daysLeft}日）", "誕生日"));
+                BirthdayAlerts.Add(new CustomerAlert(customer.DisplayName, $"{nextBirthday:M/d}（あと{daysLeft}日）", "誕生日"));
             }
         }
 

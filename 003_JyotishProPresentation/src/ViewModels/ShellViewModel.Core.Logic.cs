@@ -136,10 +136,10 @@ public partial class ShellViewModel
         // Grahas are listed in enum order; a graha without a dignity entry shows a dash.
         foreach (var p in r.Positions.OrderBy(p => (int)p.Graha))
         {
-            var dy = r.Dignities.FirstOrDefault(d => d.Graha == p.Graha);
+            var dignity = r.Dignities.FirstOrDefault(d => d.Graha == p.Graha);
             sb.AppendLine($"　{JyotishGlossary.JapaneseName(p.Graha)}({JyotishGlossary.ShortCode(p.Graha)}): 第{(int)p.Rashi + 1}番 {JyotishGlossary.JapaneseName(p.Rashi)} {DegText(p.DegreeInRashi)}／" +
                           $"第{p.Nakshatra.Number}宿 {p.Nakshatra.SanskritName}（{p.Nakshatra.JapaneseKana}）第{p.Nakshatra.Pada}パダ／" +
-                          $"品位: {(dy is null ? "-" : JyotishGlossary.JapaneseName(dy.Status))}{(p.IsRetrograde ? "／逆行" : "")}{(p.IsCombust ? "／コンバスト" : "")}");
+                          $"品位: {(dignity is null ? "-" : JyotishGlossary.JapaneseName(dignity.Status))}{(p.IsRetrograde ? "／逆行" : "")}{(p.IsCombust ? "／コンバスト" : "")}");
         }
         // A null result prints an out-of-range line instead of period dates; a missing antardasha
         // prints a dash.
