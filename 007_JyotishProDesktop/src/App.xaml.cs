@@ -797,8 +797,8 @@ public partial class App : System.Windows.Application
     {
         // グループ画面が3人以上を必要とするため、サンプル顧客を3人用意する（体験版は顧客を作れないので用意しない）。
         var requiredNames = new[] { "サンプル 花子", "サンプル 次郎", "サンプル 三郎" };
-        var existingNames = shell.Customers.Select(c => c.DisplayName).Distinct().Count();
-        if (existingNames >= requiredNames.Length)
+        var existingNameCount = shell.Customers.Select(c => c.DisplayName).Distinct().Count();
+        if (existingNameCount >= requiredNames.Length)
         {
             return;
         }
@@ -1302,13 +1302,13 @@ public partial class App : System.Windows.Application
         var days = int.TryParse(daysText, out var parsedDays) ? Math.Max(parsedDays, 1) : 30;
 
         provider.GetRequiredService<InitializePracticeStoreUseCase>().ExecuteAsync().GetAwaiter().GetResult();
-        var answeredAppointments = provider.GetRequiredService<ListAppointmentsUseCase>()
+        var appointments = provider.GetRequiredService<ListAppointmentsUseCase>()
             .ExecuteAsync(5000)
             .GetAwaiter()
             .GetResult();
 
         var exporter = provider.GetRequiredService<IIcsExporter>();
-        var result = exporter.Export(new IcsExportRequest(answeredAppointments, from, days, dir));
+        var result = exporter.Export(new IcsExportRequest(appointments, from, days, dir));
 
         File.WriteAllText(Path.Combine(dir, "ics-export-result.json"), System.Text.Json.JsonSerializer.Serialize(
             new { FromDate = from.ToString("yyyy-MM-dd"), Days = days, result.EventCount, result.OutputPath, result.Message },
@@ -1354,8 +1354,8 @@ public partial class App : System.Windows.Application
             ? null
             : idsText.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).ToList();
 
-        var customerState = provider.GetRequiredService<InitializeCustomerStoreUseCase>();
-        customerState.ExecuteAsync().GetAwaiter().GetResult();
+        var initializeCustomerStore = provider.GetRequiredService<InitializeCustomerStoreUseCase>();
+        initializeCustomerStore.ExecuteAsync().GetAwaiter().GetResult();
         var customers = provider.GetRequiredService<SearchCustomersUseCase>()
             .ExecuteAsync(new CustomerSearchQuery("", 500, 0))
             .GetAwaiter().GetResult();
@@ -1375,7 +1375,7 @@ public partial class App : System.Windows.Application
         var isTrial = IsTrialLicense(provider);
         var perCustomer = new List<object>();
         var errors = new List<object>();
-        var messageSkipped = new List<string>();
+        var placeUnresolvedNames = new List<string>();
         foreach (var target in selection.Targets)
         {
             var detail = getCustomer.ExecuteAsync(target.CustomerId).GetAwaiter().GetResult();
@@ -1383,12 +1383,12 @@ public partial class App : System.Windows.Application
             var birth = detail is null ? null : ResolveBirthDataFromDetail(detail);
             if (birth is null)
             {
-                messageSkipped.Add(target.DisplayName);
+                placeUnresolvedNames.Add(target.DisplayName);
                 continue;
             }
 
-            var dir2 = Path.Combine(dir, SanitizeFileNameSegment(target.DisplayName + "_" + target.CustomerId));
-            Directory.CreateDirectory(dir2);
+            var customerDir = Path.Combine(dir, SanitizeFileNameSegment(target.DisplayName + "_" + target.CustomerId));
+            Directory.CreateDirectory(customerDir);
 
             JyotishReading reading;
             try
@@ -1409,27 +1409,27 @@ public partial class App : System.Windows.Application
                     {
                         case JyotishPro.Application.Operations.PremiumBatchKind.Techo:
                             {
-                                var pdf = techoExporter.Export(new KaiunTechoPdfRequest(target.DisplayName, year, reading, dir2, profile, isTrial));
+                                var pdf = techoExporter.Export(new KaiunTechoPdfRequest(target.DisplayName, year, reading, customerDir, profile, isTrial));
                                 perCustomer.Add(new { target.CustomerId, target.DisplayName, Kind = "techo", pdf.OutputPath, pdf.PageCount });
                                 break;
                             }
 
                         case JyotishPro.Application.Operations.PremiumBatchKind.Diff:
                             {
-                                var now2 = DateTimeOffset.UtcNow;
-                                var outlook = JyotishChangeTimelineBuilder.Build(engine, reading, now2, now2.AddMonths(6));
+                                var nowUtc = DateTimeOffset.UtcNow;
+                                var outlook = JyotishChangeTimelineBuilder.Build(engine, reading, nowUtc, nowUtc.AddMonths(6));
                                 var dashaSummary = CurrentDashaSummary.Describe(reading.VimshottariTimeline, reading.CurrentGochara.AsOfUtc)
                                     ?? "評価基準日はヴィムショッタリ・ダシャーの表示範囲外のため、現行ダシャーは表示できません。";
                                 var pdf = diffExporter.Export(new DiffReportPdfRequest(
-                                    target.DisplayName, now2, now2, false,
-                                    Array.Empty<JyotishChangeEvent>(), outlook, dashaSummary, dir2, profile, isTrial));
+                                    target.DisplayName, nowUtc, nowUtc, false,
+                                    Array.Empty<JyotishChangeEvent>(), outlook, dashaSummary, customerDir, profile, isTrial));
                                 perCustomer.Add(new { target.CustomerId, target.DisplayName, Kind = "diff", pdf.OutputPath, pdf.PageCount });
                                 break;
                             }
 
                         case JyotishPro.Application.Operations.PremiumBatchKind.Monthly:
                             {
-                                var pdf = monthlyExporter.Export(new MonthlyDeepReportPdfRequest(target.DisplayName, year, reading, dir2, profile, isTrial));
+                                var pdf = monthlyExporter.Export(new MonthlyDeepReportPdfRequest(target.DisplayName, year, reading, customerDir, profile, isTrial));
                                 perCustomer.Add(new { target.CustomerId, target.DisplayName, Kind = "monthly", pdf.OutputPath, pdf.PageCount });
                                 break;
                             }
@@ -1450,8 +1450,8 @@ public partial class App : System.Windows.Application
             TargetCount = selection.Targets.Count,
             SkippedCount = selection.SkippedNames.Count,
             SkippedNames = selection.SkippedNames,
-            PlaceUnresolvedCount = messageSkipped.Count,
-            PlaceUnresolvedNames = messageSkipped,
+            PlaceUnresolvedCount = placeUnresolvedNames.Count,
+            PlaceUnresolvedNames = placeUnresolvedNames,
             GeneratedCount = perCustomer.Count,
             ErrorCount = errors.Count,
             Generated = perCustomer,
@@ -1655,7 +1655,7 @@ public partial class App : System.Windows.Application
         if (columns.Count < 3)
         {
             Console.Error.WriteLine(
-                $"家族相性マトリクスPDFには顧客が最低{3}名必要です" +
+                $"家族相性マトリクスPDFには顧客が最低3名必要です" +
                 $"（出生地が登録され命式を計算できる顧客は現在{columns.Count}名しか登録されていません）。");
             return false;
         }
@@ -1813,7 +1813,7 @@ public partial class App : System.Windows.Application
         var steps = JyotishPro.Application.Learning.LecturerKitContentBuilder.BuildSteps(reading, level);
         var exercise = JyotishPro.Application.Learning.LecturerKitContentBuilder.BuildQuiz(reading, masterProvider, level);
         var glossaryPool = level == JyotishPro.Application.Operations.LecturerKitLevel.Intermediate
-            ? (IReadOnlyList<GlossaryEntry>)MasterCatalog.Glossary
+            ? MasterCatalog.Glossary
             : MasterCatalog.Glossary.Take(10).ToList();
         var faq = glossaryPool
             .Select(g => new JyotishPro.Application.Operations.LecturerKitFaqDto(g.Label + "とは？", g.Value))
@@ -1917,13 +1917,13 @@ public partial class App : System.Windows.Application
                 }
 
                 var reading = engine.Calculate(birth, settings);
-                var dash = CurrentDashaSummary.Describe(reading.VimshottariTimeline, reading.CurrentGochara.AsOfUtc)
+                var dashaSummary = CurrentDashaSummary.Describe(reading.VimshottariTimeline, reading.CurrentGochara.AsOfUtc)
                            ?? "評価基準日はヴィムショッタリ・ダシャーの表示範囲外です。";
 
                 letters.Add(new JyotishPro.Application.Operations.FollowUpLetterInput(
                     customer.CustomerId,
                     customer.DisplayName,
-                    dash,
+                    dashaSummary,
                     events,
                     Fill(mailTemplates.Greeting, customer.DisplayName),
                     Fill(mailTemplates.Closing, customer.DisplayName)));
@@ -2034,7 +2034,7 @@ public partial class App : System.Windows.Application
                 : listReadingSessions.ExecuteAsync(matched.CustomerId, 1).GetAwaiter().GetResult().FirstOrDefault();
             var lastNote = matched is null
                 ? null
-                : noteStore.Load(matched.CustomerId).OrderByDescending(no => no.SavedAt).FirstOrDefault();
+                : noteStore.Load(matched.CustomerId).OrderByDescending(note => note.SavedAt).FirstOrDefault();
 
             return JyotishPro.Application.Operations.PrepSheetContentBuilder.Build(
                 engine, settings, a, lookup, targetDate, lastSession, lastNote, ambiguous);
@@ -2268,8 +2268,8 @@ public partial class App : System.Windows.Application
     {
         // アシュタクータ計算は月の宿・ラシ情報のみ参照するため、最小構成のダミー命式を組む。
         var birth = new BirthData(2000, 1, 1, 0, 0, 0, "Asia/Tokyo", 0, 35.0d, 139.0d, "テスト");
-        var chart = new ChartSettings("TEST", AyanamsaType.Lahiri, Core.Domain.NodeType.True, HouseSystem.WholeSign, false, Core.Domain.ChartStyle.NorthIndian, Core.Domain.DashaDisplayDepth.Maha, false);
-        var birthChart = new BirthChart(birth, chart, HouseSystem.WholeSign, 0d, Rashi.Mesha, 0d, Enum.GetValues<Rashi>().ToList());
+        var chartSettings = new ChartSettings("TEST", AyanamsaType.Lahiri, Core.Domain.NodeType.True, HouseSystem.WholeSign, false, Core.Domain.ChartStyle.NorthIndian, Core.Domain.DashaDisplayDepth.Maha, false);
+        var birthChart = new BirthChart(birth, chartSettings, HouseSystem.WholeSign, 0d, Rashi.Mesha, 0d, Enum.GetValues<Rashi>().ToList());
         var nakshatra = new Nakshatra(nakshatraNo, sanskrit, kana, rulingPlanet, pada);
         var moon = new GrahaPosition(Graha.Moon, (int)moonRashi * 30.0d + 15.0d, moonRashi, 15.0d, nakshatra, false, false, 13.0d);
         var timeline = new DashaTimeline(Array.Empty<JyotishPro.Core.Domain.DashaPeriod>(), 0d);
@@ -2354,7 +2354,7 @@ public partial class App : System.Windows.Application
                 Rashi.Mesha, 1, "Ashvini", "アシュヴィニー", Graha.Ketu, 1),
             BuildAshtakutaStubReading(
                 Rashi.Vrishchika, 17, "Anuradha", "アヌラーダー", Graha.Saturn, 1));
-        var balanceExpectedOk = Math.Abs(ashtakuta.TotalPoints - 31.5) < 0.001 && ashtakuta.MaxPoints == 36;
+        var ashtakutaExpectedOk = Math.Abs(ashtakuta.TotalPoints - 31.5) < 0.001 && ashtakuta.MaxPoints == 36;
 
         shell.ComputeAnnualFortuneCommand.Execute(null);
         var annualExpectedOk = !string.IsNullOrWhiteSpace(shell.AnnualFortuneText)
@@ -2387,7 +2387,7 @@ public partial class App : System.Windows.Application
         var passed = masterIntegrity.IsValid
                      && deterministicOk
                      && baseExpectedOk
-                     && balanceExpectedOk
+                     && ashtakutaExpectedOk
                      && annualExpectedOk
                      && monthlyExpectedOk
                      && dailyExpectedOk
@@ -2444,7 +2444,7 @@ public partial class App : System.Windows.Application
             DashaDeterministic = deterministicOk,
             FirstMahaDashaLord = firstMahaDasha?.Lord.ToString(),
             FirstMahaDashaStartUtc = firstMahaDasha?.StartUtc,
-            AshtakutaKnownValueMatches = balanceExpectedOk,
+            AshtakutaKnownValueMatches = ashtakutaExpectedOk,
             AshtakutaKnownTotalPoints = ashtakuta.TotalPoints,
             AshtakutaKnownMaxPoints = ashtakuta.MaxPoints,
             ReadingLength = (preview ?? string.Empty).Length,
@@ -2541,15 +2541,15 @@ public partial class App : System.Windows.Application
     private static bool ProbeBirthDataFollowsCustomer(ShellViewModel shell)
     {
         var originalCustomer = shell.SelectedCustomer;
-        var isPrefectureCities = BirthPlaceGazetteer.CitiesIn("北海道");
-        var naOyame = BirthPlaceGazetteer.CitiesIn("沖縄県");
-        if (isPrefectureCities.Count < 2 || naOyame.Count == 0)
+        var hokkaidoCities = BirthPlaceGazetteer.CitiesIn("北海道");
+        var okinawaCities = BirthPlaceGazetteer.CitiesIn("沖縄県");
+        if (hokkaidoCities.Count < 2 || okinawaCities.Count == 0)
         {
             return false;
         }
 
-        var customerA = new CustomerListItem("PROBE-A", "確認 A", "", new DateOnly(1970, 3, 4), new TimeOnly(6, 45), "女", $"北海道 {isPrefectureCities[1]}", $"未実行");
-        var customerB = new CustomerListItem("PROBE-B", "確認 B", "", new DateOnly(1980, 7, 8), null, "男", $"沖縄県 {naOyame[0]}", $"未実行");
+        var customerA = new CustomerListItem("PROBE-A", "確認 A", "", new DateOnly(1970, 3, 4), new TimeOnly(6, 45), "女", $"北海道 {hokkaidoCities[1]}", "未実行");
+        var customerB = new CustomerListItem("PROBE-B", "確認 B", "", new DateOnly(1980, 7, 8), null, "男", $"沖縄県 {okinawaCities[0]}", "未実行");
         shell.Customers.Add(customerA);
         shell.Customers.Add(customerB);
         try
@@ -2558,24 +2558,24 @@ public partial class App : System.Windows.Application
             var aligned = shell.IntakeHourText == "6"
                           && shell.IntakeMinuteText == "45"
                           && shell.IntakePrefecture == "北海道"
-                          && shell.IntakeCity == isPrefectureCities[1];
+                          && shell.IntakeCity == hokkaidoCities[1];
 
             shell.SelectedCustomer = customerB;
             var overwritten = shell.IntakeHourText == "12"
                               && shell.IntakeMinuteText == "0"
                               && shell.IntakePrefecture == "沖縄県"
-                              && shell.IntakeCity == naOyame[0];
+                              && shell.IntakeCity == okinawaCities[0];
 
             // A→B→Aと戻したときにAの値へ戻ること
             shell.SelectedCustomer = customerA;
             var restoredFromDataB = shell.IntakePrefecture == "北海道"
-                                    && shell.IntakeCity == isPrefectureCities[1]
+                                    && shell.IntakeCity == hokkaidoCities[1]
                                     && shell.IntakeHourText == "6";
 
-            var resolved = ShellViewModel.ResolvePlaceFromSnapshot("沖縄県" + naOyame[0]);
+            var resolved = ShellViewModel.ResolvePlaceFromSnapshot("沖縄県" + okinawaCities[0]);
             var snapshotFallbackResolvable = resolved is not null
                                              && resolved.Prefecture == "沖縄県"
-                                             && resolved.Name == naOyame[0];
+                                             && resolved.Name == okinawaCities[0];
 
             return aligned && overwritten && restoredFromDataB && snapshotFallbackResolvable;
         }

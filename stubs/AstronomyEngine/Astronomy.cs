@@ -134,12 +134,12 @@ public static class Astronomy
         double[] el = Elements[body];
         double node = el[0] + (el[1] * d), incl = (el[2] + (el[3] * d)) * Deg, peri = el[4] + (el[5] * d);
         double a = el[6], e = el[7] + (el[8] * d), m = (el[9] + (el[10] * d)) * Deg;
-        double ecc = m + (e * Math.Sin(m) * (1.0 + (e * Math.Cos(m))));
+        double eccentricAnomaly = m + (e * Math.Sin(m) * (1.0 + (e * Math.Cos(m))));
         for (int i = 0; i < 5; i++)
         {
-            ecc -= (ecc - (e * Math.Sin(ecc)) - m) / (1.0 - (e * Math.Cos(ecc)));
+            eccentricAnomaly -= (eccentricAnomaly - (e * Math.Sin(eccentricAnomaly)) - m) / (1.0 - (e * Math.Cos(eccentricAnomaly)));
         }
-        double xv = a * (Math.Cos(ecc) - e), yv = a * Math.Sqrt(1.0 - (e * e)) * Math.Sin(ecc);
+        double xv = a * (Math.Cos(eccentricAnomaly) - e), yv = a * Math.Sqrt(1.0 - (e * e)) * Math.Sin(eccentricAnomaly);
         double r = Math.Sqrt((xv * xv) + (yv * yv)), u = Math.Atan2(yv, xv) + (peri * Deg), n = node * Deg;
         double x = r * ((Math.Cos(n) * Math.Cos(u)) - (Math.Sin(n) * Math.Sin(u) * Math.Cos(incl)));
         double y = r * ((Math.Sin(n) * Math.Cos(u)) + (Math.Cos(n) * Math.Sin(u) * Math.Cos(incl)));
