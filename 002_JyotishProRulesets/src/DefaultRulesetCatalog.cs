@@ -10,7 +10,7 @@ using JyotishPro.Core.Domain;
 namespace JyotishPro.Rulesets;
 
 /// <summary>
-/// v003 P7-T084 以降の実行時に使う、既定のルールセット一覧。<c>RulesetId</c> はスキーマ列挙値（v001）と対応する。
+/// 実行時に使う既定のルールセット一覧。<c>RulesetId</c> はスキーマ列挙値と対応する。
 /// ユーザー定義流派の保存値があれば、USER_DEFINED の既定値をそれで置き換えて渡す。
 /// 将来ファイル（Assets）起点に差し替える場合はこのクラスを置き換えるだけで済む（呼び出し側は IRulesetCatalog に依存する）。
 /// </summary>

@@ -72,7 +72,7 @@ public sealed class JsonUserRulesetStore : IUserRulesetStore
             }
 
             // RulesetId と DisplayName はユーザー定義の固定値にそろえる。
-            return profile with { RulesetId = "USER_DEFINED", DisplayName = "ユーザー定義" };
+            return profile with { RulesetId = JyotishRulesetIds.UserDefined, DisplayName = "ユーザー定義" };
         }
         catch
         {
@@ -83,7 +83,7 @@ public sealed class JsonUserRulesetStore : IUserRulesetStore
     public void Save(JyotishRulesetProfile profile)
     {
         ArgumentNullException.ThrowIfNull(profile);
-        var normalized = profile with { RulesetId = "USER_DEFINED", DisplayName = "ユーザー定義" };
+        var normalized = profile with { RulesetId = JyotishRulesetIds.UserDefined, DisplayName = "ユーザー定義" };
 
         // For a bare file name the directory is empty, so nothing is created and the file goes to
         // the working directory.

@@ -6,7 +6,7 @@ namespace JyotishPro.Rulesets;
 
 /// <summary>
 /// ruleset_schema.json の <c>rulesetId</c> 列挙値。
-/// v003（P7-T082/083）のルールセット選択 UI・解析パイプラインの入力に使う。
+/// ルールセット選択 UI・解析パイプラインの入力に使う。
 /// </summary>
 public static class JyotishRulesetIds
 {

@@ -47,7 +47,7 @@ public sealed class CompatibilityReadingTextGenerator : ICompatibilityReadingTex
         // The "0.#" format shows at most one decimal, so 27.5 prints as "27.5" and 28.0 as "28".
         // The band text is chosen from the unrounded total.
         sb.AppendLine(
-            $"新郎側・新婦側それぞれの月ラーシ・月ナクシャトラをもとに、伝統的な8クータで相性を測ると、総合点はおよそ" +
+            "新郎側・新婦側それぞれの月ラーシ・月ナクシャトラをもとに、伝統的な8クータで相性を測ると、総合点はおよそ" +
             $"{c.TotalPoints:0.#} / {c.MaxPoints:0.#}点です。" +
             $"{AshtakutaReadingMaster.DescribeTotal(c.TotalPoints)}");
         sb.AppendLine("この点数は結婚の可否を機械的に断定するものではなく、伝統的な相性指標のひとつの目安としてご覧ください。実際の関係性は、日々のコミュニケーションや価値観の共有によって育まれるものです。");

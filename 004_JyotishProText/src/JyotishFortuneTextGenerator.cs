@@ -135,24 +135,24 @@ public sealed class JyotishFortuneTextGenerator : IJyotishFortuneTextGenerator
 
         // Without a natal Moon position, the whole overlap section, including the current dasha
         // note, is left out.
-        var natal = reading.Positions.FirstOrDefault(p => p.Graha == Graha.Moon);
-        if (natal is not null)
+        var natalMoon = reading.Positions.FirstOrDefault(p => p.Graha == Graha.Moon);
+        if (natalMoon is not null)
         {
             sb.AppendLine("【あなたの命式との重なり】");
             // Only the ruling planets are compared, so two different nakshatras with the same lord
             // still count as a match.
-            if (natal.Nakshatra.RulingPlanet == todayPanchanga.Nakshatra.RulingPlanet)
+            if (natalMoon.Nakshatra.RulingPlanet == todayPanchanga.Nakshatra.RulingPlanet)
             {
                 sb.AppendLine(string.Concat(
                     $"今日の月の宿の支配星は{JyotishGlossary.JapaneseName(todayPanchanga.Nakshatra.RulingPlanet)}で、あなたの出生時の月の宿" +
-                    $"（第{natal.Nakshatra.Number}宿「{natal.Nakshatra.JapaneseKana}」）と同じ支配星です。",
+                    $"（第{natalMoon.Nakshatra.Number}宿「{natalMoon.Nakshatra.JapaneseKana}」）と同じ支配星です。",
                     "普段より自分の核となる性質が出やすい、あるいは意識しやすい日といえます。"));
             }
             else
             {
                 sb.AppendLine(string.Concat(
-                    $"あなたの出生時の月の宿は第{natal.Nakshatra.Number}宿「{natal.Nakshatra.JapaneseKana}」" +
-                    $"（支配星：{JyotishGlossary.JapaneseName(natal.Nakshatra.RulingPlanet)}）です。今日の宿とは支配星が異なり、",
+                    $"あなたの出生時の月の宿は第{natalMoon.Nakshatra.Number}宿「{natalMoon.Nakshatra.JapaneseKana}」" +
+                    $"（支配星：{JyotishGlossary.JapaneseName(natalMoon.Nakshatra.RulingPlanet)}）です。今日の宿とは支配星が異なり、",
                     "普段とは違う角度から物事を見るきっかけになりやすい日といえます。"));
             }
 
@@ -218,15 +218,15 @@ public sealed class JyotishFortuneTextGenerator : IJyotishFortuneTextGenerator
 
         // Distinct keeps first-seen order, so the lords follow timeline order; with two, the
         // sentence reads like "AからB期へ切り替わります", followed by one theme per lord.
-        var mdLords = active.Select(a => a.Md).Distinct().ToList();
-        if (mdLords.Count == 1)
+        var mahaPeriods = active.Select(a => a.Md).Distinct().ToList();
+        if (mahaPeriods.Count == 1)
         {
-            sb.AppendLine($"マハーダシャー（大運）は{JyotishGlossary.JapaneseName(mdLords[0].Lord)}期です。{ReadingMaster.DashaLordTheme(master, mdLords[0].Lord)}");
+            sb.AppendLine($"マハーダシャー（大運）は{JyotishGlossary.JapaneseName(mahaPeriods[0].Lord)}期です。{ReadingMaster.DashaLordTheme(master, mahaPeriods[0].Lord)}");
         }
         else
         {
-            sb.AppendLine($"マハーダシャー（大運）は{periodLabel}" + string.Join("から", mdLords.Select(m => JyotishGlossary.JapaneseName(m.Lord))) + "期へ切り替わります。" +
-                string.Join(" ", mdLords.Select(m => $"{JyotishGlossary.JapaneseName(m.Lord)}期は{ReadingMaster.DashaLordTheme(master, m.Lord)}")));
+            sb.AppendLine($"マハーダシャー（大運）は{periodLabel}" + string.Join("から", mahaPeriods.Select(m => JyotishGlossary.JapaneseName(m.Lord))) + "期へ切り替わります。" +
+                string.Join(" ", mahaPeriods.Select(m => $"{JyotishGlossary.JapaneseName(m.Lord)}期は{ReadingMaster.DashaLordTheme(master, m.Lord)}")));
         }
 
         // The printed antardasha dates are the period's full dates and are not clipped to the

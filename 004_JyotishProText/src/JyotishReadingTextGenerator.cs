@@ -19,8 +19,8 @@ using JyotishPro.Text.Library;
 namespace JyotishPro.Text;
 
 /// <summary>
-/// JSP-T-04: ジョーティッシュの鑑定テキスト生成実装。
-/// 唯一の鑑定テキストの出所(JYOTISH_REQUIREMENT.md 5節)に従い、計算済みの
+/// ジョーティッシュの鑑定テキスト生成実装。
+/// 唯一の鑑定テキストの出所として、計算済みの
 /// <see cref="JyotishReading"/>のみをもとに日本語の読み物を組み立てる。
 /// すべて公開日本語資料に基づく一般的な解釈であり、運勢を断定しない方針とする。
 /// </summary>
@@ -138,8 +138,8 @@ public sealed class JyotishReadingTextGenerator : IJyotishReadingTextGenerator
     {
         // First throws InvalidOperationException if Positions has no Chandra entry, so every
         // reading must include the Moon; AppendNakshatra depends on the same rule.
-        var natal = reading.Positions.First(p => p.Graha == Graha.Moon).Nakshatra;
-        var entry = NakshatraLibrary.Find(natal.Number);
+        var natalNakshatra = reading.Positions.First(p => p.Graha == Graha.Moon).Nakshatra;
+        var entry = NakshatraLibrary.Find(natalNakshatra.Number);
         // With no library text for this nakshatra number, the whole section, heading included, is
         // left out.
         if (entry is null)
@@ -371,14 +371,14 @@ public sealed class JyotishReadingTextGenerator : IJyotishReadingTextGenerator
     {
         // Number and pada from this nakshatra also key the master lookups for the trait and pada
         // note below.
-        var moon = reading.Positions.First(p => p.Graha == Graha.Moon).Nakshatra;
+        var moonNakshatra = reading.Positions.First(p => p.Graha == Graha.Moon).Nakshatra;
 
         sb.AppendLine("【ナクシャトラ（出生の月の宿）】");
         sb.AppendLine(
-            $"出生時の月が位置する宿（ジャンマ・ナクシャトラ）は第{moon.Number}宿「{moon.JapaneseKana}（{moon.SanskritName}）」、" +
-            $"第{moon.Pada}パダ、支配星は{JyotishGlossary.JapaneseName(moon.RulingPlanet)}です。");
-        sb.AppendLine(ReadingMaster.NakshatraTrait(master, moon.Number));
-        sb.AppendLine(ReadingMaster.PadaNote(master, moon.Number, moon.Pada));
+            $"出生時の月が位置する宿（ジャンマ・ナクシャトラ）は第{moonNakshatra.Number}宿「{moonNakshatra.JapaneseKana}（{moonNakshatra.SanskritName}）」、" +
+            $"第{moonNakshatra.Pada}パダ、支配星は{JyotishGlossary.JapaneseName(moonNakshatra.RulingPlanet)}です。");
+        sb.AppendLine(ReadingMaster.NakshatraTrait(master, moonNakshatra.Number));
+        sb.AppendLine(ReadingMaster.PadaNote(master, moonNakshatra.Number, moonNakshatra.Pada));
         sb.AppendLine(
             "月のナクシャトラは、ヴィムショッタリ・ダシャーの起点であると同時に、" +
             "感情の反応の仕方や無意識の傾向を示す重要な指標とされます。");
@@ -425,7 +425,7 @@ public sealed class JyotishReadingTextGenerator : IJyotishReadingTextGenerator
 
             // Evaluated over all yogas, this is true only when a yoga with Id "11" is formed; it
             // gates the note added under Id "12".
-            var hasCancellation = reading.Yogas.Any(y => y.Id == "11" && y.IsFormed);
+            var isKemadrumaFormed = reading.Yogas.Any(y => y.Id == "11" && y.IsFormed);
 
             foreach (var yoga in allFormed)
             {
@@ -438,7 +438,7 @@ public sealed class JyotishReadingTextGenerator : IJyotishReadingTextGenerator
                 }
 
                 // ID 12 が成立していても ID 11（本来のケーマドルマ・ヨーガ）が非成立のときは、参考情報である旨を添える。
-                if (yoga.Id == "12" && !hasCancellation)
+                if (yoga.Id == "12" && !isKemadrumaFormed)
                 {
                     sb.AppendLine("（参考）本来のケーマドルマ・ヨーガ自体は今回は非成立のため、上記の相殺条件は参考情報です。");
                 }

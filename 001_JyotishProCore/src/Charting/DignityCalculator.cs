@@ -145,10 +145,10 @@ public static class DignityCalculator
     /// </summary>
     private static double ParseDegreeMinute(string text)
     {
-        int du = text.IndexOf('度');
-        int fen = text.IndexOf('分');
-        string degreePart = text[..du];
-        string minutePart = text[(du + 1)..fen];
+        int degreeMarkIndex = text.IndexOf('度');
+        int minuteMarkIndex = text.IndexOf('分');
+        string degreePart = text[..degreeMarkIndex];
+        string minutePart = text[(degreeMarkIndex + 1)..minuteMarkIndex];
         return double.Parse(degreePart, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture) +
                double.Parse(minutePart, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture) / 60.0;
     }

@@ -41,7 +41,7 @@ public static class PositionBuilder
             throw new NotSupportedException("トゥルー・ノードはv1未実装（決定録§11-3・検証チェックリスト§4-2）。ChartSettings.Node は現状 Mean のみ対応。");
 
         var results = new List<GrahaPosition>(9);
-        double tropicalSun = 0;
+        double siderealSun = 0;
 
         foreach (var g in ClassicalOrder)
         {
@@ -49,14 +49,14 @@ public static class PositionBuilder
             double sidereal = Ayanamsa.ToSidereal(point.Longitude, ayanamsa, julianDayUt);
             // Stores the Sun's sidereal value; each later planet compares its own sidereal
             // longitude against it.
-            if (g == Graha.Sun) tropicalSun = sidereal;
+            if (g == Graha.Sun) siderealSun = sidereal;
 
             // A negative daily speed marks a planet retrograde, but never the Sun or the Moon.
             bool isRetro = point.SpeedLongitude < 0 && g is not (Graha.Sun or Graha.Moon);
             // Example: Mars at 110 with the Sun at 100 is 10 degrees away, inside its 17-degree
             // orb, so it is combust.
             bool combust = g != Graha.Sun && CombustionOrbDeg.TryGetValue(g, out double orb)
-                && AngleMath.AngularDistance(sidereal, tropicalSun) <= orb;
+                && AngleMath.AngularDistance(sidereal, siderealSun) <= orb;
 
             results.Add(BuildOne(g, sidereal, nakshatraPadas, isRetro, combust, point.SpeedLongitude));
         }

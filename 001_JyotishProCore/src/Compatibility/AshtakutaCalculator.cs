@@ -181,19 +181,19 @@ public static class AshtakutaCalculator
         // Counts from the groom's sign to the bride's. A target 4 signs ahead gives 5 and the
         // reverse gives 9. For different signs the two counts always sum to 14; the same sign
         // gives 1 and 1.
-        var groomFromBride = ChartGeometry.HouseFrom(groomRashi, brideRashi);
-        var brideFromGroom = ChartGeometry.HouseFrom(brideRashi, groomRashi);
+        var groomToBride = ChartGeometry.HouseFrom(groomRashi, brideRashi);
+        var brideToGroom = ChartGeometry.HouseFrom(brideRashi, groomRashi);
         // Only the 2-12, 5-9 and 6-8 pairs count as disorder. Every other distance, including 1-1
         // and 7-7, scores the full 7.
         bool Disorder(int a, int b) => new HashSet<(int, int)> { (2, 12), (12, 2), (5, 9), (9, 5), (6, 8), (8, 6) }.Contains((a, b));
-        if (!Disorder(groomFromBride, brideFromGroom))
-            return new KutaScore(KutaType.Bhakoot, 7, 7, $"距離{groomFromBride}-{brideFromGroom}室関係（ドーシャ対象外）");
+        if (!Disorder(groomToBride, brideToGroom))
+            return new KutaScore(KutaType.Bhakoot, 7, 7, $"距離{groomToBride}-{brideToGroom}室関係（ドーシャ対象外）");
         var groomLord = RashiLordOf(groomRashi, rashiLordTable);
         var brideLord = RashiLordOf(brideRashi, rashiLordTable);
         // A disordered pair is cancelled back to the full 7 when both Moon signs share a lord.
         return groomLord == brideLord
-            ? new KutaScore(KutaType.Bhakoot, 7, 7, $"{groomFromBride}-{brideFromGroom}室関係だが両者の支配星が同一（{JyotishGlossary.JapaneseName(groomLord)}）のため相殺")
-            : new KutaScore(KutaType.Bhakoot, 0, 7, $"{groomFromBride}-{brideFromGroom}室関係でバコート・ドーシャ該当（支配星不一致）");
+            ? new KutaScore(KutaType.Bhakoot, 7, 7, $"{groomToBride}-{brideToGroom}室関係だが両者の支配星が同一（{JyotishGlossary.JapaneseName(groomLord)}）のため相殺")
+            : new KutaScore(KutaType.Bhakoot, 0, 7, $"{groomToBride}-{brideToGroom}室関係でバコート・ドーシャ該当（支配星不一致）");
     }
 
     private static KutaScore Nadi(int groomNakshatra, int brideNakshatra, int groomPada, int bridePada,
@@ -229,17 +229,17 @@ public static class AshtakutaCalculator
         var marsHouseFromMoon = ChartGeometry.HouseFrom(moon.Rashi, mars.Rashi);
         // Both counts use the same six houses and are flagged separately. The cancelling
         // conditions below are reported alongside and do not clear these flags.
-        var dushtanaHouses = new HashSet<int> { 1, 2, 4, 7, 8, 12 };
-        bool ascMatch = dushtanaHouses.Contains(marsHouseFromAsc);
-        bool moonMatch = dushtanaHouses.Contains(marsHouseFromMoon);
+        var manglikHouses = new HashSet<int> { 1, 2, 4, 7, 8, 12 };
+        bool ascMatch = manglikHouses.Contains(marsHouseFromAsc);
+        bool moonMatch = manglikHouses.Contains(marsHouseFromMoon);
 
-        var offsets = new List<string>();
+        var cancellationReasons = new List<string>();
         var marsDignity = reading.Dignities.First(d => d.Graha == Graha.Mars).Status;
         // Each condition is tested independently, so several can be listed together.
         if (marsDignity is DignityStatus.OwnSign or DignityStatus.Moolatrikona)
-            offsets.Add("相殺条件1: 火星が定座（自星座）にある");
+            cancellationReasons.Add("相殺条件1: 火星が定座（自星座）にある");
         if (marsDignity == DignityStatus.Exalted)
-            offsets.Add("相殺条件2: 火星が高揚（山羊座）にある");
+            cancellationReasons.Add("相殺条件2: 火星が高揚（山羊座）にある");
         var jupiterDrishti = reading.Drishtis.First(d => d.FromGraha == Graha.Jupiter);
         bool jupiterConj = mars.Rashi == jupiter.Rashi;
         // Each aspect offset is counted from Jupiter's house with wraparound. From house 10 with
@@ -248,16 +248,16 @@ public static class AshtakutaCalculator
         var jupiterAspectsMars = jupiterDrishti.AspectedHouses
             .Select(off => ((jupiterDrishti.FromHouse - 1 + off - 1) % 12) + 1).Contains(marsHouseFromAsc);
         if (jupiterConj || jupiterAspectsMars)
-            offsets.Add("相殺条件3: 火星が木星と合、または木星のアスペクトを受ける");
+            cancellationReasons.Add("相殺条件3: 火星が木星と合、または木星のアスペクトを受ける");
         var saturnHouse = ChartGeometry.HouseOfRashi(saturn.Rashi, reading.Chart);
         // This set leaves out house 2, unlike the Mars house set above.
         if (new HashSet<int> { 1, 4, 7, 8, 12 }.Contains(saturnHouse))
-            offsets.Add("相殺条件4: 土星がラグナ/第4/7/8/12室のいずれかにある");
+            cancellationReasons.Add("相殺条件4: 土星がラグナ/第4/7/8/12室のいずれかにある");
         // Conjunction means only the same sign; degrees are not compared.
         if (mars.Rashi == rahu.Rashi)
-            offsets.Add("相殺条件5: 火星がラーフと合（アンガーラカ・ヨーガ）");
+            cancellationReasons.Add("相殺条件5: 火星がラーフと合（アンガーラカ・ヨーガ）");
 
-        return new ManglikDoshaResult(ascMatch, moonMatch, offsets);
+        return new ManglikDoshaResult(ascMatch, moonMatch, cancellationReasons);
     }
 
     private static string StripParen(string text)

@@ -48,11 +48,11 @@ public static class VimshottariCalculator
         // lord is Venus.
         Graha lord = Order[nakIndex % 9];
 
-        double fullLord = FullYears[lord];
+        double lordFullYears = FullYears[lord];
         // With Venus (20 years) at fraction 0.5, 10 years remain, so the first period began 10
         // years before birth.
-        double balanceYears = (1d - elapsedFraction) * fullLord;              // 誕生時点で残っている期間
-        DateTimeOffset mahaStart = birthUtc.AddDays(-(fullLord - balanceYears) * DaysPerYear); // 起点は誕生日より前になりうる
+        double balanceYears = (1d - elapsedFraction) * lordFullYears;              // 誕生時点で残っている期間
+        DateTimeOffset mahaStart = birthUtc.AddDays(-(lordFullYears - balanceYears) * DaysPerYear); // 起点は誕生日より前になりうる
 
         int startIdx = Order.ToList().IndexOf(lord);
         var mahas = new List<DashaPeriod>(9);

@@ -145,7 +145,7 @@ public sealed class AstronomyEngineEphemeris : IEphemerisSource
     public double MeanNorthNodeLongitude(double jdUt)
     {
         // 3次多項式
-        double centuryT = (jdUt - 2451545.0) / 36525.0;
+        double centuryT = (jdUt - JulianDay.J2000Jd) / 36525.0;
         double longitude =
             125.04452
             - (1934.136261 * centuryT)
@@ -158,7 +158,7 @@ public sealed class AstronomyEngineEphemeris : IEphemerisSource
     private static CK.AstroTime TimeFromJd(double jdUt)
     {
         // CK.AstroTimeはJ2000(2451545.0)からの日数で保持する
-        return new CK.AstroTime(jdUt - 2451545.0);
+        return new CK.AstroTime(jdUt - JulianDay.J2000Jd);
     }
 
     private static (double Longitude, double? Latitude) GeocentricEcliptic(CK.Body body, CK.AstroTime time)

@@ -58,10 +58,10 @@ public static class SadeSatiCalculator
         var stayStart = BisectBoundary(asOfUtc, backward: true, MatchesCurrent);
         var stayEnd = BisectBoundary(asOfUtc, backward: false, MatchesCurrent);
 
-        var phaseStart = ExpandBackward(stayStart, SaturnRashiAt, InSadeSati);
-        var phaseEnd = ExpandForward(stayEnd, SaturnRashiAt, InSadeSati);
+        var overallStart = ExpandBackward(stayStart, SaturnRashiAt, InSadeSati);
+        var overallEnd = ExpandForward(stayEnd, SaturnRashiAt, InSadeSati);
 
-        return new SadeSatiStatus(true, phase, stayStart, stayEnd, phaseStart, phaseEnd);
+        return new SadeSatiStatus(true, phase, stayStart, stayEnd, overallStart, overallEnd);
     }
 
     /// <summary>
@@ -107,9 +107,9 @@ public static class SadeSatiCalculator
     /// Looks up to MergeGapDays before the current start for a time in the three signs and moves
     /// the start to that sample's own backward boundary, repeating until nothing is found.
     /// </summary>
-    private static DateTimeOffset ExpandBackward(DateTimeOffset phaseStart, Func<DateTimeOffset, Rashi> rashiAt, Func<Rashi, bool> inSpan)
+    private static DateTimeOffset ExpandBackward(DateTimeOffset start, Func<DateTimeOffset, Rashi> rashiAt, Func<Rashi, bool> inSpan)
     {
-        var current = phaseStart;
+        var current = start;
         while (true)
         {
             var gapFrom = current - TimeSpan.FromDays(MergeGapDays);
@@ -120,9 +120,9 @@ public static class SadeSatiCalculator
         }
     }
 
-    private static DateTimeOffset ExpandForward(DateTimeOffset phaseEnd, Func<DateTimeOffset, Rashi> rashiAt, Func<Rashi, bool> inSpan)
+    private static DateTimeOffset ExpandForward(DateTimeOffset end, Func<DateTimeOffset, Rashi> rashiAt, Func<Rashi, bool> inSpan)
     {
-        var current = phaseEnd;
+        var current = end;
         while (true)
         {
             var gapTo = current + TimeSpan.FromDays(MergeGapDays);

@@ -249,9 +249,9 @@ public static partial class YogaEvaluator
         if (Enum.GetValues<Graha>().Any(g => c.HouseOfGraha(g) is 1 or 4 or 7 or 10)) reasons.Add("(c)ラグナから見たケンドラに惑星が在住");
         // Within 12 degrees of opposition: a Sun–Moon distance of 170° gives |170 − 180| = 10,
         // which passes.
-        bool deepExaltationDepth = Math.Abs(AngleMath.AngularDistance(c.Position(Graha.Sun).SiderealLongitude, c.Position(Graha.Moon).SiderealLongitude) - 180.0) <= 12.0;
+        bool isNearFullMoon = Math.Abs(AngleMath.AngularDistance(c.Position(Graha.Sun).SiderealLongitude, c.Position(Graha.Moon).SiderealLongitude) - 180.0) <= 12.0;
         bool benefic = NaturalBenefics.Any(b => c.Position(Graha.Moon).Rashi == c.Position(b).Rashi);
-        if (deepExaltationDepth && benefic) reasons.Add("(d)満月かつ吉星と合");
+        if (isNearFullMoon && benefic) reasons.Add("(d)満月かつ吉星と合");
         // Any one of (a)–(d) makes the row true; all matching reasons are joined into the note.
         var satisfied = reasons.Count > 0;
         return (satisfied, satisfied ? string.Join("／", reasons) + "（ケーマドルマは相殺され成立しにくい。単独確定は稀）。" : "相殺条件(a)-(d)いずれも非該当。");
@@ -349,13 +349,13 @@ public static partial class YogaEvaluator
         var allowedHouses = new HashSet<int> { 1, 2, 4, 5, 7, 9, 10 };
         // All three benefics must fall in the allowed houses counted from the chart; one outside
         // fails the test.
-        bool benefitsInKendraTrikona = NaturalBenefics.All(g => allowedHouses.Contains(c.HouseOfGraha(g)));
+        bool beneficsInAllowedHouses = NaturalBenefics.All(g => allowedHouses.Contains(c.HouseOfGraha(g)));
         // Jupiter also passes here when in a great-friend or friend sign, wider than IsStrong
         // alone.
         var jupiterStrong = c.IsStrong(Graha.Jupiter) || c.Dignity(Graha.Jupiter).Status is DignityStatus.GreatFriend or DignityStatus.Friend;
-        var satisfied = benefitsInKendraTrikona && jupiterStrong;
+        var satisfied = beneficsInAllowedHouses && jupiterStrong;
         // The two booleans are printed as True or False in the note.
-        return (satisfied, $"水星・木星・金星の該当室在住={benefitsInKendraTrikona}。木星の強さ（定座/友好/高揚のいずれか）={jupiterStrong}。");
+        return (satisfied, $"水星・木星・金星の該当室在住={beneficsInAllowedHouses}。木星の強さ（定座/友好/高揚のいずれか）={jupiterStrong}。");
     }
 
     private static (bool, string) Parivartana(Ctx c)
