@@ -16,7 +16,7 @@ using JyotishPro.Core.Services;
 namespace JyotishPro.Application.Operations;
 
 /// <summary>
-/// アプリ仕様 §28 — 特化テーマ（総合運・金運・健康・恋愛・結婚・仕事・転職・住まい・移動）を、
+/// 特化テーマ（総合運・金運・健康・恋愛・結婚・仕事・転職・住まい・移動）を、
 /// 年ごと（☆0～☆2／調子ぎみ）に算定するピュアな計算器。
 /// ゴーチャラ（<see cref="JyotishPro.Core.Domain.GocharaSnapshot"/>）・サデサティ
 /// （<see cref="JyotishPro.Core.Domain.SadeSatiStatus"/>）は<see cref="IJyotishEngine"/>から
@@ -40,13 +40,13 @@ public static class ThemeScoreCalculator
     /// <summary>断定を避けるための共通の免責。</summary>
     public const string DisclaimerText = "流れの目安であり、出来事を断定するものではありません。";
 
-    /// <summary>アプリ仕様 §28.6 — 健康・体調テーマ専用の免責（病名・体の部位・時期を出さない）。</summary>
+    /// <summary>健康・体調テーマ専用の免責（病名・体の部位・時期を出さない）。</summary>
     public const string HealthDisclaimerText = "体調を整えたい年・生活で気をつけたい傾向の目安です。病名・体の部位・発症時期を示すものではありません。";
 
-    /// <summary>アプリ仕様 §28.7 — 恋愛・結婚テーマ専用の免責（婚期・出産の時期を断定しない）。</summary>
+    /// <summary>恋愛・結婚テーマ専用の免責（婚期・出産の時期を断定しない）。</summary>
     public const string RelationshipDisclaimerText = "関係が動きやすい年の目安です。婚期・出産の時期を断定するものではありません。";
 
-    /// <summary>アプリ仕様 §28.8 — 住まい・移動テーマ専用の免責（インド占星術では方位を出さない旨を明示する）。</summary>
+    /// <summary>住まい・移動テーマ専用の免責（インド占星術では方位を出さない旨を明示する）。</summary>
     public const string MovingDisclaimerText = "住まい・移動の動きが出やすい時期の目安です。インド占星術では方位までは判定しません（方位が出せるのは九星気学です）。";
 
     /// <summary>
