@@ -140,8 +140,6 @@ public sealed class JyotishPdfReportExporter : IReadingReportExporter, IReadingR
 
         cancellationToken.ThrowIfCancellationRequested();
 
-        ReportExportKind requestedKind = request.Kind;
-
         PdfFonts.EnsureRegistered(
             FontName,
             Path.Combine(AppContext.BaseDirectory, "resources", "fonts"),
@@ -495,10 +493,10 @@ public sealed class JyotishPdfReportExporter : IReadingReportExporter, IReadingR
                                         columns.RelativeColumn();
                                     });
 
-                                    foreach (ReadingLineDto one in adRows)
+                                    foreach (ReadingLineDto adRow in adRows)
                                     {
-                                        table.Cell().BorderBottom(0.6f).BorderColor(palette.Line).Padding(3).Text(one.Value).FontSize(9);
-                                        table.Cell().BorderBottom(0.6f).BorderColor(palette.Line).Padding(3).Text(one.Note).FontSize(9).FontColor(palette.Navy);
+                                        table.Cell().BorderBottom(0.6f).BorderColor(palette.Line).Padding(3).Text(adRow.Value).FontSize(9);
+                                        table.Cell().BorderBottom(0.6f).BorderColor(palette.Line).Padding(3).Text(adRow.Note).FontSize(9).FontColor(palette.Navy);
                                     }
                                 });
                             }

@@ -81,7 +81,7 @@ public sealed class LifeMapPdfExporter : ILifeMapPdfExporter
             JyotishPremiumDesignThemes.Resolve(request.DesignThemeId),
             "体験版\u3000SAMPLE",
             "【体験版・SAMPLE】 ");
-        var c = request.PersonReading;
+        var personReading = request.PersonReading;
 
         if (request.Years == null || request.Years.Count <= 0)
         {
@@ -95,7 +95,7 @@ public sealed class LifeMapPdfExporter : ILifeMapPdfExporter
         var yearStep = DetectUniformStep(yearList);
         // The grid later finds each cell with First on theme and year, so this list must hold one
         // entry for every theme and year pair.
-        var scores = ThemeScoreCalculator.Compute(_engine, _master, c, yearList);
+        var scores = ThemeScoreCalculator.Compute(_engine, _master, personReading, yearList);
 
         byte[] bytes;
         try
@@ -284,8 +284,8 @@ public sealed class LifeMapPdfExporter : ILifeMapPdfExporter
                         var label = ThemeScoreCalculator.DisplayName(theme);
                         // Collected in sorted year order only to decide the ※ mark; First throws
                         // when a pair is missing, and Export catches that.
-                        var rowYears = years.Select(y => scores.First(s => s.Theme == theme && s.Year == y)).ToList();
-                        var isAllNormal = ThemeScoreCalculator.IsAllNormal(rowYears);
+                        var rowScores = years.Select(y => scores.First(s => s.Theme == theme && s.Year == y)).ToList();
+                        var isAllNormal = ThemeScoreCalculator.IsAllNormal(rowScores);
                         if (isAllNormal)
                         {
                             hasAnyAllNormalRow = true;

@@ -218,7 +218,7 @@ public sealed class MonthlyDeepReportPdfExporter : IMonthlyDeepReportPdfExporter
             {
                 PdfReportComponents.AddHeading(column, ctx, "月運深掘りレポート", $"{request.Year}年　{ctx.Profile.Brand}");
                 column.Item().PaddingTop(24).AlignCenter().Text($"{request.Year}").FontSize(44).Bold().FontColor(p.Navy);
-                column.Item().PaddingTop(4).AlignCenter().Text($"年の月運を1か月ずつ深掘り").FontSize(12).FontColor(p.SubInk);
+                column.Item().PaddingTop(4).AlignCenter().Text("年の月運を1か月ずつ深掘り").FontSize(12).FontColor(p.SubInk);
                 column.Item().PaddingTop(34).AlignCenter().Text($"{request.CustomerName}　様").FontSize(20).Bold().FontColor(p.Navy);
                 column.Item().PaddingTop(24).AlignCenter().Width(220).LineHorizontal(0.8f).LineColor(p.Gold);
                 column.Item().PaddingTop(18).Table(table =>
@@ -374,8 +374,8 @@ public sealed class MonthlyDeepReportPdfExporter : IMonthlyDeepReportPdfExporter
                 // The closing page heading has no subtitle.
                 PdfReportComponents.AddHeading(column, ctx, "ご利用にあたって", null);
                 column.Item().PaddingTop(12).Text($"本レポートは、{request.CustomerName} 様の{request.Year}年の月運を、既存のヴィムショッタリ・ダシャー計算と" +
-                                                  $"ゴーチャラ（トランジット）・サデサティ判定だけを用いて月単位に整理したものです。吉凶を断定するものではなく、" +
-                                                  $"月ごとの過ごし方の目安としてご活用ください。").FontSize(10.5f).LineHeight(1.65f);
+                                                  "ゴーチャラ（トランジット）・サデサティ判定だけを用いて月単位に整理したものです。吉凶を断定するものではなく、" +
+                                                  "月ごとの過ごし方の目安としてご活用ください。").FontSize(10.5f).LineHeight(1.65f);
                 column.Item().PaddingTop(18).Text("免責事項").FontSize(11).SemiBold().FontColor(p.Enji);
                 // The profile's disclaimer comes first, followed by one fixed line about copying.
                 column.Item().PaddingTop(4).Text(ctx.Profile.Disclaimer + "\n・本書の内容を許可なく複製・転載することはご遠慮ください。").FontSize(9.5f).LineHeight(1.6f);

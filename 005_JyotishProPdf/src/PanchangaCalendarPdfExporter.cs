@@ -11,7 +11,6 @@ using JyotishPro.Application.Operations;
 using JyotishPro.Core.Services;
 using QuestPDF.Fluent;
 using QuestPDF.Infrastructure;
-using DIO = System.IO;
 
 namespace JyotishPro.Pdf;
 
@@ -54,10 +53,10 @@ public sealed class PanchangaCalendarPdfExporter : IPanchangaCalendarPdfExporter
 
         // CreateDirectory does nothing when the directory already exists, so repeated exports into
         // the same folder work.
-        DIO.Directory.CreateDirectory(request.OutputDirectory);
+        Directory.CreateDirectory(request.OutputDirectory);
         // Registration comes before the document is composed because the context handed to every
         // page carries FontName.
-        PdfFonts.EnsureRegistered(FontName, DIO.Path.Combine(AppContext.BaseDirectory, "resources", "fonts"), BundledFontFiles);
+        PdfFonts.EnsureRegistered(FontName, Path.Combine(AppContext.BaseDirectory, "resources", "fonts"), BundledFontFiles);
 
         // A null profile falls back to the default branding profile, whose Disclaimer the closing
         // page prints.
@@ -80,12 +79,12 @@ public sealed class PanchangaCalendarPdfExporter : IPanchangaCalendarPdfExporter
         // The name carries the year and a local timestamp to the second, so exports of the same
         // year made at different seconds get different names.
         var fileName = PdfReportComponents.MakeSafeFileName($"パンチャンガ暦_{request.Year}年_{DateTime.Now:yyyyMMdd_HHmmss}.pdf");
-        var path = DIO.Path.Combine(request.OutputDirectory, fileName);
+        var path = Path.Combine(request.OutputDirectory, fileName);
         document.GeneratePdf(path);
 
         // The count comes from the written file, not from the number of pages added.
         var pageCount = PdfPageCounter.Count(path);
-        var length = new DIO.FileInfo(path).Length;
+        var length = new FileInfo(path).Length;
         return new PanchangaCalendarPdfResult(path, length, pageCount, DateTimeOffset.Now, $"パンチャンガ暦（{request.Year}年）を作成しました。");
     }
 

@@ -41,13 +41,13 @@ public static class PlainTextReportBuilder
             lines.Add($"■{group}");
             foreach (var row in rows)
             {
-                var row1 = new StringBuilder($"・{row.Label}：{row.Value}");
+                var rowText = new StringBuilder($"・{row.Label}：{row.Value}");
                 if (!string.IsNullOrWhiteSpace(row.Note))
                 {
-                    row1.Append($"（{row.Note}）");
+                    rowText.Append($"（{row.Note}）");
                 }
 
-                lines.Add(row1.ToString());
+                lines.Add(rowText.ToString());
             }
         }
 

@@ -113,12 +113,12 @@ public sealed class ThemeDetailPdfExporter : IThemeDetailPdfExporter
         {
             System.IO.File.WriteAllBytes(path, pdfBytes);
         }
-        catch (System.Exception ex2)
+        catch (System.Exception ex)
         {
             // Removes anything WriteAllBytes left behind before reporting the failure, so no
             // truncated PDF remains in the folder.
             TryDeletePartialFile(path);
-            return new ThemeDetailPdfResult("", 0L, 0, System.DateTimeOffset.Now, ThemeScoreCalculator.DisplayName(theme) + "PDFの保存に失敗しました。詳細: " + ex2.Message);
+            return new ThemeDetailPdfResult("", 0L, 0, System.DateTimeOffset.Now, ThemeScoreCalculator.DisplayName(theme) + "PDFの保存に失敗しました。詳細: " + ex.Message);
         }
         // The page count is read back from the saved file, not from the rendered layout.
         int pageCount = PdfPageCounter.Count(path);
@@ -274,10 +274,9 @@ public sealed class ThemeDetailPdfExporter : IThemeDetailPdfExporter
                             .FontSize(7.6f);
                     }
                 });
-                IContainer item = column.Item().PaddingTop(4f);
                 // Years are joined with a middle dot, for example "2027年・2030年".
                 string adjustText = ((adjust.Count == 0) ? "この期間にはありません" : string.Join("・", adjust.Select((int y) => $"{y}年")));
-                item.Text("強まる年：" + ((rising.Count == 0) ? "この期間にはありません" : string.Join("・", rising.Select((int y) => $"{y}年"))) + "　／　" + "整えたい年：" + adjustText)
+                column.Item().PaddingTop(4f).Text("強まる年：" + ((rising.Count == 0) ? "この期間にはありません" : string.Join("・", rising.Select((int y) => $"{y}年"))) + "　／　" + "整えたい年：" + adjustText)
                     .FontSize(8.2f)
                     .FontColor(p.SubInk);
                 column.Item().PaddingTop(16f).Text("この方の型")

@@ -170,22 +170,22 @@ public static class DashaGocharaOverlayBuilder
         for (int house = 1; house <= 12; house++)
         {
             var rashi = ChartGeometry.RashiOfHouse(house, chart);
-            var housem = master.HouseMasters.FirstOrDefault(h => h.HouseNo == house);
+            var houseMaster = master.HouseMasters.FirstOrDefault(h => h.HouseNo == house);
             // The sign is matched to its master row by enum value plus one, as with the Dasha
             // lords.
-            var rashim = master.RashiMasters.FirstOrDefault(r => r.RashiNo == (int)rashi + 1);
+            var rashiMaster = master.RashiMasters.FirstOrDefault(r => r.RashiNo == (int)rashi + 1);
             // The ruler is parsed from the master's RulingPlanet text, so a missing master row
             // leaves the house without a lord.
-            var lord = rashim is not null ? MasterTextParsing.ParseGraha(rashim.RulingPlanet) : (Graha?)null;
+            var lord = rashiMaster is not null ? MasterTextParsing.ParseGraha(rashiMaster.RulingPlanet) : (Graha?)null;
             // A planet occupies this house when the house of its sign equals the loop's house
             // number.
             var occupants = reading.Positions.Where(p => ChartGeometry.HouseOfRashi(p.Rashi, chart) == house)
                 .Select(p => p.Graha).ToList();
-            var occupantsText = occupants.Count > 0 ? string.Join("・", occupants.Select(g => (string)JyotishGlossary.JapaneseName(g))) : "在住惑星なし";
-            var title = housem is not null ? $"第{house}室：{housem.JapaneseName}" : $"第{house}室";
+            var occupantsText = occupants.Count > 0 ? string.Join("・", occupants.Select(g => JyotishGlossary.JapaneseName(g))) : "在住惑星なし";
+            var title = houseMaster is not null ? $"第{house}室：{houseMaster.JapaneseName}" : $"第{house}室";
             lines.Add(new(DomainReadingGroup, title,
                 $"{JyotishGlossary.JapaneseName(rashi)}　在住：{occupantsText}　室主：{(lord is Graha l ? JyotishGlossary.JapaneseName(l) : "-")}",
-                housem is not null ? $"（{housem.Karakatva}）{housem.Description}" : "この室の意味は準備中です。"));
+                houseMaster is not null ? $"（{houseMaster.Karakatva}）{houseMaster.Description}" : "この室の意味は準備中です。"));
             // The ruler-placement row is added only when the ruler is known and has a position in
             // the reading.
             if (lord is Graha lordGraha)

@@ -93,9 +93,8 @@ public static class JyotishFollowUpDetector
 
         // 誕生日アニバーサリー（生年月日ベース）
         var nextBirthday = NextBirthday(birthDateForAnniversary, today);
-        // The switch has only a discard arm, so the limit is always today plus horizonMonths. The
-        // limit is inclusive and matches the timeline's end date.
-        if (nextBirthday <= horizonMonths switch { _ => today.AddMonths(horizonMonths) })
+        // The limit, today plus horizonMonths, is inclusive and matches the timeline's end date.
+        if (nextBirthday <= today.AddMonths(horizonMonths))
         {
             // Age is the difference in years: someone born in 1990 whose next birthday falls in
             // 2026 gets 36.

@@ -115,10 +115,10 @@ public static class LifetimeReportLineBuilder
                 ""));
             // Each sub-period gets its own line under the same MD key, in the order held in
             // Children.
-            foreach (var bad in maha.Children)
+            foreach (var antar in maha.Children)
             {
                 lines.Add(new ReadingLineDto(DashaPeriodsGroup, $"MD{idx}:AD",
-                    JyotishGlossary.JapaneseName(bad.Lord), Dt(bad.StartUtc) + " ～ " + Dt(bad.EndUtc)));
+                    JyotishGlossary.JapaneseName(antar.Lord), Dt(antar.StartUtc) + " ～ " + Dt(antar.EndUtc)));
             }
             // Relatedness is an ordinal substring test for the lord's Japanese name in the yoga's
             // condition text, so the result depends on how that summary is worded.

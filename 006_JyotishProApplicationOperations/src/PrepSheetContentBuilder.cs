@@ -169,11 +169,10 @@ public static class PrepSheetContentBuilder
         // The window starts at midnight of the last session's local calendar day, or six months
         // before the target date when there is no session. Both values are built with a zero UTC
         // offset.
-        var lastDateOffset = lastSession is not null
+        var fromDate = lastSession is not null
             ? new DateTimeOffset(DateOnly.FromDateTime(lastSession.CreatedAt.LocalDateTime).ToDateTime(TimeOnly.MinValue), TimeSpan.Zero)
             : new DateTimeOffset(targetDate.AddMonths(-6).ToDateTime(TimeOnly.MinValue), TimeSpan.Zero);
 
-        var fromDate = lastDateOffset;
         var toDate = new DateTimeOffset(targetDate.ToDateTime(TimeOnly.MinValue), TimeSpan.Zero);
         // If the last session was on the target date or later, the start would not precede the
         // end. It is pulled back to one day before the target date, so the window is never empty.

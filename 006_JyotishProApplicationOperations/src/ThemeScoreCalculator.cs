@@ -179,12 +179,12 @@ public static class ThemeScoreCalculator
         SadeSatiStatus sadeSati)
     {
         // ④ サデサティ・ゴーチャラ「注意」の重なりがあれば「調子ぎみ」で返す。
-        var houseSadeSati = gochara.Transits.Where(t => JyotishChangeTimelineBuilder.MajorTransitGrahas.Contains(t.Graha)).Where(t => houseRashis.Contains(t.TransitingRashi)).ToList();
+        var houseTransits = gochara.Transits.Where(t => JyotishChangeTimelineBuilder.MajorTransitGrahas.Contains(t.Graha)).Where(t => houseRashis.Contains(t.TransitingRashi)).ToList();
         // Only transits of grahas in MajorTransitGrahas that land in one of the theme's signs
         // count, and Tendency is matched exactly, so a transit with any other tendency is neither
         // a warning nor favourable.
-        var warnings = houseSadeSati.Where(t => t.Tendency == "注意").ToList();
-        var favorable = houseSadeSati.Where(t => t.Tendency == "順調").ToList();
+        var warnings = houseTransits.Where(t => t.Tendency == "注意").ToList();
+        var favorable = houseTransits.Where(t => t.Tendency == "順調").ToList();
         // One warning transit, or an active Sade Sati, forces level 3 and skips the dasha checks
         // entirely; Sade Sati does not depend on the theme, so every theme gets level 3 in such a
         // year.
@@ -270,13 +270,13 @@ public static class ThemeScoreCalculator
         // labelled, so for Wealth with houses 2 and 11 under one planet both labels are joined.
         if (houseLords.Contains(graha))
         {
-            var govered = houses
+            var ruledHouseLabels = houses
                 .Where(h => HouseLord(h, chart, master) == graha)
                 .Select(h => HouseLabel(h, master))
                 .ToList();
-            if (govered.Count > 0)
+            if (ruledHouseLabels.Count > 0)
             {
-                roles.Add(string.Join("・", govered) + "の室主");
+                roles.Add(string.Join("・", ruledHouseLabels) + "の室主");
             }
         }
 
