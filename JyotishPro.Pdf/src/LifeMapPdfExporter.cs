@@ -315,7 +315,7 @@ public sealed class LifeMapPdfExporter : ILifeMapPdfExporter
                                 .Text(SymbolFor(score.Level))
                                 .FontSize(10)
                                 .Bold()
-                                .FontColor(score.Level == 3 ? p.Enji : p.Navy);
+                                .FontColor(score.Level == ThemeScoreCalculator.LevelAdjust ? p.Enji : p.Navy);
                         }
                     }
 
@@ -353,7 +353,7 @@ public sealed class LifeMapPdfExporter : ILifeMapPdfExporter
                                 .Text(hasScore ? SymbolFor(score!.Level) : "・")
                                 .FontSize(10)
                                 .Bold()
-                                .FontColor(hasScore && score!.Level == 3 ? p.Enji : p.Navy);
+                                .FontColor(hasScore && score!.Level == ThemeScoreCalculator.LevelAdjust ? p.Enji : p.Navy);
                         }
                     }
                 });
@@ -379,9 +379,9 @@ public sealed class LifeMapPdfExporter : ILifeMapPdfExporter
     {
         return level switch
         {
-            1 => "○",
-            2 => "◎",
-            3 => "△",
+            ThemeScoreCalculator.LevelRising => "○",
+            ThemeScoreCalculator.LevelStrong => "◎",
+            ThemeScoreCalculator.LevelAdjust => "△",
             _ => "・"
         };
     }

@@ -80,15 +80,15 @@ public sealed class PrepSheetPdfExporter : IPrepSheetPdfExporter
         document.GeneratePdf(path);
         // The page count is read from the written file rather than from Appointments.Count. It is
         // 1 on an empty day even though the message reports 0 bookings.
-        var pages = PdfPageCounter.Count(path);
+        var pageCount = PdfPageCounter.Count(path);
         var byteLength = new FileInfo(path).Length;
         // The timestamp is taken after writing finishes, not when Export started.
         return new PrepSheetPdfResult(
             path,
             byteLength,
-            pages,
+            pageCount,
             DateTimeOffset.Now,
-            $"{request.TargetDate:yyyy年M月d日}の鑑定準備シートを作成しました（予約 {request.Appointments.Count} 件・{pages}頁）。");
+            $"{request.TargetDate:yyyy年M月d日}の鑑定準備シートを作成しました（予約 {request.Appointments.Count} 件・{pageCount}頁）。");
     }
 
     // -- ひとり1頁 -------------------------------------------------------

@@ -139,12 +139,12 @@ public sealed class ThemeDetailPdfExporter : IThemeDetailPdfExporter
         // to int? makes FirstOrDefault return null rather than 0 when nothing matches. If every
         // listed year is past, both rows read "none in this period".
         int? nextRising = System.Linq.Enumerable.FirstOrDefault(from y in years
-            where y >= thisYear && scores[y].Level is 1 or 2
+            where y >= thisYear && scores[y].Level is ThemeScoreCalculator.LevelRising or ThemeScoreCalculator.LevelStrong
             orderby y select (int?)y);
         // Level 3 is the "take care" level. The same forward-only, earliest-first rule as the
         // rising year applies.
         int? nextAdjust = System.Linq.Enumerable.FirstOrDefault(from y in years
-            where y >= thisYear && scores[y].Level == 3
+            where y >= thisYear && scores[y].Level == ThemeScoreCalculator.LevelAdjust
             orderby y select (int?)y);
         container.Page(delegate(PageDescriptor page)
         {
@@ -212,9 +212,9 @@ public sealed class ThemeDetailPdfExporter : IThemeDetailPdfExporter
         // Unlike the cover, these lists include past years, because they summarise the whole
         // requested range.
         System.Collections.Generic.List<int> rising = System.Linq.Enumerable.ToList(from y in years
-            where scores[y].Level is 1 or 2 select y);
+            where scores[y].Level is ThemeScoreCalculator.LevelRising or ThemeScoreCalculator.LevelStrong select y);
         System.Collections.Generic.List<int> adjust = System.Linq.Enumerable.ToList(from y in years
-            where scores[y].Level == 3 select y);
+            where scores[y].Level == ThemeScoreCalculator.LevelAdjust select y);
         string suffix = HeadingSuffix(yearStep);
         container.Page(delegate(PageDescriptor page)
         {
@@ -266,7 +266,7 @@ public sealed class ThemeDetailPdfExporter : IThemeDetailPdfExporter
                             .Text(LabelFor(row.Level))
                             .FontSize(8f)
                             .SemiBold()
-                            .FontColor((row.Level == 3) ? p.Enji : p.Navy);
+                            .FontColor((row.Level == ThemeScoreCalculator.LevelAdjust) ? p.Enji : p.Navy);
                         table.Cell().Background(highlight ? "#F2EEDE" : stripe).BorderBottom(0.6f)
                             .BorderColor(p.Line)
                             .Padding(3.2f)
@@ -335,9 +335,9 @@ public sealed class ThemeDetailPdfExporter : IThemeDetailPdfExporter
     /// </summary>
     private static string LabelFor(int level) => level switch
     {
-        1 => "やや強まる",
-        2 => "強まる",
-        3 => "整えたい時期",
+        ThemeScoreCalculator.LevelRising => "やや強まる",
+        ThemeScoreCalculator.LevelStrong => "強まる",
+        ThemeScoreCalculator.LevelAdjust => "整えたい時期",
         _ => "平常",
     };
 

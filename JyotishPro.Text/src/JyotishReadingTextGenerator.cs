@@ -534,7 +534,7 @@ public sealed class JyotishReadingTextGenerator : IJyotishReadingTextGenerator
         // The active period is looked up separately from AppendCurrentDasha for the same date; if
         // none is found, maha is null and the dasha sentence is omitted.
         var active = VimshottariCalculator.FindActive(reading.VimshottariTimeline, asOf);
-        var maha = active?.Item1;
+        var maha = active?.Maha;
 
         sb.AppendLine(
             $"あなたのラグナは{JyotishGlossary.JapaneseName(chart.AscendantRashi)}です。" +

@@ -52,7 +52,7 @@ public partial class ShellViewModel : FortuneShellViewModelBase
             var lifeEnd = timeline.MahaDashaPeriods[^1].EndUtc;
 
             // 今生の範囲での賦算オーバーレイ
-            var episodes = LifetimeReportLineBuilder.ComputeSadeSatiEpisodes(_engine, reading, 100);
+            var episodes = LifetimeReportLineBuilder.ComputeSadeSatiEpisodes(_engine, reading, LifetimeReportLineBuilder.SadeSatiLookaheadYears);
             var segments = DashaGocharaOverlayBuilder.ComputeSaturnSegments(_engine, reading, lifeStart, lifeEnd);
             lines.AddRange(DashaGocharaOverlayBuilder.BuildOverlaySummaryLines(episodes, segments, lifeStart));
         }

@@ -274,7 +274,7 @@ public partial class ShellViewModel : FortuneShellViewModelBase
         var start = timeline.MahaDashaPeriods[0].StartUtc;
         var end = timeline.MahaDashaPeriods[^1].EndUtc;
 
-        var sadeSatiEpisodes = LifetimeReportLineBuilder.ComputeSadeSatiEpisodes(_engine, reading, 100);
+        var sadeSatiEpisodes = LifetimeReportLineBuilder.ComputeSadeSatiEpisodes(_engine, reading, LifetimeReportLineBuilder.SadeSatiLookaheadYears);
         var saturnSegments = DashaGocharaOverlayBuilder.ComputeSaturnSegments(_engine, reading, start, end);
 
         return DashaTimelineSvgBuilder.LifeTimelineWithOverlaySvg(

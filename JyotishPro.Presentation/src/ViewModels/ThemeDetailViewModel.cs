@@ -280,12 +280,12 @@ public sealed partial class ThemeDetailViewModel : ObservableObject
 
         // Levels 1 (slightly rising) and 2 (rising) both count as rising; level 3 is the adjust
         // level, and 0 or any other value is normal.
-        foreach (var bar in Bars.Where(b => b.Level is 1 or 2))
+        foreach (var bar in Bars.Where(b => b.Level is ThemeScoreCalculator.LevelRising or ThemeScoreCalculator.LevelStrong))
         {
             RisingYears.Add(bar);
         }
 
-        foreach (var bar in Bars.Where(b => b.Level == 3))
+        foreach (var bar in Bars.Where(b => b.Level == ThemeScoreCalculator.LevelAdjust))
         {
             AdjustYears.Add(bar);
         }
@@ -329,7 +329,7 @@ public sealed partial class ThemeDetailViewModel : ObservableObject
         // 2026, rising levels in 2028 and 2031 give 2028. In the lifetime range, only the
         // five-year steps present in Bars can match.
         var nextRising = Bars
-            .Where(b => b.Year >= thisYear && b.Level is 1 or 2)
+            .Where(b => b.Year >= thisYear && b.Level is ThemeScoreCalculator.LevelRising or ThemeScoreCalculator.LevelStrong)
             .OrderBy(b => b.Year)
             .FirstOrDefault();
         // When no rising year is left in the range, a fixed text suggests switching the range.
@@ -339,7 +339,7 @@ public sealed partial class ThemeDetailViewModel : ObservableObject
 
         // Picks the earliest bar at level 3 from the current year onward, as for rising years.
         var nextAdjust = Bars
-            .Where(b => b.Year >= thisYear && b.Level == 3)
+            .Where(b => b.Year >= thisYear && b.Level == ThemeScoreCalculator.LevelAdjust)
             .OrderBy(b => b.Year)
             .FirstOrDefault();
         // Unlike the other cards, the adjust card's headline is only the year, with no level
@@ -393,18 +393,18 @@ public sealed partial class ThemeDetailViewModel : ObservableObject
     /// <summary>レベルに応じたグラフ記号。</summary>
     private static string SymbolFor(int level) => level switch
     {
-        1 => "○",
-        2 => "◎",
-        3 => "△",
+        ThemeScoreCalculator.LevelRising => "○",
+        ThemeScoreCalculator.LevelStrong => "◎",
+        ThemeScoreCalculator.LevelAdjust => "△",
         _ => "・",
     };
 
     /// <summary>レベルの表示名。</summary>
     private static string LabelFor(int level) => level switch
     {
-        1 => "やや強まる",
-        2 => "強まる",
-        3 => "整えたい時期",
+        ThemeScoreCalculator.LevelRising => "やや強まる",
+        ThemeScoreCalculator.LevelStrong => "強まる",
+        ThemeScoreCalculator.LevelAdjust => "整えたい時期",
         _ => "平常",
     };
 

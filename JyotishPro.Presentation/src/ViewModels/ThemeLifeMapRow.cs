@@ -16,7 +16,7 @@ public sealed record ThemeLifeMapRow(
     IReadOnlyList<ThemeLifeMapCell> Cells)
 {
     // 全セルが Normal (Level 0) を示す行か
-    public bool IsAllNormalInRange => Cells.Count > 0 && Cells.All(c => c.Level == 0);
+    public bool IsAllNormalInRange => Cells.Count > 0 && Cells.All(c => c.Level == ThemeScoreCalculator.LevelNormal);
 
     // ※が付くのは IsAllNormalInRange の行だけ
     public string DisplayLabel => IsAllNormalInRange ? ThemeLabel + "※" : ThemeLabel;
