@@ -19,9 +19,6 @@ public sealed class AstronomyEngineEphemeris : IEphemerisSource
     /// <summary>この暦表プロバイダの識別子。</summary>
     public const string ProviderId = "astronomy_engine_mit_v1";
 
-    /// <summary>黄道傾斜角（度）。</summary>
-    private const double ObliquityDeg = 23.4392911;
-
     /// <summary>ラーフ/ケートゥ以外の惑星をCosineKittyのBody列挙型へ対応付ける表。</summary>
     private static readonly IReadOnlyDictionary<Graha, CK.Body> BodyMap = new Dictionary<Graha, CK.Body>
     {
@@ -75,7 +72,7 @@ public sealed class AstronomyEngineEphemeris : IEphemerisSource
         double ramcNorm = AngleMath.Normalize360(ramcDeg);
         double ramcRad = AngleMath.DegToRad(ramcNorm);
         double latRad = AngleMath.DegToRad(latitude);
-        double eps = AngleMath.DegToRad(ObliquityDeg);
+        double eps = AngleMath.DegToRad(AngleMath.Obliquity);
 
         // This atan2 expression yields one of two opposite points on the ecliptic. Which one is
         // the rising point is settled below by comparing oblique ascensions.
@@ -135,7 +132,7 @@ public sealed class AstronomyEngineEphemeris : IEphemerisSource
     {
         // 赤経がRAMCとなる黄道上の点: tan(λ) = sin(RAMC) / (cos(RAMC)×cos(ε))。
         double ramcRad = AngleMath.DegToRad(AngleMath.Normalize360(ramcDeg));
-        double eps = AngleMath.DegToRad(ObliquityDeg);
+        double eps = AngleMath.DegToRad(AngleMath.Obliquity);
         // Dividing sin by cos ε keeps the quadrant from atan2. For example, RAMC 90 gives 90 and
         // RAMC 180 gives 180.
         return AngleMath.Normalize360(AngleMath.RadToDeg(Math.Atan2(Math.Sin(ramcRad) / Math.Cos(eps), Math.Cos(ramcRad))));
