@@ -3,7 +3,7 @@ using JyotishPro.Core.Domain;
 
 namespace JyotishPro.Application.Operations;
 
-/// <summary>個人青写真PDFの生成リクエスト</summary>
+/// <summary>月運深掘りレポートPDFの生成リクエスト</summary>
 /// <param name="CustomerName">顧客名</param>
 /// <param name="Year">対象年</param>
 /// <param name="PersonReading">計算済みの読み解き結果（月次割当の対象）</param>

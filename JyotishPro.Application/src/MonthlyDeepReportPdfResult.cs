@@ -1,6 +1,6 @@
 namespace JyotishPro.Application.Operations;
 
-/// <summary>個人青写真PDF生成結果</summary>
+/// <summary>月運深掘りレポートPDFの生成結果</summary>
 /// <param name="OutputPath">出力PDFのパス</param>
 /// <param name="BytesWritten">書き込んだバイト数</param>
 /// <param name="PageCount">総ページ数</param>

@@ -29,7 +29,7 @@ public sealed class KaiunTechoPdfExporter : IKaiunTechoPdfExporter
     /// Supplies sade sati and transit computations; only the overview and month pages use it, which
     /// is why those two builders are instance methods while the others are static.
     /// </summary>
-    private IJyotishEngine Engine;
+    private IJyotishEngine _engine;
     private const string FontName = "JyotishMincho";
     private const bool IsPremiumBuild = true;
     /// <summary>
@@ -43,7 +43,7 @@ public sealed class KaiunTechoPdfExporter : IKaiunTechoPdfExporter
         "ShipporiMincho-Bold.ttf",
     };
 
-    public KaiunTechoPdfExporter(IJyotishEngine engine) => this.Engine = engine;
+    public KaiunTechoPdfExporter(IJyotishEngine engine) => this._engine = engine;
 
     public KaiunTechoPdfResult Export(KaiunTechoPdfRequest request)
     {
@@ -212,7 +212,7 @@ public sealed class KaiunTechoPdfExporter : IKaiunTechoPdfExporter
                 column.Item().PaddingTop(16).Text("年初のサデサティ").FontSize(11).SemiBold().FontColor(palette.Navy);
                 // Sade sati is reported only at the January reference instant; its state in later
                 // months appears on each month page.
-                var sade = Engine.ComputeSadeSati(reading, jan1);
+                var sade = _engine.ComputeSadeSati(reading, jan1);
                 column.Item().PaddingTop(4).Text(sade.IsActive ? $"該当中（{JyotishGlossary.JapaneseName(sade.Phase)}）" : "非該当").FontSize(9.8f);
             });
             PdfReportComponents.AddFooter(page, ctx);
@@ -254,8 +254,8 @@ public sealed class KaiunTechoPdfExporter : IKaiunTechoPdfExporter
         var reading = request.PersonReading;
         var monthStart = MonthStartUtc(request.Year, month);
         var active = VimshottariCalculator.FindActive(reading.VimshottariTimeline, monthStart);
-        var sade = Engine.ComputeSadeSati(reading, monthStart);
-        var gochara = Engine.ComputeGochara(reading, monthStart);
+        var sade = _engine.ComputeSadeSati(reading, monthStart);
+        var gochara = _engine.ComputeGochara(reading, monthStart);
 
         // Stays false for January because there is no earlier month in this year to compare; a
         // switch between December and January is not flagged.
